@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Dalladex.Fentevik.Api.Models;
+using Dalladex.Fentevik.Api.Models.Guide;
+using Dalladex.Fentevik.Guide.PCL.Helpers;
+using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
+using Dalladex.Fentevik.Guide.PCL.Services;
+using Dalladex.Fentevik.Guide.PCL.ViewModel.Shared;
+using JetBrains.Annotations;
+using Xamarin.Forms;
+
+namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
+{
+    /// <summary>
+    /// Loads the signed-in user's notes for one speaker and exposes them grouped by speaker name.
+    /// It sets a message for the signed-out, unregistered, empty and failed cases.
+    /// </summary>
+    public class SpeakerNoteListViewModel : BaseViewModel
+    {
+        private ObservableCollection<SpeakerNote> _speakerNotesList = 
+            new ObservableCollection<SpeakerNote>();
+        private ObservableCollection<ListViewGroupingClass<string, SpeakerNotesSummaryViewModel>> _groupedSpeakerNotes;
+        private string _displayMessage;
+
+        public int SelectedSpeakerId { get; }
+        public ObservableCollection<ListViewGroupingClass<string, SpeakerNotesSummaryViewModel>> GroupedSpeakerNotes
+        {
+            get => _groupedSpeakerNotes;
+            set { _groupedSpeakerNotes = value; RaisePropertyChange(); }
+        }
+
+        /// <summary>
+        /// The add icon is hidden once the selected event ended long ago.
+        /// </summary>
+        public bool ShowAddIcon => !SelectedEventHelper.Instance.EventEndedLongAgo();
+
+        public ObservableCollection<SpeakerNote> SpeakerNotesList
+        {
+            get => _speakerNotesList;
+            set
+            {
+                _speakerNotesList = value;
+                RaisePropertyChange();
+            }
+        }
+
+        public string DisplayMessage
+        {
+            get => _displayMessage;
+            set { _displayMessage = value; RaisePropertyChange(); }
+        }
+        public Command RefreshCommand { get; set; }
+
+        #region Constructors
+
+        /// <summary>
+        /// Marked as used implicitly. It sets no speaker id and no refresh command.
+        /// </summary>
+        [UsedImplicitly]
+        public SpeakerNoteListViewModel()
+        {
+        }
+
+        public SpeakerNoteListViewModel(int speakerId)
+        {
+            // Without a loaded event the app returns to the root page, and this instance keeps no
+            // speaker id or refresh command.
+            if (SelectedEventHelper.Instance.IsLoaded() == false)
+            {
+                NavigationService.GoToRootPage();
+                return;
+            }
+
+            SelectedSpeakerId = speakerId;
+            RefreshCommand = new Command(GetData);
+        }
+
+        #endregion
+
+        #region Methods
+
+        public void GetData()
+        {
+            // All work is queued onto the main thread, so GetData can be called from a background
+            // task, as DeleteSpeakerNote does.
+            Device.BeginInvokeOnMainThread(async () =>
+            { 
+                try
+                {
+                    ResultCodes? dataFetchResultCode = null;
+                    IsBusy = true;
+                    DisplayMessage = string.Empty;
+                    bool hasRegisteredThisEvent = false;
+
+                    // Cleared before the sign-in check so notes from an earlier load do not stay
+                    // on screen for a signed-out user.
+                    GroupedSpeakerNotes = new ObservableCollection<ListViewGroupingClass<string, SpeakerNotesSummaryViewModel>>();
+
+                    if (SettingsHelper.Instance.IsUserSignedIn() == false)
+                    {
+                        DisplayMessage = LocalizedResources.strings.LogInRequiredToAccessNotesMessage;
+                        return;
+                    }
+
+                    await Task.Run(() =>
+                    {
+                        var getResult = GuideApiClient.GetNotesForSpeaker(SelectedSpeakerId);
+
+                        // A null result is handled the same as an Exception result code.
+                        if (getResult == null || getResult.ResultCode == ResultCodes.Exception)
+                        {
+                            dataFetchResultCode = ResultCodes.Exception;
+                            SpeakerNotesList = new ObservableCollection<SpeakerNote>();
+                        }
+                        else
+                        {
+                            dataFetchResultCode = getResult.ResultCode;
+
+                            if ((dataFetchResultCode == ResultCodes.Success) == false)
+                            {
+                                SpeakerNotesList = new ObservableCollection<SpeakerNote>();
+                            }
+                            else
+                            {
+                                var speakerNotes = getResult.Data;
+                                // Success with null data leaves hasRegisteredThisEvent false,
+                                // which later selects the registration message.
+                                if (speakerNotes == null)
+                                {
+                                    SpeakerNotesList = new ObservableCollection<SpeakerNote>();
+                                }
+                                else
+                                {
+                                    hasRegisteredThisEvent = true;
+
+                                    var speakerNoteSummaryViewModelList = ConvertModelHelper.ConvertApiSpeakerNoteListToViewModels(speakerNotes);
+                                    GroupedSpeakerNotes = GroupSpeakerNotes(speakerNoteSummaryViewModelList);
+                                }
+                            }
+                        }
+                    });
+
+                    // This stays null only if no result code was ever assigned. Only a non-success
+                    // code reaches the general error handler.
+                    if (dataFetchResultCode != null && dataFetchResultCode != ResultCodes.Success)
+                    {
+                        GeneralErrorApiResultHandle(dataFetchResultCode, "");
+                    }
+
+                    // A failed fetch shows NoNotesFound and success with null data shows the
+                    // registration message. Success with data shows NoNotesFound only when there
+                    // are no groups.
+                    if (hasRegisteredThisEvent == false)
+                    {
+                        DisplayMessage = dataFetchResultCode != ResultCodes.Success ? 
+                            LocalizedResources.strings.NoNotesFound : 
+                            LocalizedResources.strings.RegistrationRequiredToAccessNotesMessage;
+                    }
+                    else
+                    {
+                        DisplayMessage = GroupedSpeakerNotes.Count == 0 ? LocalizedResources.strings.NoNotesFound : string.Empty;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // Any exception, including one thrown by the fetch itself, is reported as
+                    // UnknownError. IsBusy is still reset in finally.
+                    ex.LogException();
+                    SpeakerNotesList = new ObservableCollection<SpeakerNote>();
+                    GeneralErrorApiResultHandle(ResultCodes.UnknownError, "");
+                }
+                finally
+                { IsBusy = false; }
+            });
+        }
+
+        /// <summary>
+        /// Returns at once. The delete and the reload run on a background task, and the caller is
+        /// not told when they finish.
+        /// </summary>
+        public void DeleteSpeakerNote(int speakerNoteId)
+        {
+            try
+            {
+                Task.Run(() =>
+                {
+                    GuideApiClient.DeleteSpeakerNote(speakerNoteId);
+                    // The reload starts only after the delete call returns.
+                    GetData();
+                });
+            }
+            catch (Exception ex)
+            {
+                ex.LogException();
+            }
+        }
+
+        /// <summary>
+        /// Sorting before grouping yields groups in name order, because GroupBy keeps the order in
+        /// which keys first appear. For example, names B, A, B give group A with 1 note, then group
+        /// B with 2. Notes with a null name share one group, placed first.
+        /// </summary>
+        private static ObservableCollection<ListViewGroupingClass<string, SpeakerNotesSummaryViewModel>> GroupSpeakerNotes(
+            IEnumerable<SpeakerNotesSummaryViewModel> speakerNotes)
+        {
+            try
+            {
+                return new ObservableCollection<ListViewGroupingClass<string, SpeakerNotesSummaryViewModel>>(
+                    speakerNotes.OrderBy(speakerNote => speakerNote.SpeakerName)
+                    .GroupBy(speakerNote => speakerNote.SpeakerName)
+                    .Select(speakerNoteGroup => new ListViewGroupingClass<string, SpeakerNotesSummaryViewModel>(speakerNoteGroup.Key, speakerNoteGroup)));
+            }
+            catch (Exception ex)
+            {
+                // On failure an empty collection is returned, which GetData then shows as
+                // NoNotesFound.
+                ex.LogException();
+                return new ObservableCollection<ListViewGroupingClass<string, SpeakerNotesSummaryViewModel>>();
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,129 @@
+using System;
+using Dalladex.Fentevik.Guide.PCL.Helpers;
+using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
+using Dalladex.Fentevik.Guide.PCL.Helpers.Template;
+using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes;
+using Dalladex.Fentevik.Guide.PCL.Views.Shared;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using strings = Dalladex.Fentevik.Guide.PCL.LocalizedResources.strings;
+
+namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Notes
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SpeakerNoteList : BaseContentPage
+    {
+        readonly SpeakerNotesListViewModel _listViewModel;
+
+        public SpeakerNoteList(int speakerId, string selectedSpeakerTitle)
+        {
+            try
+            {
+                InitializeComponent();
+
+                _listViewModel = new SpeakerNotesListViewModel(speakerId);
+                _listViewModel.ShowErrorMessageEvent += OnShowErrorMessage;
+                BindingContext = _listViewModel;
+
+                // An empty or null speaker title falls back to the event's speaker display name.
+                // If EventInfo is null, the title ends up null.
+                Title = !string.IsNullOrEmpty(selectedSpeakerTitle) ? selectedSpeakerTitle : SelectedEventHelper.Instance.EventInfo?.GetSpeakerDisplayNameOrDefault();
+                if (SelectedEventHelper.Instance.IsUserRegisteredForEvent())
+                {
+                    ToolbarItems.Add(new ToolbarItem
+                    {
+                        Command = new Command(NavigationService.GoToProfile), IconImageSource = StringHelper.PrependFolderNameToUwpImageName("ic_profile_blue.png"),
+                        Order = ToolbarItemOrder.Secondary, Priority = 0
+                    });
+                }
+
+                ToolbarItems.Add(new ToolbarItem { Command = new Command(NavigationService.GoToEventDashboardPage), IconImageSource = StringHelper.PrependFolderNameToUwpImageName("ic_home_blue.png") });
+            }
+            catch (Exception exception)
+            {
+                exception.LogException();
+            }
+        }
+
+        protected override void OnAppearing()
+        {
+            try
+            {
+                base.OnAppearing();
+                // Reloaded on every appearance, so notes saved on the add-note page show up after
+                // navigating back.
+                _listViewModel.GetData();
+            }
+            catch (Exception exception)
+            {
+                exception.LogException();
+            }
+        }
+
+        private void AddNote_OnTapped(object sender, EventArgs e)
+        {
+            try
+            {
+                // The id comes from the view model rather than the constructor argument.
+                NavigationService.GoToAddSpeakerNotePage(_listViewModel.SelectedSpeakerId);
+            }
+            catch (Exception exception)
+            {
+                exception.LogException();
+            }
+        }
+
+        private async void DeleteNote_OnClicked(object sender, EventArgs e)
+        {
+            try
+            {
+                // The note id travels in the delete button's CommandParameter, so any sender other
+                // than an ImageButton is ignored.
+                if (!(sender is ImageButton imageButton))
+                {
+                    return;
+                }
+
+                // The user confirms before the id is read, and declining returns without deleting
+                // anything.
+                bool result = await DisplayAlert(strings.DeleteNote, strings.DeleteNoteMessage, strings.Delete, strings.Cancel);
+                if (!result)
+                {
+                    return;
+                }
+
+                // Parsing the interpolated text never throws. A null parameter becomes an empty
+                // string and, like non-numeric text, leaves noteId at 0 for the check below to
+                // reject.
+                int.TryParse($"{imageButton.CommandParameter}",out int noteId);
+                if (noteId <= 0)
+                {
+                    return;
+                }
+
+                _listViewModel.DeleteSpeakerNotes(noteId);
+            }
+            catch (Exception exception)
+            {
+                exception.LogException();
+            }
+        }
+
+        /// <summary>
+        /// Handles taps on the disabled add icon by showing the event-ended notes message instead
+        /// of opening the add-note page. The alert is not awaited.
+        /// </summary>
+        void OnDisabledAddIconTapped(object sender, EventArgs e)
+        {
+            try
+            {
+                DisplayAlert(strings.EventEndedTitle, strings.EventEndedNotesDescription, strings.Ok);
+            }
+            catch(Exception exception)
+            {
+                exception.LogException();
+            }
+        }
+    }
+}
