@@ -19,6 +19,11 @@ namespace Dalladex.Fentevik.Api.Models.Guide
         /// <summary>
         /// Sentinel value that means they can never ask because the session isn't one where they can.
         /// </summary>
-        NotAvailable = 2
+        NotAvailable = 2,
+
+        /// <summary>
+        /// Set by the app, never by the api: the answer could not be had (e.g. the request failed).
+        /// </summary>
+        UnknownError = 3
     }
 }
