@@ -29,7 +29,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
         /// by standard URI rules. With the slash, "GetMeeting" lands under the v1 segment; without
         /// it, "GetMeeting" would replace "v1" in the path.
         /// </summary>
-        private const string UriBase = @"https://api.fentevik.example/guide/v1/";
+        private static string UriBase => Environment.GetEnvironmentVariable("FENTEVIK_GUIDE_API_URL") ?? @"https://api.fentevik.example/guide/v1/";
 
 
         

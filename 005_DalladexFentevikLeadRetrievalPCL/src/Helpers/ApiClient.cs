@@ -439,7 +439,7 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.Helpers
         /// <returns></returns>
         private static async Task<ApiCommandResult<T>> ExecuteApiCall<T>(string command, T defaultValue, string jsonPostData, List<KeyValuePair<string, string>> queryStringParams = null)
         {
-            const string uriBase = @"https://api.leadcapture.example/leadretrieval/v1/";
+            string uriBase = Environment.GetEnvironmentVariable("FENTEVIK_LEAD_API_URL") ?? @"https://api.leadcapture.example/leadretrieval/v1/";
             
             var result = new ApiCommandResult<T>
             {
