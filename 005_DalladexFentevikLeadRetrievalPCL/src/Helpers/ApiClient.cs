@@ -448,7 +448,7 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.Helpers
 
             if (string.IsNullOrEmpty(command))
             {
-                result.ResultCode = ResultCodes.UnknownError;
+                result.ResultCode = ResultCodes.GeneralError;
                 return result;
             }
 
@@ -480,7 +480,7 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.Helpers
 
                     if (!httpResult.IsSuccessStatusCode)
                     {
-                        result.ResultCode = ResultCodes.ExceptionWhileProcessingRequest;
+                        result.ResultCode = ResultCodes.GeneralError;
                         return result;
                     }
 

@@ -334,7 +334,7 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.ViewModel
                     Helpers.SelectedEvent.Instance.Event.ExhibitorId,
                     registrationCode);
 
-                if (result == null || result.ResultCode != ResultCodes.ProcessingSucceeded)
+                if (result == null || result.ResultCode != ResultCodes.Success)
                 {
                     ShowApiCommandErrorMessage(result);
                     return null;
@@ -376,7 +376,7 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.ViewModel
                 if (!Helpers.SelectedEvent.Instance.IsLoaded()) return null;
 
                 ApiCommandResult<LeadDetailsModel> result = Helpers.ApiClient.GetLeadDetails(0, registrationCode);
-                if (result == null || result.ResultCode != ResultCodes.ProcessingSucceeded)
+                if (result == null || result.ResultCode != ResultCodes.Success)
                 {
                     ShowApiCommandErrorMessage(result);
                     return null;

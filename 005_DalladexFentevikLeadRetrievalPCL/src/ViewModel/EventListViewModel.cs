@@ -182,7 +182,7 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.ViewModel
 
                 // The summary is fetched again so the app-enabled flag is current before capture
                 // opens.
-                if (result?.Data == null || result.ResultCode != ResultCodes.ProcessingSucceeded)
+                if (result?.Data == null || result.ResultCode != ResultCodes.Success)
                 {
                     ShowApiCommandErrorMessage(result);
                     return;

@@ -96,10 +96,9 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views
                 {
                     return true;
                 }
-                // The navigation task is discarded so the handler can return at once. Returning
-                // true stops the platform's own back handling, so the exhibitor's event list is
-                // always the back target.
-                _ = NavigationService.GoToExhibitorEventListPage();
+                // Returning true stops the platform's own back handling, so the exhibitor's event
+                // list is always the back target.
+                NavigationService.GoToExhibitorEventListPage();
                 return true;
             }
             catch (Exception exception)

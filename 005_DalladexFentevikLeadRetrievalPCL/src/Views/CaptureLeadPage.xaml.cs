@@ -1,4 +1,3 @@
-using Dalladex.Fentevik.LeadRetrieval.PCL.Extensions;
 using Dalladex.Fentevik.LeadRetrieval.PCL.Helpers;
 using Dalladex.Fentevik.LeadRetrieval.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.LeadRetrieval.PCL.ViewModel;

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views
 {
-    [XamlFilePath("Views\\EventListPage.xaml")]
     public partial class EventListPage : BaseContentPage
     {
         /// <summary>

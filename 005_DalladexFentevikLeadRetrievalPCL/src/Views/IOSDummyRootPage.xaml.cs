@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\IOSDummyRootPage.xaml")]
     public partial class IOSDummyRootPage : ContentPage
     {
         public IOSDummyRootPage()

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views
 {
-    [XamlFilePath("Views\\LeadDetailsPage.xaml")]
     public partial class LeadDetailsPage : BaseContentPage
     {
         private readonly LeadDetailsViewModel _viewModel;

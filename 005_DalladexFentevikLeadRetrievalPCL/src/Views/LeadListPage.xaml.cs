@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views
 {
-    [XamlFilePath("Views\\LeadListPage.xaml")]
     public partial class LeadListPage : BaseContentPage
     {
         private readonly LeadListViewModel _viewModel;

@@ -8,7 +8,6 @@ using strings = Dalladex.Fentevik.LeadRetrieval.PCL.LocalizedResources.strings;
 
 namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views
 {
-    [XamlFilePath("Views\\SettingsPage.xaml")]
     public partial class SettingsPage : BaseContentPage
     {
         private readonly SettingsViewModel _viewModel;

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views.Account
 {
-    [XamlFilePath("Views\\Account\\ActivationEmailSentPage.xaml")]
     public partial class ActivationEmailSentPage : ContentPage
     {
         private string Email { get; }

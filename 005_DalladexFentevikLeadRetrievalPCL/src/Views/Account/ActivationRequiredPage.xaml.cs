@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views.Account
 {
-    [XamlFilePath("Views\\Account\\ActivationRequiredPage.xaml")]
     public partial class ActivationRequiredPage : BaseContentPage
     {
         public ActivationRequiredPage(string email)

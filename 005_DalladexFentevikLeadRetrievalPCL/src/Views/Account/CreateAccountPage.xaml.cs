@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views.Account
 {
-    [XamlFilePath("Views\\Account\\CreateAccountPage.xaml")]
     public partial class CreateAccountPage : BaseContentPage
     {
         public CreateAccountPage(string email)

@@ -6,12 +6,11 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views.Account
 {
-    [XamlFilePath("Views\\Account\\EmailNotGivenAccessPage.xaml")]
     public partial class EmailNotAllowedForExhibitorPage : BaseContentPage
     {
         /// <summary>
-        /// The class name differs from the file name; XamlFilePath ties it to
-        /// EmailNotGivenAccessPage.xaml.
+        /// The class name differs from the file name; the x:Class of
+        /// EmailNotGivenAccessPage.xaml ties the two together.
         /// </summary>
         public EmailNotAllowedForExhibitorPage()
         {

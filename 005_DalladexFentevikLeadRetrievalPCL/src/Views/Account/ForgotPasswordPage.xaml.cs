@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views.Account
 {
-    [XamlFilePath("Views\\Account\\ForgotPasswordPage.xaml")]
     public partial class ForgotPasswordPage : BaseContentPage
     {
         public ForgotPasswordPage(string email)
