@@ -18,7 +18,6 @@ using Dalladex.Fentevik.Guide.PCL.Views.Event.Polls;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.Profile;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.Questions;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.Sessions;
-using Dalladex.Fentevik.Guide.PCL.Views.Event.Sessions.SessionListPopup;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.Shared;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.Speakers;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.Sponsors;
@@ -26,7 +25,6 @@ using Dalladex.Fentevik.Guide.PCL.Views.Event.Meetings;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.MyRegistration;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.Notes;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.Photos;
-using Dalladex.Fentevik.Guide.PCL.Views.Event.Shared.FilterPopup;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.Surveys;
 using Dalladex.Fentevik.Guide.PCL.Views.SearchEvents;
 using Dalladex.Fentevik.Guide.PCL.Views.Settings;
@@ -1253,7 +1251,7 @@ namespace Dalladex.Fentevik.Guide.PCL
         /// <summary>
         /// A null pollId is passed as is to the draft page.
         /// </summary>
-        public static void GoToNewPollPage(int sessionId, string sessionTitle, int? pollId)
+        public static void GoToNewPollPage(int sessionId, string sessionTitle, int? pollId = null)
         {
             try
             {

@@ -190,7 +190,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             }
         }
 
-        public static ObservableCollection<SessionListItemViewModel> ConvertApiEventSessionSummaryToViewModels(List<EventSessionSummaryModel> apiEventSessions)
+        public static ObservableCollection<SessionListItemViewModel> ConvertApiEventSessionSummaryToViewModels(this List<EventSessionSummaryModel> apiEventSessions)
         {
             try
             {
@@ -334,7 +334,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             }
         }
 
-        public static ObservableCollection<PollSummaryViewModel> ConvertApiPollListToViewModels(List<PollSummaryModel> apiPollList)
+        public static ObservableCollection<PollSummaryViewModel> ConvertApiPollListToViewModels(this List<PollSummaryModel> apiPollList)
         {
             try
             {

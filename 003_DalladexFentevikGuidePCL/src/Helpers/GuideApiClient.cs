@@ -2618,11 +2618,11 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                     // wrappers wait on .Result, and a continuation queued back to a context that
                     // is itself waiting on it would never run.
                     var apiResult = await httpClient.PostAsync(queryString, postData).ConfigureAwait(false);
-                    // A non-success status returns GenericCommunicationError with the default
+                    // A non-success status returns ConnectionError with the default
                     // Data, and the reply body is not read.
                     if (!apiResult.IsSuccessStatusCode)
                     {
-                        commandResult.ResultCode = ResultCodes.GenericCommunicationError;
+                        commandResult.ResultCode = ResultCodes.ConnectionError;
                         return commandResult;
                     }
                     var jsonReply = apiResult.Content.ReadAsStringAsync().Result;

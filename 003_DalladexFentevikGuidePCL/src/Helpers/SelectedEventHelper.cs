@@ -314,9 +314,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
 
                 LastFetchResultCode = null;
                 var result = GuideApiClient.GetEventInfo(eventId);
-                if (result?.Data == null || result.ResultCode != ResultCodes.Ok)
+                if (result?.Data == null || result.ResultCode != ResultCodes.Success)
                 {
-                    LastFetchResultCode = result?.ResultCode ?? ResultCodes.Error;
+                    LastFetchResultCode = result?.ResultCode ?? ResultCodes.GeneralError;
                     return false;
                 }
 
@@ -340,7 +340,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             catch (Exception e)
             {
                 e.LogException();
-                LastFetchResultCode = ResultCodes.Exception;
+                LastFetchResultCode = ResultCodes.GeneralError;
                 return false;
             }
         }
@@ -368,9 +368,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
 
                 LastFetchResultCode = null;
                 var eventSessionSummaryResult = GuideApiClient.GetEventSessionList();
-                if (eventSessionSummaryResult?.Data == null || eventSessionSummaryResult.ResultCode != ResultCodes.Ok)
+                if (eventSessionSummaryResult?.Data == null || eventSessionSummaryResult.ResultCode != ResultCodes.Success)
                 {
-                    LastFetchResultCode = eventSessionSummaryResult?.ResultCode ?? ResultCodes.Error;
+                    LastFetchResultCode = eventSessionSummaryResult?.ResultCode ?? ResultCodes.GeneralError;
                     return false;
                 }
                 LastFetchResultCode = eventSessionSummaryResult.ResultCode;
@@ -392,7 +392,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                 var sessionList = ConvertModelHelper.ConvertApiEventSessionSummaryToViewModels(eventSessionSummaryResult.Data);
                 if (sessionList == null)
                 {
-                    LastFetchResultCode = ResultCodes.Exception;
+                    LastFetchResultCode = ResultCodes.GeneralError;
                     return false;
                 }
 
@@ -436,9 +436,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                 if (isUserRegisteredForEvent)
                 {
                     var registeredSessionsResult = GuideApiClient.GetRegisteredSessionsForAttendee();
-                    if (registeredSessionsResult?.Data == null || registeredSessionsResult.ResultCode != ResultCodes.Ok)
+                    if (registeredSessionsResult?.Data == null || registeredSessionsResult.ResultCode != ResultCodes.Success)
                     {
-                        LastFetchResultCode = registeredSessionsResult?.ResultCode ?? ResultCodes.Error;
+                        LastFetchResultCode = registeredSessionsResult?.ResultCode ?? ResultCodes.GeneralError;
                         // A failure here leaves SessionList and AllowedSessionList as the empty
                         // lists created above, not null, so their getters will not fetch again
                         // until one of them is set to null.
@@ -502,7 +502,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             catch (Exception e)
             {
                 e.LogException();
-                LastFetchResultCode = ResultCodes.Exception;
+                LastFetchResultCode = ResultCodes.GeneralError;
                 return false;
             }
         }
@@ -551,9 +551,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
 
                 LastFetchResultCode = null;
                 var surveyListResult = GuideApiClient.GetEventSurveyList();
-                if (surveyListResult == null || surveyListResult.ResultCode != ResultCodes.Ok)
+                if (surveyListResult == null || surveyListResult.ResultCode != ResultCodes.Success)
                 {
-                    LastFetchResultCode = surveyListResult?.ResultCode ?? ResultCodes.Error;
+                    LastFetchResultCode = surveyListResult?.ResultCode ?? ResultCodes.GeneralError;
                     return false;
                 }
                 LastFetchResultCode = surveyListResult.ResultCode;
@@ -568,7 +568,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                 var surveyList = ConvertModelHelper.ConvertApiEventSurveySummaryToViewModels(surveyListResult.Data);
                 if (surveyList == null)
                 {
-                    LastFetchResultCode = ResultCodes.Exception;
+                    LastFetchResultCode = ResultCodes.GeneralError;
                     return false;
                 }
 
@@ -581,7 +581,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             catch (Exception e)
             {
                 e.LogException();
-                LastFetchResultCode = ResultCodes.Exception;
+                LastFetchResultCode = ResultCodes.GeneralError;
                 return false;
             }
         }
@@ -594,9 +594,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
 
                 LastFetchResultCode = null;
                 var eventSpeakerListResult = GuideApiClient.GetEventSpeakerList();
-                if (eventSpeakerListResult?.Data == null || eventSpeakerListResult.ResultCode != ResultCodes.Ok)
+                if (eventSpeakerListResult?.Data == null || eventSpeakerListResult.ResultCode != ResultCodes.Success)
                 {
-                    LastFetchResultCode = eventSpeakerListResult?.ResultCode ?? ResultCodes.Error;
+                    LastFetchResultCode = eventSpeakerListResult?.ResultCode ?? ResultCodes.GeneralError;
                     return false;
                 }
                 LastFetchResultCode = eventSpeakerListResult.ResultCode;
@@ -610,7 +610,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                 var speakerList = ConvertModelHelper.ConvertApiEventSpeakerListToViewModels(eventSpeakerListResult.Data);
                 if (speakerList == null)
                 {
-                    LastFetchResultCode = ResultCodes.Exception;
+                    LastFetchResultCode = ResultCodes.GeneralError;
                     return false;
                 }
 
@@ -622,7 +622,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             catch (Exception e)
             {
                 e.LogException();
-                LastFetchResultCode = ResultCodes.Exception;
+                LastFetchResultCode = ResultCodes.GeneralError;
                 return false;
             }
         }
@@ -635,9 +635,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
 
                 LastFetchResultCode = null;
                 var eventExhibitorListResult = GuideApiClient.GetEventExhibitorList();
-                if (eventExhibitorListResult?.Data == null || eventExhibitorListResult.ResultCode != ResultCodes.Ok)
+                if (eventExhibitorListResult?.Data == null || eventExhibitorListResult.ResultCode != ResultCodes.Success)
                 {
-                    LastFetchResultCode = eventExhibitorListResult?.ResultCode ?? ResultCodes.Error;
+                    LastFetchResultCode = eventExhibitorListResult?.ResultCode ?? ResultCodes.GeneralError;
                     return false;
                 }
                 LastFetchResultCode = eventExhibitorListResult.ResultCode;
@@ -651,7 +651,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                 var exhibitorList = ConvertModelHelper.ConvertApiEventExhibitorListToViewModels(eventExhibitorListResult.Data);
                 if (exhibitorList == null)
                 {
-                    LastFetchResultCode = ResultCodes.Exception;
+                    LastFetchResultCode = ResultCodes.GeneralError;
                     return false;
                 }
 
@@ -664,7 +664,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             catch (Exception e)
             {
                 e.LogException();
-                LastFetchResultCode = ResultCodes.Exception;
+                LastFetchResultCode = ResultCodes.GeneralError;
                 return false;
             }
         }
@@ -677,9 +677,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
 
                 LastFetchResultCode = null;
                 var eventSponsorListResult = GuideApiClient.GetEventSponsorList();
-                if (eventSponsorListResult?.Data == null || eventSponsorListResult.ResultCode != ResultCodes.Ok)
+                if (eventSponsorListResult?.Data == null || eventSponsorListResult.ResultCode != ResultCodes.Success)
                 {
-                    LastFetchResultCode = eventSponsorListResult?.ResultCode ?? ResultCodes.Error;
+                    LastFetchResultCode = eventSponsorListResult?.ResultCode ?? ResultCodes.GeneralError;
                     return false;
                 }
                 LastFetchResultCode = eventSponsorListResult.ResultCode;
@@ -693,7 +693,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                 var sponsorList = ConvertModelHelper.ConvertApiEventSponsorListToViewModels(eventSponsorListResult.Data);
                 if (sponsorList == null)
                 {
-                    LastFetchResultCode = ResultCodes.Exception;
+                    LastFetchResultCode = ResultCodes.GeneralError;
                     return false;
                 }
 
@@ -705,7 +705,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             catch (Exception e)
             {
                 e.LogException();
-                LastFetchResultCode = ResultCodes.Exception;
+                LastFetchResultCode = ResultCodes.GeneralError;
                 return false;
             }
         }
@@ -718,9 +718,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
 
                 LastFetchResultCode = null;
                 var eventAttendeeListResult = GuideApiClient.GetEventAttendeeList();
-                if (eventAttendeeListResult?.Data == null || eventAttendeeListResult.ResultCode != ResultCodes.Ok)
+                if (eventAttendeeListResult?.Data == null || eventAttendeeListResult.ResultCode != ResultCodes.Success)
                 {
-                    LastFetchResultCode = eventAttendeeListResult?.ResultCode ?? ResultCodes.Error;
+                    LastFetchResultCode = eventAttendeeListResult?.ResultCode ?? ResultCodes.GeneralError;
                     return false;
                 }
                 LastFetchResultCode = eventAttendeeListResult.ResultCode;
@@ -728,7 +728,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                 var attendeeList = ConvertModelHelper.ConvertApiEventAttendeeListToViewModel(eventAttendeeListResult.Data ?? new List<EventAttendeeListItemModel>());
                 if (attendeeList == null)
                 {
-                    LastFetchResultCode = ResultCodes.Exception;
+                    LastFetchResultCode = ResultCodes.GeneralError;
                     return false;
                 }
 
@@ -741,7 +741,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             catch (Exception e)
             {
                 e.LogException();
-                LastFetchResultCode = ResultCodes.Exception;
+                LastFetchResultCode = ResultCodes.GeneralError;
                 return false;
             }
         }
@@ -754,9 +754,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
 
                 LastFetchResultCode = null;
                 var eventPhotoListResult = GuideApiClient.GetEventPhotos();
-                if (eventPhotoListResult?.Data == null || eventPhotoListResult.ResultCode != ResultCodes.Ok)
+                if (eventPhotoListResult?.Data == null || eventPhotoListResult.ResultCode != ResultCodes.Success)
                 {
-                    LastFetchResultCode = eventPhotoListResult?.ResultCode ?? ResultCodes.Error;
+                    LastFetchResultCode = eventPhotoListResult?.ResultCode ?? ResultCodes.GeneralError;
                     return false;
                 }
                 LastFetchResultCode = eventPhotoListResult.ResultCode;
@@ -764,7 +764,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                 List<EventPhotoModel> eventPhotoList = eventPhotoListResult.Data ?? new List<EventPhotoModel>();
                 if (eventPhotoList == null)
                 {
-                    LastFetchResultCode = ResultCodes.Exception;
+                    LastFetchResultCode = ResultCodes.GeneralError;
                     return false;
                 }
 
@@ -777,7 +777,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             catch (Exception e)
             {
                 e.LogException();
-                LastFetchResultCode = ResultCodes.Exception;
+                LastFetchResultCode = ResultCodes.GeneralError;
                 return false;
             }
         }
@@ -800,7 +800,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                 }
 
                 var result = GuideApiClient.GetEventUnreadCounts(eventId);
-                if (result?.Data == null || result.ResultCode != ResultCodes.Ok)
+                if (result?.Data == null || result.ResultCode != ResultCodes.Success)
                 {
                     return;
                 }
@@ -830,9 +830,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
 
                 // The profile is looked up by the stored sign-in email.
                 var result = GuideApiClient.GetAttendee(email);
-                if (result?.Data == null || result.ResultCode != ResultCodes.Ok)
+                if (result?.Data == null || result.ResultCode != ResultCodes.Success)
                 {
-                    LastFetchResultCode = result?.ResultCode ?? ResultCodes.Error;
+                    LastFetchResultCode = result?.ResultCode ?? ResultCodes.GeneralError;
                     return false;
                 }
 
@@ -844,7 +844,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             catch (Exception e)
             {
                 e.LogException();
-                LastFetchResultCode = ResultCodes.Exception;
+                LastFetchResultCode = ResultCodes.GeneralError;
                 return false;
             }
         }

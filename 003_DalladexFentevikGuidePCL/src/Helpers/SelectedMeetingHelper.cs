@@ -62,12 +62,12 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                 ApiCommandResult<MeetingModel> result = GuideApiClient.GetMeeting(meetingId);
                 if (result?.Data == null || result.ResultCode != ResultCodes.Success)
                 {
-                    // A missing result is reported as UnknownFailure.
-                    LastFetchResultCode = result?.ResultCode ?? ResultCodes.UnknownFailure;
+                    // A missing result is reported as GeneralError.
+                    LastFetchResultCode = result?.ResultCode ?? ResultCodes.GeneralError;
                     return false;
                 }
                 else
-                    LastFetchResultCode = result?.ResultCode ?? ResultCodes.UnknownFailure;
+                    LastFetchResultCode = result?.ResultCode ?? ResultCodes.GeneralError;
 
                 MeetingInfo = result.Data;
 
@@ -78,8 +78,8 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             catch (Exception ex)
             {
                 ex.LogException();
-                // Exceptions are reported as DataLoadFailed rather than as a server result code.
-                LastFetchResultCode = ResultCodes.DataLoadFailed;
+                // Exceptions are reported as GeneralError rather than as a server result code.
+                LastFetchResultCode = ResultCodes.GeneralError;
                 return false;
             }
         }

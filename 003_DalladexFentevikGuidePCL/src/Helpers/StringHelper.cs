@@ -41,7 +41,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
         /// </summary>
         /// <param name="imageName"></param>
         /// <returns></returns>
-        public static string PrependFolderNameToUwpImageName(string imageName)
+        public static string PrependFolderNameToUwpImageName(this string imageName)
         {
             try
             {

@@ -51,10 +51,10 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Account
                         // Called synchronously inside Task.Run so the network call stays off the
                         // UI thread; results return through the captured locals.
                         var activationEmailResponse = GuideApiClient.SendActivationEmail(Email);
-                        if (activationEmailResponse == null || activationEmailResponse.ResultCode == ResultCodes.NetworkConnectionError)
+                        if (activationEmailResponse == null || activationEmailResponse.ResultCode == ResultCodes.ConnectionError)
                         {
                             errorMessage = strings.UnableConnectToServer;
-                            DataFetchResultCode = ResultCodes.NetworkConnectionError;
+                            DataFetchResultCode = ResultCodes.ConnectionError;
                             return;
                         }
 
@@ -70,7 +70,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Account
                         }
                     });
 
-                    if (DataFetchResultCode != ResultCodes.Ok)
+                    if (DataFetchResultCode != ResultCodes.Success)
                     {
                         // With no message from the API, the generic handler picks a response from
                         // the result code alone.

@@ -183,7 +183,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.MyEvents
                     UpdateMyEventLists(null);
                     EventListHelper.Instance.MyEventList = null;
 
-                    GeneralErrorApiResultHandle(ResultCodes.ApiClientError, "");
+                    GeneralErrorApiResultHandle(ResultCodes.GeneralError, "");
                 }
             });
         }

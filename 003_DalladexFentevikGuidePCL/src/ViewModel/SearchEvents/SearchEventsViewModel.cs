@@ -56,7 +56,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.SearchEvents
             get
             {
                 // A new Command is made on every read of this property.
-                return new Command(() => { this.NavigationService.GoToLogInEmailPage(); });
+                return new Command(() => { NavigationService.GoToLogInEmailPage(); });
             }
         }
 
@@ -106,9 +106,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.SearchEvents
                     this.EventFetchFailed = true;
                     this.EventList = new ObservableCollection<EventListItemModel>();
 
-                    // Exceptions are reported as AppException after clearing the list, matching
+                    // Exceptions are reported as GeneralError after clearing the list, matching
                     // the failed-result path.
-                    this.GeneralErrorApiResultHandle(ResultCodes.AppException, "");
+                    this.GeneralErrorApiResultHandle(ResultCodes.GeneralError, "");
                 }
                 finally
                 {

@@ -6,7 +6,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Settings
     using System.Reflection;
     using Helpers;
     using Helpers.Extensions;
-    using Interfaces;
+    using PCL.Interfaces;
     using LocalizedResources;
     using Shared;
     using Xamarin.Forms;

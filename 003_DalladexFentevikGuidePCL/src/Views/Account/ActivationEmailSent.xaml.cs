@@ -16,7 +16,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Account
         {
             get
             {
-                return new Command(delegate
+                return new Command(() =>
                 {
                     NavigationService.GoToLogInEmailPage(Email);
                 });

@@ -32,7 +32,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Account
                 {
                     // Return on an invalid address does nothing; the next command runs only for
                     // text that passes the e-mail check.
-                    if (!EmailEntry.Text.IsEmailAddressValid())
+                    if (!StringHelper.IsEmailAddressValid(EmailEntry.Text))
                     {
                         return;
                     }

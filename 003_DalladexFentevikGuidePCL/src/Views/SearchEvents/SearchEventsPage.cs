@@ -67,9 +67,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.SearchEvents
                 }
 
                 var resultCode = SelectedEventHelper.Instance.LastFetchResultCode;
-                // Forbidden here means a private event, shown with its own alert rather than the
+                // AccessDenied here means a private event, shown with its own alert rather than the
                 // sign-out that the base handler does for this code.
-                if (resultCode != null && resultCode == ResultCodes.Forbidden)
+                if (resultCode != null && resultCode == ResultCodes.AccessDenied)
                 {
                     await DisplayAlert(LocalizedResources.strings.PrivateEvent, LocalizedResources.strings.PrivateEventAlertMessage, LocalizedResources.strings.Ok);
                     

@@ -32,7 +32,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Settings
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     if (!(e.Item is SettingsListItemViewModel item)) return;
-                    if (item.Type == SettingsType.Language)
+                    if (item.Type == SettingsListItemViewModel.SettingsListItemType.Language)
                     {
                         var selectedName = await DisplayActionSheet(strings.SelectLanguage, strings.Cancel, null, _viewModel.LanguageNameList);
                         // Tapping Cancel returns the cancel button's text, so nothing is saved.

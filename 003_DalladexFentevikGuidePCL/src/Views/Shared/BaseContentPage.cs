@@ -58,16 +58,16 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Shared
                             ShowErrorMessage(LocalizedResources.strings.ConnectionErrorTitle,
                                 LocalizedResources.strings.ConnectionErrorMessage);
                             return;
-                        case ResultCodes.BadRequest:
+                        case ResultCodes.InvalidParameter:
                             ShowErrorMessage(LocalizedResources.strings.InvalidParameterErrorTitle,
                                 LocalizedResources.strings.InvalidParameterErrorMessage);
                             return;
-                        // Expired and forbidden sessions both sign the user out instead of showing
+                        // Invalid credentials and denied access both sign the user out instead of showing
                         // a message.
-                        case ResultCodes.JwtExpired:
+                        case ResultCodes.InvalidCredentials:
                             NavigationService.LogOutAndGoToLogInEmailPage();
                             return;
-                        case ResultCodes.FieldValidationFailed:
+                        case ResultCodes.AccountNotActivated:
                             // With no email there is no activation page to go to, so the result is
                             // dropped and no message is shown at all.
                             if (string.IsNullOrEmpty(email))
@@ -77,10 +77,10 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Shared
 
                             NavigationService.GoToActivationRequiredPage(email);
                             return;
-                        case ResultCodes.Forbidden:
+                        case ResultCodes.AccessDenied:
                             NavigationService.LogOutAndGoToLogInEmailPage();
                             return;
-                        case ResultCodes.DataFetchError:
+                        case ResultCodes.DatabaseError:
                             ShowErrorMessage(LocalizedResources.strings.DataFetchErrorTitle,
                                 LocalizedResources.strings.DataFetchErrorMessage);
                             return;

@@ -5,7 +5,6 @@ using Dalladex.Fentevik.Guide.PCL.Views.Account;
 using Dalladex.Fentevik.Guide.PCL.Views.Event.Dashboard;
 using Dalladex.Fentevik.Guide.PCL.Views.Menu;
 using Dalladex.Fentevik.Guide.PCL.Views.MyEvents;
-using Dalladex.Fentevik.Guide.PCL.Views.Polls;
 using Dalladex.Fentevik.Guide.PCL.Views.SearchEvents;
 using Xamarin.Forms;
 using MenuItem = Dalladex.Fentevik.Guide.PCL.Models.MenuItem;

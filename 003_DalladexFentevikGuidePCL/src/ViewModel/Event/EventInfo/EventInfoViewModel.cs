@@ -24,7 +24,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.EventInfo
         public string EventDateAndTime
         {
             // Null-conditional reads keep the getter from throwing when no event is selected.
-            get => StringHelper.GetEventDateTimeString(EventDetail?.EventStartDateInUtc, EventDetail?.EventEndDateInUtc, EventDetail?.EventTimeZone, false, showTimezone:true);
+            get => StringHelper.GetEventDateTimeString(EventDetail?.EventStartDateInUtc, EventDetail?.EventEndDateInUtc, EventDetail?.EventTimeZone, false, includeTimeZone:true);
         }
         
         private Command _websiteHyperlinkCommand;

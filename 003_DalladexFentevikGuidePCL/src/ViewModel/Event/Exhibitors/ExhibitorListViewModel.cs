@@ -1,4 +1,4 @@
-using Dalladex.Fentevik.Guide.PCL.Annotations;
+using JetBrains.Annotations;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.LocalizedResources;

@@ -426,9 +426,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Exhibitors
 
                     // A null result is handled as an error, so the code after this point may read
                     // result.Data.
-                    if (result == null || result.ResultCode == ResultCodes.Error)
+                    if (result == null || result.ResultCode == ResultCodes.GeneralError)
                     {
-                        DataFetchResultCode = ResultCodes.Error;
+                        DataFetchResultCode = ResultCodes.GeneralError;
                         errorRetrievingData = true;
                         return;
                     }
@@ -545,7 +545,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Exhibitors
                 {
                     ApiCommandResult<bool> result = GuideApiClient.SaveExhibitorRating(ExhibitorId, Rating);
 
-                    if (result == null || result.ResultCode == ResultCodes.Error)
+                    if (result == null || result.ResultCode == ResultCodes.GeneralError)
                     {
                         // The error dialog is shown through another task that is waited on, so the
                         // return below happens only after ShowErrorMessage returns.

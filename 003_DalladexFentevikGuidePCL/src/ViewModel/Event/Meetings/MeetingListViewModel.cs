@@ -346,7 +346,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
                     MeetingListHelper.Instance.MeetingList = null;
 
                     //display generic error message
-                    GeneralErrorApiResultHandle(ResultCodes.GeneralInvalidRequestException, "");
+                    GeneralErrorApiResultHandle(ResultCodes.GeneralError, "");
                 }
                 finally
                 {

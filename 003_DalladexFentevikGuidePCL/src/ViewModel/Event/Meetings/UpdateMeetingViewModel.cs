@@ -55,7 +55,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
         #region Public Methods
 
         /// <summary>
-        /// Adds an invitee as Pending. The current user is then moved to the top of the list as
+        /// Adds an invitee as Invited. The current user is then moved to the top of the list as
         /// creator, and the list is re-sorted.
         /// </summary>
         public void AddAttendeeToMeeting(AttendeeListItemViewModel attendeeToAdd)
@@ -86,7 +86,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
                     AttendeeLastName = attendeeToAdd.LastName,
                     AttendeeOrganization = attendeeToAdd.Organization,
                     AttendeeTitle = attendeeToAdd.Title,
-                    MeetingUserStatus = MeetingUserStatuses.Pending
+                    MeetingUserStatus = MeetingUserStatuses.Invited
                 };
 
                 // Do nothing if attendee already in list
@@ -137,7 +137,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
                 // Delete on server
                 var deleteMeetingResponse = Helpers.GuideApiClient.DeleteMeeting(MeetingId);
                 // A null response and a non-successful ResultCode are handled the same way.
-                if (deleteMeetingResponse == null || deleteMeetingResponse.ResultCode != ResultCodes.Successful)
+                if (deleteMeetingResponse == null || deleteMeetingResponse.ResultCode != ResultCodes.Success)
                 {
                     // Show error
                     ShowErrorMessage(strings.GeneralErrorTitle, strings.UnableToDeleteMeeting);
@@ -281,7 +281,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
 
                 // Update meeting
                 var updatedMeetingResponse = GuideApiClient.UpdateMeeting(updatedMeetingModel, sendUpdateNotifications);
-                if (updatedMeetingResponse == null || updatedMeetingResponse.ResultCode != ResultCodes.Successful)
+                if (updatedMeetingResponse == null || updatedMeetingResponse.ResultCode != ResultCodes.Success)
                 {
                     // Show error
                     ShowErrorMessage(strings.GeneralErrorTitle, strings.UnableToSaveMeetingMessage);

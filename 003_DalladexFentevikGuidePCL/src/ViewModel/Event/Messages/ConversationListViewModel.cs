@@ -187,11 +187,11 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
                     // Resetting the cursor makes the next poll ask the server from the beginning
                     // again rather than only for messages after the last seen id.
                     _lastRetrievedMessageId = 0;
-                    var result = GuideApiClient.GetConversationsForUser();
+                    var result = GuideApiClient.GetConversationsForUser(null);
 
-                    if (result == null || result.ResultCode == ResultCodes.Error)
+                    if (result == null || result.ResultCode == ResultCodes.GeneralError)
                     {
-                        dataFetchResultCode = ResultCodes.Error;
+                        dataFetchResultCode = ResultCodes.GeneralError;
                         UnfilteredConversationSummaryList = new ObservableCollection<UserConversationSummaryViewModel>();
                         return;
                     }
@@ -267,7 +267,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
                     {
                         var result = GuideApiClient.GetConversationsForUser(_lastRetrievedMessageId);
                             
-                        if (result == null || result.ResultCode == ResultCodes.Error)
+                        if (result == null || result.ResultCode == ResultCodes.GeneralError)
                         {
                             return;
                         }

@@ -137,9 +137,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 await Task.Run(() =>
                 {
                     var apiCommandResult = GuideApiClient.SaveExhibitorNote(SelectedExhibitor.ExhibitorId, Note);
-                    if (apiCommandResult == null || apiCommandResult.ResultCode == ResultCodes.UnknownError)
+                    if (apiCommandResult == null || apiCommandResult.ResultCode == ResultCodes.GeneralError)
                     {
-                        DataFetchResultCode = ResultCodes.UnknownError;
+                        DataFetchResultCode = ResultCodes.GeneralError;
                         return;
                     }
 
@@ -159,7 +159,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                     }
                 });
 
-                if (DataFetchResultCode != ResultCodes.Successful)
+                if (DataFetchResultCode != ResultCodes.Success)
                 {
                     if (string.IsNullOrEmpty(errorMessage))
                     {

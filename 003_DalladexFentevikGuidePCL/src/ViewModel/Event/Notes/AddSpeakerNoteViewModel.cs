@@ -134,9 +134,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 await Task.Run(() =>
                 {
                     var apiCommandResult = GuideApiClient.SaveSpeakerNote(SelectedSpeaker.EventSpeakerId, Note);
-                    if (apiCommandResult == null || apiCommandResult.ResultCode == ResultCodes.UnknownError)
+                    if (apiCommandResult == null || apiCommandResult.ResultCode == ResultCodes.GeneralError)
                     {
-                        DataFetchResultCode = ResultCodes.UnknownError;
+                        DataFetchResultCode = ResultCodes.GeneralError;
                         return;
                     }
 
@@ -155,7 +155,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                     }
                 });
 
-                if (DataFetchResultCode != ResultCodes.Successful)
+                if (DataFetchResultCode != ResultCodes.Success)
                 {
                     if (string.IsNullOrEmpty(errorMessage))
                     {

@@ -108,11 +108,11 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                     {
                         ApiCommandResult<List<ExhibitorNote>> exhibitorNoteResult =
                             GuideApiClient.GetNotesForExhibitor(SelectedExhibitorId);
-                        // A null result and an InvalidApiCommand code are treated alike, so the
+                        // A null result and an ActionNotSupported code are treated alike, so the
                         // caller sees one failure code for both.
-                        if (exhibitorNoteResult == null || exhibitorNoteResult.ResultCode == ResultCodes.InvalidApiCommand)
+                        if (exhibitorNoteResult == null || exhibitorNoteResult.ResultCode == ResultCodes.ActionNotSupported)
                         {
-                            dataFetchResultCode = ResultCodes.InvalidApiCommand;
+                            dataFetchResultCode = ResultCodes.ActionNotSupported;
                             ExhibitorNotesList = new ObservableCollection<ExhibitorNote>();
                             return;
                         }
@@ -156,7 +156,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 {
                     ex.LogException();
                     ExhibitorNotesList = new ObservableCollection<ExhibitorNote>();
-                    GeneralErrorApiResultHandle(ResultCodes.GeneralServerApiFailure);
+                    GeneralErrorApiResultHandle(ResultCodes.GeneralError);
                 }
                 finally
                 {

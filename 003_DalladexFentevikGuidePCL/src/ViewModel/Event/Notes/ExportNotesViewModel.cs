@@ -118,9 +118,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
 
                         if (result == null || result.ResultCode != ResultCodes.Success)
                         {
-                            // Every failure is reported as InvalidApiCommand, whatever code the
+                            // Every failure is reported as ActionNotSupported, whatever code the
                             // server returned.
-                            GeneralErrorApiResultHandle(ResultCodes.InvalidApiCommand);
+                            GeneralErrorApiResultHandle(ResultCodes.ActionNotSupported);
                             return;
                         }
 
@@ -183,7 +183,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 // never change the result.
                 if (noteCountResult?.Data == null || noteCountResult.ResultCode != ResultCodes.Success)
                 {
-                    return noteCountResult?.ResultCode ?? ResultCodes.InvalidApiCommand;
+                    return noteCountResult?.ResultCode ?? ResultCodes.ActionNotSupported;
                 }
 
                 if (noteCountResult.Data == null)
@@ -200,7 +200,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
             catch (Exception ex)
             {
                 ex.LogException();
-                return ResultCodes.GeneralServerApiFailure;
+                return ResultCodes.GeneralError;
             }
         }
         #endregion

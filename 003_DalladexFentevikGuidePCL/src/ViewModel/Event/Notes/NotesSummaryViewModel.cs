@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Forms;
+using MenuItem = Dalladex.Fentevik.Guide.PCL.Models.MenuItem;
 
 namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
 {
@@ -161,7 +162,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 catch (Exception ex)
                 {
                     ex.LogException();
-                    GeneralErrorApiResultHandle(ResultCodes.GeneralServerApiFailure);
+                    GeneralErrorApiResultHandle(ResultCodes.GeneralError);
                 }
                 finally
                 {
@@ -181,7 +182,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 ApiCommandResult<NotesSummaryModel> noteCountResult = GuideApiClient.GetNotesSummary();
                 if (noteCountResult?.Data == null || noteCountResult.ResultCode != ResultCodes.Success)
                 {
-                    return noteCountResult?.ResultCode ?? ResultCodes.InvalidApiCommand;
+                    return noteCountResult?.ResultCode ?? ResultCodes.ActionNotSupported;
                 }
 
                 if (noteCountResult.Data == null)
@@ -199,7 +200,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
             catch (Exception ex)
             {
                 ex.LogException();
-                return ResultCodes.GeneralServerApiFailure;
+                return ResultCodes.GeneralError;
             }
         }
         #endregion

@@ -8,7 +8,6 @@ using Dalladex.Fentevik.Api.Models;
 using Dalladex.Fentevik.Api.Models.Guide;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
-using Dalladex.Fentevik.Guide.PCL.Services;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Shared;
 using JetBrains.Annotations;
 using Xamarin.Forms;
@@ -111,9 +110,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                         var getResult = GuideApiClient.GetNotesForSession(SelectedSessionId);
 
                         // A null result is handled the same as an Exception result code.
-                        if (getResult == null || getResult.ResultCode == ResultCodes.Exception)
+                        if (getResult == null || getResult.ResultCode == ResultCodes.GeneralError)
                         {
-                            dataFetchResultCode = ResultCodes.Exception;
+                            dataFetchResultCode = ResultCodes.GeneralError;
                             SessionNotesList = new ObservableCollection<SessionNote>();
                         }
                         else
@@ -171,7 +170,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                     // UnknownError. IsBusy is still reset in finally.
                     ex.LogException();
                     SessionNotesList = new ObservableCollection<SessionNote>();
-                    GeneralErrorApiResultHandle(ResultCodes.UnknownError, "");
+                    GeneralErrorApiResultHandle(ResultCodes.GeneralError, "");
                 }
                 finally
                 { IsBusy = false; }

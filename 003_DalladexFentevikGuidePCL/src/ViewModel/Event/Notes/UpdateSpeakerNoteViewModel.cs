@@ -106,7 +106,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 {
                     IsBusy = true;
 
-                    // Null means no error to report: a null or EmptyResult response leaves it
+                    // Null means no error to report: a null or GeneralError response leaves it
                     // unset and shows nothing.
                     ResultCodes? dataFetchResultCode = null;
                     if (!SettingsHelper.Instance.IsUserSignedIn())
@@ -119,7 +119,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                     {
                         var result = GuideApiClient.GetSpeakerNote(SelectedSpeakerNoteId);
 
-                        if (result == null || result.ResultCode == ResultCodes.EmptyResult)
+                        if (result == null || result.ResultCode == ResultCodes.GeneralError)
                         {
                             return;
                         }
@@ -129,7 +129,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                         // user still gets an error.
                         if (dataFetchResultCode != ResultCodes.Success || result.Data == null)
                         {
-                            dataFetchResultCode = ResultCodes.UnexpectedException;
+                            dataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
 
@@ -147,7 +147,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 catch (Exception ex)
                 {
                     ex.LogException();
-                    GeneralErrorApiResultHandle(ResultCodes.UnexpectedException);
+                    GeneralErrorApiResultHandle(ResultCodes.GeneralError);
                 }
                 finally
                 {
@@ -209,10 +209,10 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                     var result = GuideApiClient.UpdateSpeakerNote(SelectedSpeakerNoteId, SelectedSpeaker.EventSpeakerId,
                         Note);
 
-                    if (result == null || result.ResultCode == ResultCodes.EmptyResult)
+                    if (result == null || result.ResultCode == ResultCodes.GeneralError)
                     {
                         // A null response is reported the same way as an empty result.
-                        DataFetchResultCode = ResultCodes.EmptyResult;
+                        DataFetchResultCode = ResultCodes.GeneralError;
                         return;
                     }
 

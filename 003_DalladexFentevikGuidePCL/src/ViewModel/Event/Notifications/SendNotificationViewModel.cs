@@ -168,14 +168,14 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notifications
                     var apiCommandResult = GuideApiClient.SendNotification(NotificationTitle, Message, selectedRegOptionIds);
                     // A null result is treated the same as an unknown error so the handling below
                     // needs one path.
-                    if (apiCommandResult == null || apiCommandResult.ResultCode == ResultCodes.UnknownError)
+                    if (apiCommandResult == null || apiCommandResult.ResultCode == ResultCodes.GeneralError)
                     {
-                        dataFetchResultCode = ResultCodes.UnknownError;
+                        dataFetchResultCode = ResultCodes.GeneralError;
                         return;
                     }
 
                     dataFetchResultCode = apiCommandResult.ResultCode;
-                    if (dataFetchResultCode == ResultCodes.Successful)
+                    if (dataFetchResultCode == ResultCodes.Success)
                     {
                         return;
                     }
@@ -188,7 +188,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notifications
 
                 // A null code, left when the worker threw nothing but set nothing, also counts as
                 // failure here.
-                if (dataFetchResultCode != ResultCodes.Successful)
+                if (dataFetchResultCode != ResultCodes.Success)
                 {
                     if (string.IsNullOrEmpty(errorMessage))
                     {

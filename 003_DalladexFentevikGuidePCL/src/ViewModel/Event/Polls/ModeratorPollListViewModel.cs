@@ -194,19 +194,19 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                     await Task.Run(() =>
                     {
                         // Only positive session ids are fetched. The parameterless constructor
-                        // leaves the id at 0, which ends here with UnexpectedError.
+                        // leaves the id at 0, which ends here with GeneralError.
                         if (SelectedSessionId <= 0)
                         {
-                            DataFetchResultCode = ResultCodes.UnexpectedError;
+                            DataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
 
 
                         var apiResult = GuideApiClient.GetModeratorPollListForSession(SelectedSessionId);
-                        // A null result is treated the same as InvalidOperation.
-                        if (apiResult == null || apiResult.ResultCode == ResultCodes.InvalidOperation)
+                        // A null result is treated the same as GeneralError.
+                        if (apiResult == null || apiResult.ResultCode == ResultCodes.GeneralError)
                         {
-                            DataFetchResultCode = ResultCodes.InvalidOperation;
+                            DataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
 
@@ -225,7 +225,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                         var dataList = ConvertModelHelper.ConvertApiPollListToViewModels(apiResult.Data);
                         if (dataList == null)
                         {
-                            DataFetchResultCode = ResultCodes.DataTransferError;
+                            DataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
 
@@ -314,7 +314,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                 await Task.Run(() =>
                 {
                     var apiResult = GuideApiClient.PostPollWithResultCode(poll.PollId);
-                    if (apiResult == null || apiResult.ResultCode == ResultCodes.InvalidOperation)
+                    if (apiResult == null || apiResult.ResultCode == ResultCodes.GeneralError)
                     {
                         errorMessage = strings.UnableConnectToServer;
                         return;
@@ -330,7 +330,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                         case PostPollResultCode.Success:
                             pollPosted = true;
                             break;
-                        case PostPollResultCode.Failed:
+                        case PostPollResultCode.GeneralError:
                             errorMessage = strings.PostPollFailed;
                             break;
                         case PostPollResultCode.AccessDenied:

@@ -1,11 +1,9 @@
 using Dalladex.Fentevik.Api.Models;
 using Dalladex.Fentevik.Api.Models.Guide;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
-using Dalladex.Fentevik.Guide.PCL.Helpers.DataAccess;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.LocalizedResources;
 using Dalladex.Fentevik.Guide.PCL.Models;
-using Dalladex.Fentevik.Guide.PCL.View.Event.Polls;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Shared;
 using System;
 using System.Collections.Generic;
@@ -220,9 +218,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 
                     // A null result is handled the same as an Error code, so the code after the
                     // worker task reports a failure instead of throwing.
-                    if (pollDetailResult == null || pollDetailResult.ResultCode == ResultCodes.Error)
+                    if (pollDetailResult == null || pollDetailResult.ResultCode == ResultCodes.GeneralError)
                     {
-                        DataFetchResultCode = ResultCodes.Error;
+                        DataFetchResultCode = ResultCodes.GeneralError;
                         return;
                     }
 
@@ -258,15 +256,15 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 
                     ResponsesCountMessage = string.Format(strings.ResponsesCount, pollDetailModel.ResponsesCount.ToString());
 
-                    // The index counts only the items from the server list. YesNo sets its own
+                    // The index counts only the items from the server list. SingleCheckbox sets its own
                     // indexes of 0 and 1 and never adds server items, so an "Other" entry after
-                    // YesNo would start at 0.
+                    // SingleCheckbox would start at 0.
                     int index = 0;
-                    var isMultiSelect = QuestionType == QuestionType.MultipleChoice;
+                    var isMultiSelect = QuestionType == QuestionType.MultiselectCheckbox;
 
                     switch (QuestionType)
                     {
-                        case QuestionType.YesNo:
+                        case QuestionType.SingleCheckbox:
                             DefaultValue = pollDetailModel.DefaultValue;
                             CheckedImage = StringHelper.PrependFolderNameToUwpImageName("checked.png");
                             UnCheckedImage = StringHelper.PrependFolderNameToUwpImageName("unchecked.png");
@@ -298,12 +296,12 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                                 IsMultiSelect = false
                             });
                             break;
-                        case QuestionType.MultipleChoice:
+                        case QuestionType.MultiselectCheckbox:
                             IncludeOtherOption = pollDetailModel.IncludeOtherOption;
                             CheckedImage = StringHelper.PrependFolderNameToUwpImageName("checked_checkbox.png");
                             UnCheckedImage = StringHelper.PrependFolderNameToUwpImageName("unchecked_checkbox.png");
                             break;
-                        case QuestionType.OpenEnded:
+                        case QuestionType.Radiobutton:
                             DefaultValue = pollDetailModel.DefaultValue;
                             IncludeOtherOption = pollDetailModel.IncludeOtherOption;
                             CheckedImage = StringHelper.PrependFolderNameToUwpImageName("checked.png");
@@ -313,7 +311,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 
                     if (pollDetailModel.Items != null && pollDetailModel.Items.Count > 0)
                     {
-                        if (QuestionType == QuestionType.MultipleChoice || QuestionType == QuestionType.OpenEnded)
+                        if (QuestionType == QuestionType.MultiselectCheckbox || QuestionType == QuestionType.Radiobutton)
                         {
                             foreach (var form in pollDetailModel.Items)
                             {
@@ -331,8 +329,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                                 }
                                 // A choice is preselected only when DefaultValue is non-empty and
                                 // equals the text exactly. For multiple choice DefaultValue is
-                                // never set here, so it keeps whatever value an earlier YesNo or
-                                // OpenEnded load left, or null on a first load.
+                                // never set here, so it keeps whatever value an earlier SingleCheckbox or
+                                // Radiobutton load left, or null on a first load.
                                 var isSeclected = !string.IsNullOrEmpty(DefaultValue) && DefaultValue == text;
 
                                 PollOptions.Add(new PollOptionModel()

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Dalladex.Fentevik.Api.Models.Guide;
-using Dalladex.Fentevik.Guide.PCL.Enum.Page_Types;
 using Xamarin.Forms;
 using System.Timers;
 using Dalladex.Fentevik.Api.Models;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Shared;
-using Dalladex.Fentevik.Guide.PCL.Pages.Event;
-using Dalladex.Fentevik.Guide.PCL.Pages.Event.Polls;
 using ResultCodes = Dalladex.Fentevik.Api.Models.ResultCodes;
 
 namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
@@ -137,7 +134,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                     var result = GuideApiClient.GetPollResponsesCounts(PollId);
                     // On a connection failure the previous counts stay on screen, and the finally
                     // block still restarts the timer so polling carries on.
-                    if (result == null || result.ResultCode == ResultCodes.ConnectionFailure)
+                    if (result == null || result.ResultCode == ResultCodes.ConnectionError)
                     {
                         return;
                     }

@@ -99,11 +99,11 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 
                 switch (QuestionType)
                 {
-                    case QuestionType.YesNo:
+                    case QuestionType.SingleCheckbox:
                         // Assumes the Yes option is at index 0. If nothing is selected, the answer
                         // is sent as "No".
                         return PollOptions[0].IsSelected ? "Yes" : "No";
-                    case QuestionType.Checkbox:
+                    case QuestionType.MultiselectCheckbox:
                         var responses = string.Empty;
                         if(PollOptions != null)
                         {
@@ -129,7 +129,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                         // loses them.
                         responses = responses.Trim("*!*".ToCharArray());
                         return responses;
-                    case QuestionType.Radiobuttons:
+                    case QuestionType.Radiobutton:
                         if (PollOptions != null)
                         {
                             foreach (var pollOption in PollOptions)
@@ -184,9 +184,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                         // Runs on a worker thread. It writes errorMessage and DataFetchResultCode,
                         // which are read after the await.
                         var result = GuideApiClient.SubmitPollResponse(PollId, Response);
-                        if (result == null || result.ResultCode == ResultCodes.ConnectionFailure)
+                        if (result == null || result.ResultCode == ResultCodes.ConnectionError)
                         {
-                            DataFetchResultCode = ResultCodes.ConnectionFailure;
+                            DataFetchResultCode = ResultCodes.ConnectionError;
                             return;
                         }
 
@@ -262,9 +262,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                 await Task.Run(() =>
                 {
                     var result = GuideApiClient.GetPollDetailForRegistrant(PollId);
-                    if (result == null || result.ResultCode == ResultCodes.ConnectionFailure)
+                    if (result == null || result.ResultCode == ResultCodes.ConnectionError)
                     {
-                        DataFetchResultCode = ResultCodes.ConnectionFailure;
+                        DataFetchResultCode = ResultCodes.ConnectionError;
                         return;
                     }
 
@@ -288,7 +288,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                     var listOfCbSelections = new List<bool>();
                     switch (QuestionType)
                     {
-                        case QuestionType.YesNo:
+                        case QuestionType.SingleCheckbox:
                             DefaultValue = pollDetail.DefaultValue;
                             CheckedImage = StringHelper.PrependFolderNameToUwpImageName("checked.png");
                             UnCheckedImage = StringHelper.PrependFolderNameToUwpImageName("unchecked.png");
@@ -302,7 +302,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                             PollOptions.Add(new PollOptionModel { IsSelected = yesSelected, SelectionImageName = yesSelected ? CheckedImage : UnCheckedImage, ListItemText = LocalizedResources.strings.Yes, Index = 0, IsMultiSelect = false });
                             PollOptions.Add(new PollOptionModel { IsSelected = noSelected, SelectionImageName = noSelected ? CheckedImage : UnCheckedImage, ListItemText = LocalizedResources.strings.No, Index = 1, IsMultiSelect = false });
                             break;
-                        case QuestionType.Checkbox:
+                        case QuestionType.MultiselectCheckbox:
                             IncludeOtherOption = pollDetail.IncludeOtherOption;
                             CheckedImage = StringHelper.PrependFolderNameToUwpImageName("checked_checkbox.png");
                             UnCheckedImage = StringHelper.PrependFolderNameToUwpImageName("unchecked_checkbox.png");
@@ -313,7 +313,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                             }
 
                             break;
-                        case QuestionType.Radiobuttons:
+                        case QuestionType.Radiobutton:
                             DefaultValue = pollDetail.DefaultValue;
                             IncludeOtherOption = pollDetail.IncludeOtherOption;
                             CheckedImage = StringHelper.PrependFolderNameToUwpImageName("checked.png");
@@ -328,10 +328,10 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                     }
 
                     var counter = 0;
-                    var isCheckbox = QuestionType == QuestionType.Checkbox;
+                    var isCheckbox = QuestionType == QuestionType.MultiselectCheckbox;
                     if (pollDetail.Items != null && pollDetail.Items.Count > 0)
                     {
-                        if (QuestionType == QuestionType.Checkbox || QuestionType == QuestionType.Radiobuttons)
+                        if (QuestionType == QuestionType.MultiselectCheckbox || QuestionType == QuestionType.Radiobutton)
                         {
                             foreach (var item in pollDetail.Items)
                             {

@@ -182,13 +182,13 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 						// A session id above zero asks for that session's polls; anything else
 						// asks for the entire event.
 						var apiResult = SelectedSessionId > 0 ? GuideApiClient.GetUserPollListForSession(SelectedSessionId) : GuideApiClient.GetUserPollListForEntireEvent();
-						if (apiResult == null || apiResult.ResultCode == ResultCodes.Error)
+						if (apiResult == null || apiResult.ResultCode == ResultCodes.GeneralError)
 						{
-							dataFetchResultCode = ResultCodes.Error;
+							dataFetchResultCode = ResultCodes.GeneralError;
 							return;
 						}
 						dataFetchResultCode = apiResult.ResultCode;
-						if (dataFetchResultCode != ResultCodes.OK) return;
+						if (dataFetchResultCode != ResultCodes.Success) return;
 
 						//  If no data to fetch, nothing to do
 						if (apiResult.Data == null) return;
@@ -198,7 +198,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 
 					// A non-OK result is reported but does not return, so LoadPollListItems still
 					// runs and sets the empty-list message.
-					if (dataFetchResultCode != ResultCodes.OK)
+					if (dataFetchResultCode != ResultCodes.Success)
 					{
 						GeneralErrorApiResultHandle((ResultCodes?)dataFetchResultCode);
 					}

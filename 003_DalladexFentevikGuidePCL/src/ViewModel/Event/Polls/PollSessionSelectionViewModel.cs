@@ -110,7 +110,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 					// The session list call runs on the UI thread here, unlike the poll list fetch
 					// which uses Task.Run.
 					var resultCode = UpdateSessionList();
-					if (resultCode != ResultCodes.OK) GeneralErrorApiResultHandle(resultCode);
+					if (resultCode != ResultCodes.Success) GeneralErrorApiResultHandle(resultCode);
 					// Checked after a failed result too, so an error also shows the "no active
 					// polls" text beside the general error handling.
 					if (SessionList.Count < 1) NoPollsAvailableMessage = LocalizedResources.strings.NoPollsActiveMessage;
@@ -120,7 +120,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 					ex.LogException();
 					// The list is reset on exception so a partly built list is never shown.
 					SessionList = new ObservableCollection<SessionListItemViewModel>();
-					GeneralErrorApiResultHandle(ResultCodes.Exception);
+					GeneralErrorApiResultHandle(ResultCodes.GeneralError);
 				}
 				finally
 				{
@@ -143,9 +143,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 																	GuideApiClient.GetAllowedSessionsForUser(EventId);
 				// A null response maps to Error; a non-OK response returns its own code to the
 				// caller for handling.
-				if (apiResult?.Data == null || apiResult.ResultCode != ResultCodes.OK)
+				if (apiResult?.Data == null || apiResult.ResultCode != ResultCodes.Success)
 				{
-					return apiResult?.ResultCode ?? ResultCodes.Error;
+					return apiResult?.ResultCode ?? ResultCodes.GeneralError;
 				}
 
 				if (showAllSessionsOptionForModerator)
@@ -172,9 +172,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 
 				// A missing session list is treated as success with no sessions, which leads to
 				// the "no active polls" message.
-				if (apiResult.Data.AllowedSessionList == null) return ResultCodes.OK;
+				if (apiResult.Data.AllowedSessionList == null) return ResultCodes.Success;
 				var allowedSessionItems = apiResult.Data.AllowedSessionList.ToList().ConvertApiEventSessionSummaryToViewModels();
-				if (allowedSessionItems == null) return ResultCodes.Exception;
+				if (allowedSessionItems == null) return ResultCodes.GeneralError;
 				// Earliest start first; sessions that start together put the one that ends later
 				// first.
 				var items = new ObservableCollection<SessionListItemViewModel>(allowedSessionItems.OrderBy(x => x.StartDateInEventTimeZone)
@@ -185,7 +185,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 			catch (Exception ex)
 			{
 				ex.LogException();
-				return ResultCodes.Exception;
+				return ResultCodes.GeneralError;
 			}
 		}
 
@@ -198,7 +198,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 				// Destinations other than the two handled ones do nothing on tap.
 				switch (NextPage)
 				{
-					case NavigationService.PollSessionSelectionNextPage.ModeratorPollList:
+					case NavigationService.PollSessionSelectionNextPage.PostPollPage:
 						NavigationService.GoToModeratorPollListPage(item.EventSessionId, item.Title);
 						break;
 					case NavigationService.PollSessionSelectionNextPage.PollsPage:

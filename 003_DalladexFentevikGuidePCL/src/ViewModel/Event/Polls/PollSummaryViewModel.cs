@@ -35,7 +35,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 				{
 					// Yes/no answers are matched ignoring case and shown localized; any other
 					// stored text for a yes/no poll shows nothing.
-					return QuestionType == QuestionType.YesNo ? 
+					return QuestionType == QuestionType.SingleCheckbox ? 
 											(string.Equals(Response, "Yes", StringComparison.InvariantCultureIgnoreCase) ? LocalizedResources.strings.Yes :
 											 (string.Equals(Response, "No", StringComparison.InvariantCultureIgnoreCase) ? LocalizedResources.strings.No : null))
 										:	Response;

@@ -100,9 +100,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                         // Only a null result or a client exception counts as failure here; any
                         // other result code leaves dataFetchResultCode null and the page is popped
                         // as if it succeeded.
-                        if (guideResult == null || guideResult.ResultCode == ResultCodes.ClientException)
+                        if (guideResult == null || guideResult.ResultCode == ResultCodes.GeneralError)
                         {
-                            dataFetchResultCode = ResultCodes.ClientException;
+                            dataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
                     });

@@ -172,9 +172,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                     await Task.Run(() =>
                     {
                         var guideResult = GuideApiClient.GetQuestionList(SessionId);
-                        if (guideResult == null || guideResult.ResultCode == ResultCodes.ClientException)
+                        if (guideResult == null || guideResult.ResultCode == ResultCodes.GeneralError)
                         {
-                            dataFetchResultCode = ResultCodes.ClientException;
+                            dataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
 
@@ -205,7 +205,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                                     .QuestionsForSession.ToList());
                             if (questionList == null)
                             {
-                                dataFetchResultCode = ResultCodes.ConversionError;
+                                dataFetchResultCode = ResultCodes.GeneralError;
                             }
                             else
                             {
@@ -326,9 +326,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                     {
                         var guideResult =
                             GuideApiClient.SetQAndAStatusForSession(SessionId, !IsQAndAOpen);
-                        if (guideResult == null || guideResult.ResultCode == ResultCodes.ClientException)
+                        if (guideResult == null || guideResult.ResultCode == ResultCodes.GeneralError)
                         {
-                            dataFetchResultCode = ResultCodes.ClientException;
+                            dataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
                     });
@@ -386,9 +386,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                     await Task.Run(() =>
                     {
                         var guideResult = GuideApiClient.UpdateQuestionStatus(SessionId, questionId, newStatus);
-                        if (guideResult == null || guideResult.ResultCode == ResultCodes.ClientException)
+                        if (guideResult == null || guideResult.ResultCode == ResultCodes.GeneralError)
                         {
-                            dataFetchResultCode = ResultCodes.ClientException;
+                            dataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
                     });

@@ -103,15 +103,15 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Sessions
                     {
                         var result = GuideApiClient.SubmitQuestion(SessionId, registrationId, Question);
 
-                        if (result == null || result.ResultCode == ResultCodes.MobileServiceError)
+                        if (result == null || result.ResultCode == ResultCodes.GeneralError)
                         {
-                            dataFetchResultCode = ResultCodes.MobileServiceError;
+                            dataFetchResultCode = ResultCodes.GeneralError;
                         }
                     });
 
-                    // Only MobileServiceError is ever recorded above, so any other result code
+                    // Only GeneralError is ever recorded above, so any other result code
                     // from the server counts as success here.
-                    if (dataFetchResultCode != null && dataFetchResultCode != ResultCodes.Successful)
+                    if (dataFetchResultCode != null && dataFetchResultCode != ResultCodes.Success)
                     {
                         // Returning here skips the thank-you message; the finally block still
                         // clears IsBusy so the user can retry.

@@ -824,7 +824,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Sessions
                     var result = GuideApiClient.SaveSessionRating(SessionId, Rating);
                     // Only a null result or UnknownError shows the connection message. Any other
                     // failure code passes silently.
-                    if (result == null || result.ResultCode == ResultCodes.UnknownError)
+                    if (result == null || result.ResultCode == ResultCodes.GeneralError)
                     {
                         Task.Run(() => 
                             ShowErrorMessage(LocalizedResources.strings.ConnectionErrorTitle, LocalizedResources.strings.ConnectionErrorMessage)).Wait();

@@ -436,9 +436,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Speakers
                     var resultData = GuideApiClient.GetEventSpeakerDetail(EventSpeakerId);
                     // A null response is treated the same as an Exception result code, so the
                     // caller reports it through GeneralErrorApiResultHandle.
-                    if (resultData == null || resultData.ResultCode == ResultCodes.Exception)
+                    if (resultData == null || resultData.ResultCode == ResultCodes.GeneralError)
                     {
-                        DataFetchResultCode = ResultCodes.Exception;
+                        DataFetchResultCode = ResultCodes.GeneralError;
                         return;
                     }
 
@@ -448,7 +448,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Speakers
                     // For any result other than Ok, none of the properties are filled in. The view
                     // keeps its defaults, and the error is reported after the background work
                     // ends.
-                    if (DataFetchResultCode != ResultCodes.Ok)
+                    if (DataFetchResultCode != ResultCodes.Success)
                         return;
                     
                     Name = eventSpeakerDetail.Name;
@@ -542,7 +542,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Speakers
                     RaisePropertyChange(nameof(IsFavorite));
                 });
 
-                if (DataFetchResultCode != ResultCodes.Ok)
+                if (DataFetchResultCode != ResultCodes.Success)
                     GeneralErrorApiResultHandle(DataFetchResultCode, "");
             }
             catch (Exception ex)
@@ -568,7 +568,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Speakers
                 await Task.Run(() =>
                 {
                     var result = GuideApiClient.SaveSpeakerRating(EventSpeakerId, Rating);
-                    if (result == null || result.ResultCode == ResultCodes.Exception)
+                    if (result == null || result.ResultCode == ResultCodes.GeneralError)
                     {
                         // ShowErrorMessage runs on another task and is waited for, which blocks
                         // this worker until it returns. The cached list is not updated on failure,

@@ -191,9 +191,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Sponsors
 					var eventSponsorDetailResult = GuideApiClient.GetEventSponsorDetail(SponsorId);
 					// A null result is treated the same as an explicit failure, so the error
 					// handler below still runs for it.
-					if (eventSponsorDetailResult == null || eventSponsorDetailResult.ResultCode == ResultCodes.Failure)
+					if (eventSponsorDetailResult == null || eventSponsorDetailResult.ResultCode == ResultCodes.GeneralError)
 					 {
-						DataFetchResultCode = ResultCodes.Failure;
+						DataFetchResultCode = ResultCodes.GeneralError;
 						return;
 					}
 

@@ -9,7 +9,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using EventArgs = Dalladex.Fentevik.Guide.PCL.Helpers.EventArgs;
 
 namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Surveys
 {
@@ -205,9 +204,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Surveys
                         var result = GuideApiClient.SubmitEventSurveyResponse(SurveyId, SurveyForm);
                         // A null result is treated the same as a transport failure, so the code
                         // after the Task.Run still sees a non-success code and reports an error.
-                        if (result == null || result.ResultCode == ResultCodes.HttpRequestError)
+                        if (result == null || result.ResultCode == ResultCodes.ConnectionError)
                         {
-                            DataFetchResultCode = ResultCodes.HttpRequestError;
+                            DataFetchResultCode = ResultCodes.ConnectionError;
                             return;
                         }
 
@@ -271,9 +270,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Surveys
                 await Task.Run(() =>
                 {
                     var result = GuideApiClient.GetEventSurveyDetail(SurveyId);
-                    if (result == null || result.ResultCode == ResultCodes.HttpRequestError)
+                    if (result == null || result.ResultCode == ResultCodes.ConnectionError)
                     {
-                        DataFetchResultCode = ResultCodes.HttpRequestError;
+                        DataFetchResultCode = ResultCodes.ConnectionError;
                         return;
                     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Dalladex.Fentevik.Guide.PCL.Extensions;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.Models;

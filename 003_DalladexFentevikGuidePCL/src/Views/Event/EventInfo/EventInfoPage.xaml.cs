@@ -1,5 +1,4 @@
 using System;
-using Dalladex.Fentevik.Guide.PCL.Extensions;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.EventInfo;
 using Dalladex.Fentevik.Guide.PCL.Views.Shared;

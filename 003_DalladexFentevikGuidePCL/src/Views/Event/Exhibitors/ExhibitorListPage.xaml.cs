@@ -1,5 +1,4 @@
 using System;
-using Dalladex.Fentevik.Api.Models.V3.Events;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.LocalizedResources;

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Dalladex.Fentevik.Guide.PCL.Extensions;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Exhibitors;
 using Dalladex.Fentevik.Guide.PCL.Views.Shared;

@@ -13,12 +13,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Meetings
 {
-    [XamlFilePath( "Views\\Event\\Meetings\\AddMeetingPage.xaml" )]
     public partial class AddMeetingPage : BaseContentPage
     {
-        [System.CodeDom.Compiler.GeneratedCode( "Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0" )]
-        private ScrollView AddMeetingPageScrollView;
-        
         private readonly AddMeetingViewModel _viewModel;
 
         public AddMeetingPage( string attendeeEmail = null )

@@ -8,12 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Meetings
 {
-    [XamlFilePath( "Views\\Event\\Meetings\\MeetingDetailsPage.xaml" )]
     public partial class MeetingDetailsPage : BaseContentPage
     {
-        [System.CodeDom.Compiler.GeneratedCode( "Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0" )]
-        private BaseContentPage MeetingDetails;
-        
         private readonly MeetingDetailsViewModel _viewModel;
 
         public MeetingDetailsPage()

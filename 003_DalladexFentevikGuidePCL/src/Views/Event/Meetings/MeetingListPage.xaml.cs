@@ -9,12 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Meetings
 {
-    [XamlFilePath( "Views\\Event\\Meetings\\MeetingListPage.xaml" )]
     public partial class MeetingListPage : BaseContentPage
     {
-        [System.CodeDom.Compiler.GeneratedCode( "Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0" )]
-        private BaseContentPage MeetingListPageName;
-        
         private readonly MeetingListViewModel _viewModel;
 
         public MeetingListPage()

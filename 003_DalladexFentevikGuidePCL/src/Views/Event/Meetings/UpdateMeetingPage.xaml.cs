@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Dalladex.Fentevik.Api.Models.V3.Events;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.LocalizedResources;

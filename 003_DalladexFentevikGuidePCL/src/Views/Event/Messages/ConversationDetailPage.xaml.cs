@@ -12,12 +12,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Messages
 {
-    [XamlFilePath( "Views\\Event\\Messages\\ConversationDetailPage.xaml" )]
     public partial class ConversationDetailPage : BaseContentPage
     {
-        [GeneratedCode( "Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0" )]
-        private CollectionView MessageCollectionView;
-        
         private readonly ConversationDetailViewModel _viewModel;
 
         public ConversationDetailPage( string recipientEmail )

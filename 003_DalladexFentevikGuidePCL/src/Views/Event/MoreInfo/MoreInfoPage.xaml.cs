@@ -7,7 +7,6 @@ using Xamarin.Forms;
 
 namespace Dalladex.Fentevik.Guide.PCL.Views.Event.MoreInfo
 {
-    [XamlFilePath("Views\\Event\\MoreInfo\\MoreInfoPage.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MoreInfoPage : BaseContentPage
     {

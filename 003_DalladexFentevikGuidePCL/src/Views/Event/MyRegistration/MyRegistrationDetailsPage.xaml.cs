@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalladex.Fentevik.Guide.PCL.Controls;
-using Dalladex.Fentevik.Guide.PCL.Controls.FingerPaintEvents;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.MyRegistration;
@@ -14,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Dalladex.Fentevik.Guide.PCL.Views.Event.MyRegistration
 {
-    [XamlFilePath("Views\\Event\\MyRegistration\\MyRegistrationDetailsPage.xaml")]
     public partial class MyRegistrationDetailsPage : BaseContentPage
     {
         private readonly MyRegistrationViewModel _viewModel;

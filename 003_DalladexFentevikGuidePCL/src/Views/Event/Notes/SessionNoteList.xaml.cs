@@ -1,7 +1,6 @@
 using System;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
-using Dalladex.Fentevik.Guide.PCL.Helpers.Template;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes;
 using Dalladex.Fentevik.Guide.PCL.Views.Shared;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using System;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
-using Dalladex.Fentevik.Guide.PCL.Helpers.Template;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes;
 using Dalladex.Fentevik.Guide.PCL.Views.Shared;
 using Xamarin.Essentials;
@@ -14,7 +13,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Notes
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SpeakerNoteList : BaseContentPage
     {
-        readonly SpeakerNotesListViewModel _listViewModel;
+        readonly SpeakerNoteListViewModel _listViewModel;
 
         public SpeakerNoteList(int speakerId, string selectedSpeakerTitle)
         {
@@ -22,13 +21,13 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Notes
             {
                 InitializeComponent();
 
-                _listViewModel = new SpeakerNotesListViewModel(speakerId);
+                _listViewModel = new SpeakerNoteListViewModel(speakerId);
                 _listViewModel.ShowErrorMessageEvent += OnShowErrorMessage;
                 BindingContext = _listViewModel;
 
                 // An empty or null speaker title falls back to the event's speaker display name.
                 // If EventInfo is null, the title ends up null.
-                Title = !string.IsNullOrEmpty(selectedSpeakerTitle) ? selectedSpeakerTitle : SelectedEventHelper.Instance.EventInfo?.GetSpeakerDisplayNameOrDefault();
+                Title = !string.IsNullOrEmpty(selectedSpeakerTitle) ? selectedSpeakerTitle : SelectedEventHelper.Instance.EventInfo?.GetSpeakersDisplayNameOrDefault();
                 if (SelectedEventHelper.Instance.IsUserRegisteredForEvent())
                 {
                     ToolbarItems.Add(new ToolbarItem
@@ -102,7 +101,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Notes
                     return;
                 }
 
-                _listViewModel.DeleteSpeakerNotes(noteId);
+                _listViewModel.DeleteSpeakerNote(noteId);
             }
             catch (Exception exception)
             {

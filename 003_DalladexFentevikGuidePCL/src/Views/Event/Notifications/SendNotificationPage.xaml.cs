@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notifications;
 using Dalladex.Fentevik.Guide.PCL.Views.Shared;
-using Dalladex.Fentevik.Guide.PCL.Views.Shared.PopUp;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;

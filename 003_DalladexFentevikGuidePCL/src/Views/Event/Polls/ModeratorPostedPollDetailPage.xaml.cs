@@ -72,7 +72,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Polls
             try
             {
                 //Add Label based on Question's Type
-                if (_viewModel.QuestionType == QuestionType.MultiChoice)
+                if (_viewModel.QuestionType == QuestionType.MultiselectCheckbox)
                 {
                     var selectOneOrMoreLabel = new Label
                     {

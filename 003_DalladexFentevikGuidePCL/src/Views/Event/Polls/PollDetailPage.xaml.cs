@@ -64,7 +64,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Polls
             try
             {
                 //Add Label based on Question's Type
-                if (_viewModel.QuestionType == QuestionType.MultiChoice)
+                if (_viewModel.QuestionType == QuestionType.MultiselectCheckbox)
                 {
                     var selectOneOrMoreLabel = new Label
                     {
@@ -178,8 +178,8 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Polls
                     return;
                 }
 
-                //If poll question is of MultiChoice Type
-                if (_viewModel.QuestionType == QuestionType.MultiChoice)
+                //If poll question is of MultiselectCheckbox Type
+                if (_viewModel.QuestionType == QuestionType.MultiselectCheckbox)
                 {
                     //Toggle the selection
                     if (selectedOption.IsSelected)

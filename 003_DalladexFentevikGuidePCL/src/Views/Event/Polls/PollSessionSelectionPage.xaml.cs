@@ -2,7 +2,7 @@ using Dalladex.Fentevik.Guide.PCL.Views.Shared;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using NavigationService = Dalladex.Fentevik.Guide.PCL.Helpers.NavigationService;
+using NavigationService = Dalladex.Fentevik.Guide.PCL.NavigationService;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Sessions;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;

@@ -16,7 +16,6 @@ using MenuItem = Xamarin.Forms.MenuItem;
 
 namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Sessions
 {
-    [XamlFilePath("Views\\Event\\Sessions\\SessionPage.xaml")]
     public partial class SessionPage : BaseContentPage
     {
         #region Fields
@@ -143,9 +142,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Sessions
                 // The registration id is read on the UI thread before the background call.
                 var registrationId = SelectedEventHelper.Instance.UserProfile.RegistrationId;
                 ResultCodes? dataFetchResultCode = null;
-                // This starts as CannotAsk, so the question popup opens only when the server's
+                // This starts as NotAvailable, so the question popup opens only when the server's
                 // answer explicitly says Success.
-                var resultCode = CanAttendeeAskQuestionResultCode.CannotAsk;
+                var resultCode = CanAttendeeAskQuestionResultCode.NotAvailable;
 
                 // The API call runs on a worker thread so the page stays responsive, and the
                 // outcome is written into the two locals. The branches below read them only after
@@ -157,9 +156,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Sessions
                     // A null result and the offline code are both treated as a connection failure.
                     // In that case resultCode is never written and dataFetchResultCode is set, so
                     // the general error handler runs ahead of the permission check.
-                    if (result == null || result.ResultCode == ResultCodes.ServerDownOrNoInternetConnection)
+                    if (result == null || result.ResultCode == ResultCodes.ConnectionError)
                     {
-                        dataFetchResultCode = ResultCodes.ServerDownOrNoInternetConnection;
+                        dataFetchResultCode = ResultCodes.ConnectionError;
 
                         return;
                     }
@@ -172,7 +171,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Sessions
                     GeneralErrorApiResultHandle(dataFetchResultCode);
                 }
 
-                else if (resultCode != CanAttendeeAskQuestionResultCode.Success)
+                else if (resultCode != CanAttendeeAskQuestionResultCode.Yes)
                 {
                     ShowErrorMessage(LocalizedResources.strings.CannotAskQuestionTitle,
                         GetMessageForCanAttendeeAskQuestionResultCode(resultCode));
@@ -328,7 +327,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Sessions
                         File = new ShareFile(localFilePath),
                         PresentationSourceBounds = DeviceInfo.Platform == DevicePlatform.iOS &&
                                                    DeviceInfo.Idiom == DeviceIdiom.Tablet
-                            ? sender.GetBoundingRectangle()
+                            ? ViewHelper.GetBoundingRectangle(sender)
                             : System.Drawing.Rectangle.Empty
                     };
 
@@ -475,13 +474,13 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Sessions
         {
             switch (resultCode)
             {
-                case CanAttendeeAskQuestionResultCode.Success:
+                case CanAttendeeAskQuestionResultCode.Yes:
                     return string.Empty;
 
                 case CanAttendeeAskQuestionResultCode.QuestionLimitReached:
                     return LocalizedResources.strings.QAndAQuestionLimitReached;
 
-                case CanAttendeeAskQuestionResultCode.CannotAsk:
+                case CanAttendeeAskQuestionResultCode.NotAvailable:
                     return LocalizedResources.strings.QAndANotOpen;
 
                 // Any code not listed here falls back to the general error message.

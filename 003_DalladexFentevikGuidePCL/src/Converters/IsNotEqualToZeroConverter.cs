@@ -1,0 +1,24 @@
+using System;
+using System.Globalization;
+
+using Xamarin.Forms;
+
+namespace Dalladex.Fentevik.Guide.PCL.Converters
+{
+    /// <summary>
+    /// True when the bound count is set and not zero, e.g. to show a section only when it has
+    /// items.
+    /// </summary>
+    public class IsNotEqualToZeroConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value != null && System.Convert.ToInt32(value, CultureInfo.InvariantCulture) != 0;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
