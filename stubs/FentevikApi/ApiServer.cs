@@ -12,6 +12,7 @@ using Dalladex.Fentevik.Api.Models;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
@@ -123,6 +124,7 @@ namespace FentevikApi
             var apis = new Dictionary<string, CommandTable>(StringComparer.OrdinalIgnoreCase)
             {
                 ["leadretrieval"] = LeadCommands.Table(),
+                ["guide"] = GuideCommands.Table(),
             };
 
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
@@ -184,6 +186,18 @@ namespace FentevikApi
                     account.ResetToken = null;
                     return Results.Text($"The password of {account.Email} is now: {account.Password}");
                 }
+            });
+
+            // Documents, pictures and uploaded profile photos that the data links to.
+            app.MapGet("/files/{name}", (string name) =>
+            {
+                byte[] content;
+                lock (store)
+                    store.Files.TryGetValue(name, out content);
+                var path = Path.Combine(AppContext.BaseDirectory, "files", Path.GetFileName(name));
+                if (content == null && !File.Exists(path)) return Results.NotFound();
+                if (!new FileExtensionContentTypeProvider().TryGetContentType(name, out var type)) type = "application/octet-stream";
+                return Results.File(content ?? File.ReadAllBytes(path), type);
             });
 
             app.Start();

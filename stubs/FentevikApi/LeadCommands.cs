@@ -53,7 +53,7 @@ namespace FentevikApi
                    ?? throw new ApiError(ResultCodes.UserDoesNotExist, "No account exists for this email address.");
         }
 
-        private static object GetUserAccountStatus(ApiRequest r)
+        internal static object GetUserAccountStatus(ApiRequest r)
         {
             var email = RequiredEmail(r);
             var account = r.Store.FindAccount(email);
@@ -93,7 +93,7 @@ namespace FentevikApi
             return true;
         }
 
-        private static object SendActivationEmail(ApiRequest r)
+        internal static object SendActivationEmail(ApiRequest r)
         {
             var account = ExistingAccount(r);
             if (account.IsActivated)
@@ -102,14 +102,14 @@ namespace FentevikApi
             return true;
         }
 
-        private static void MailActivation(ApiRequest r, Account account)
+        internal static void MailActivation(ApiRequest r, Account account)
         {
             account.ActivationToken ??= Guid.NewGuid().ToString("N");
             r.Outbox.SendMail(account.Email, "Activate your Fentevik account",
                 $"Open this link to activate your account:\n{r.BaseUrl}account/activate?token={account.ActivationToken}");
         }
 
-        private static object SendResetPasswordEmail(ApiRequest r)
+        internal static object SendResetPasswordEmail(ApiRequest r)
         {
             var account = ExistingAccount(r);
             account.ResetToken = Guid.NewGuid().ToString("N");
@@ -337,13 +337,13 @@ namespace FentevikApi
             return table;
         }
 
-        private static string Csv(List<List<string>> table)
+        internal static string Csv(List<List<string>> table)
         {
             string Cell(string s) => s != null && s.IndexOfAny(new[] { ',', '"', '\n', '\r' }) >= 0 ? "\"" + s.Replace("\"", "\"\"") + "\"" : s;
             return string.Join("\r\n", table.Select(row => string.Join(",", row.Select(Cell)))) + "\r\n";
         }
 
-        private static byte[] Xlsx(List<List<string>> table)
+        internal static byte[] Xlsx(List<List<string>> table, string sheetName = "Leads")
         {
             using var stream = new MemoryStream();
             using (var document = SpreadsheetDocument.Create(stream, SpreadsheetDocumentType.Workbook))
@@ -355,7 +355,7 @@ namespace FentevikApi
                 foreach (var row in table)
                     data.AppendChild(new Row(row.Select(v => new Cell { DataType = CellValues.InlineString, InlineString = new InlineString(new Text(v ?? "")) })));
                 sheetPart.Worksheet = new Worksheet(data);
-                workbookPart.Workbook.AppendChild(new Sheets(new Sheet { Id = workbookPart.GetIdOfPart(sheetPart), SheetId = 1, Name = "Leads" }));
+                workbookPart.Workbook.AppendChild(new Sheets(new Sheet { Id = workbookPart.GetIdOfPart(sheetPart), SheetId = 1, Name = sheetName }));
             }
             return stream.ToArray();
         }
