@@ -30,7 +30,7 @@ namespace Dalladex.Fentevik.Guide.Android
     {
       base.OnCreate(savedInstanceState);
       AppCompatDelegate.DefaultNightMode = AppCompatDelegate.ModeNightNo;
-      Platform.Init(this, savedInstanceState);
+      Xamarin.Essentials.Platform.Init(this, savedInstanceState);
       Popup.Init(this);
       Forms.Init(this, savedInstanceState);
       FormsMaterial.Init(this, savedInstanceState);
@@ -48,7 +48,7 @@ namespace Dalladex.Fentevik.Guide.Android
     public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
     {
       // Xamarin.Essentials must see the results for its own permission requests to complete.
-      Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+      Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
       base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
     }
 

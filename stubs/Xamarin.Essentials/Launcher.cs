@@ -13,7 +13,8 @@ namespace Xamarin.Essentials
         public static Task<bool> CanOpenAsync(string uri)
         {
             var colon = uri?.IndexOf(':') ?? -1;
-            var scheme = colon > 0 ? uri.Substring(0, colon) : string.Empty;
+            // An absolute path is a file: URI, as System.Uri reads it on Android.
+            var scheme = colon > 0 ? uri.Substring(0, colon) : uri?.StartsWith("/") == true ? "file" : string.Empty;
             return Task.FromResult(Array.IndexOf(HandledSchemes, scheme.ToLowerInvariant()) >= 0);
         }
 

@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Util;
 using Dalladex.Fentevik.Guide.PCL.Interfaces;
+[assembly: Xamarin.Forms.Dependency(typeof(Dalladex.Fentevik.Guide.Android.Dependencies.NativeFont))]
 
 namespace Dalladex.Fentevik.Guide.Android.Dependencies
 {

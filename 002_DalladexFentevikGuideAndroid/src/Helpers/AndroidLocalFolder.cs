@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using File = System.IO.File;
 using Xamarin.Essentials;
 using Android;
+[assembly: Xamarin.Forms.Dependency(typeof(Dalladex.Fentevik.Guide.Android.Helpers.AndroidLocalFolder))]
 
 namespace Dalladex.Fentevik.Guide.Android.Helpers
 {

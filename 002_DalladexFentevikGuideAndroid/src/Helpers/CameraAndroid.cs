@@ -4,6 +4,7 @@ using Android.Provider;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.Interfaces;
 using Dalladex.Fentevik.Guide.PCL.LocalizedResources;
+[assembly: Xamarin.Forms.Dependency(typeof(Dalladex.Fentevik.Guide.Android.Helpers.CameraAndroid))]
 
 namespace Dalladex.Fentevik.Guide.Android.Helpers
 {

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Threading;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Interfaces;
+[assembly: Xamarin.Forms.Dependency(typeof(Dalladex.Fentevik.Guide.Android.Helpers.Localize))]
 
 namespace Dalladex.Fentevik.Guide.Android.Helpers
 {

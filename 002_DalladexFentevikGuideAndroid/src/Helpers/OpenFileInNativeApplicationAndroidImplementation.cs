@@ -5,6 +5,7 @@ using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.Interfaces;
 using Xamarin.Essentials;
+[assembly: Xamarin.Forms.Dependency(typeof(Dalladex.Fentevik.Guide.Android.Helpers.OpenFileInNativeApplicationAndroidImplementation))]
 
 namespace Dalladex.Fentevik.Guide.Android.Helpers
 {

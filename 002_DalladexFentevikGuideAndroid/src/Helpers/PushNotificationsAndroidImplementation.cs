@@ -7,6 +7,7 @@ using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.Interfaces;
 using WindowsAzure.Messaging;
+[assembly: Xamarin.Forms.Dependency(typeof(Dalladex.Fentevik.Guide.Android.Helpers.PushNotificationsAndroidImplementation))]
 
 namespace Dalladex.Fentevik.Guide.Android.Helpers
 {

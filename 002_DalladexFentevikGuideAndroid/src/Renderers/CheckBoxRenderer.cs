@@ -6,6 +6,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using CheckBox = Android.Widget.CheckBox;
 using Color = Xamarin.Forms.Color;
+[assembly: ExportRenderer(typeof(CustomCheckBox), typeof(Dalladex.Fentevik.Guide.Android.Renderers.CheckBoxRenderer))]
 
 namespace Dalladex.Fentevik.Guide.Android.Renderers
 {

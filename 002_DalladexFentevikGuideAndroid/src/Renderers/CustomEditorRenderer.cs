@@ -3,6 +3,7 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Xamarin.Forms.Platform.Android;
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Dalladex.Fentevik.Guide.PCL.Controls.CustomEditor), typeof(Dalladex.Fentevik.Guide.Android.Renderers.CustomEditorRenderer))]
 
 namespace Dalladex.Fentevik.Guide.Android.Renderers
 {

@@ -5,6 +5,7 @@ using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using System.Net;
 using Android.Content;
 using Xamarin.Forms.Platform.Android;
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CustomPdfWebView), typeof(Dalladex.Fentevik.Guide.Android.Renderers.CustomPdfWebViewRenderer))]
 
 namespace Dalladex.Fentevik.Guide.Android.Renderers
 {

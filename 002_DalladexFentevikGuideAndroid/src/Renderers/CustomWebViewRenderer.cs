@@ -8,6 +8,7 @@ using Android.Widget;
 using Dalladex.Fentevik.Guide.PCL.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+[assembly: ExportRenderer(typeof(Xamarin.Forms.WebView), typeof(Dalladex.Fentevik.Guide.Android.Renderers.CustomWebViewRenderer))]
 
 namespace Dalladex.Fentevik.Guide.Android.Renderers
 {

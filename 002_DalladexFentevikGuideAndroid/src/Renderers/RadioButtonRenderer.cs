@@ -4,6 +4,7 @@ using Dalladex.Fentevik.Guide.PCL.Controls.RadioButton;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Xamarin.Forms.Platform.Android;
 using AWidget = Android.Widget;
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CustomRadioButton), typeof(Dalladex.Fentevik.Guide.Android.Renderers.RadioButtonRenderer))]
 
 namespace Dalladex.Fentevik.Guide.Android.Renderers
 {

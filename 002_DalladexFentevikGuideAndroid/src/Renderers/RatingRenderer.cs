@@ -10,6 +10,7 @@ using Android.Views;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Xamarin.Forms.Platform.Android;
+[assembly: Xamarin.Forms.ExportRenderer(typeof(RatingControl), typeof(Dalladex.Fentevik.Guide.Android.Renderers.RatingRenderer))]
 
 namespace Dalladex.Fentevik.Guide.Android.Renderers
 {

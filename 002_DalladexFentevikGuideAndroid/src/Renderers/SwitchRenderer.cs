@@ -4,6 +4,7 @@ using AGraphics = Android.Graphics;
 using AWidget = Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+[assembly: ExportRenderer(typeof(NoTextSwitch), typeof(Dalladex.Fentevik.Guide.Android.Renderers.SwitchRenderer))]
 
 namespace Dalladex.Fentevik.Guide.Android.Renderers
 {

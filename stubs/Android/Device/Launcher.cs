@@ -106,6 +106,8 @@ namespace AndroidStandIn
             Xamarin.Forms.Application.ClearCurrent();
             Android.Content.Context.GrantedPermissions.Clear();
             while (Screen.Popups().Count > 0) Screen.PopPopup();
+            // Android always gives the app its private files folder (SpecialFolder.Personal here).
+            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
         }
     }
 }

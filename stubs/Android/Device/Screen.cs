@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -248,17 +249,23 @@ namespace AndroidStandIn
 
         private void Tap(string text)
         {
-            var items = _items.Where(i => i.Tap != null).ToList();
+            var items = _items.SelectMany(i => i.Inside.Append(i)).Where(i => i.Tap != null).ToList();
             var item = items.FirstOrDefault(i => Same(i.Text, text) || i.Parts.Any(p => Same(p, text)))
                        ?? items.FirstOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
             if (item == null) Console.WriteLine($"[screen] nothing to tap shows \"{text}\"");
             else item.Tap();
         }
 
-        private void Pick(string number)
+        /// <summary>"pick N" taps row N; "pick N TEXT" taps the button or tappable label TEXT inside row N.</summary>
+        private void Pick(string arguments)
         {
+            var space = arguments.IndexOf(' ');
+            var number = space < 0 ? arguments : arguments.Substring(0, space);
+            var text = space < 0 ? "" : arguments.Substring(space + 1).Trim();
             var item = _items.FirstOrDefault(i => i.Row > 0 && i.Row.ToString() == number);
-            if (item?.Tap == null) Console.WriteLine($"[screen] no row {number} on this screen");
+            if (item != null && text.Length > 0)
+                item = item.Inside.FirstOrDefault(i => Same(i.Text, text)) ?? item.Inside.FirstOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
+            if (item?.Tap == null) Console.WriteLine($"[screen] no row {arguments} on this screen");
             else item.Tap();
         }
 
@@ -394,6 +401,8 @@ namespace AndroidStandIn
             public Action<string> Type;
             public Action Toggle;
             public Func<string, bool> Select;
+            /// <summary>A row's buttons, image buttons and tappable labels, each tappable by its own text.</summary>
+            public List<Item> Inside = new List<Item>();
         }
 
         /// <summary>Renders one page: its lines in tree order and the items they show.</summary>
@@ -404,6 +413,8 @@ namespace AndroidStandIn
             private readonly List<Item> _waitingForLabel = new List<Item>();
             private string _lastLabel;
             private int _rows;
+            private int _dates;
+            private int _times;
 
             public PageText(Screen screen) => _screen = screen;
 
@@ -424,11 +435,13 @@ namespace AndroidStandIn
                 var toolbar = Ancestors(page).SelectMany(p => p.ToolbarItems).ToList();
                 if (toolbar.Count > 0)
                 {
-                    _lines.Add("toolbar: " + string.Join(" ", toolbar.Select(t => $"[ {t.Text} ]")));
+                    // An item without text shows its icon, as an image button does.
+                    string Shows(ToolbarItem t) => string.IsNullOrEmpty(t.Text) && t.IconImageSource != null ? $"image {Source(t.IconImageSource)}" : t.Text;
+                    _lines.Add("toolbar: " + string.Join(" ", toolbar.Select(t => $"[ {Shows(t)} ]")));
                     foreach (var toolbarItem in toolbar)
                     {
                         var item = toolbarItem;
-                        Items.Add(new Item { Text = item.Text ?? "", Tap = () => ((IMenuItemController)item).Activate() });
+                        Items.Add(new Item { Text = Shows(item) ?? "", Tap = () => ((IMenuItemController)item).Activate() });
                     }
                 }
                 var tabbed = Ancestors(page).OfType<TabbedPage>().LastOrDefault();
@@ -512,10 +525,32 @@ namespace AndroidStandIn
                         return;
                     case Entry entry:
                         AddField(entry, entry.Placeholder, entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text,
-                            t => entry.Text = t);
+                            t => TypeInto(entry, () => entry.Text = t));
                         return;
                     case Editor editor:
-                        AddField(editor, editor.Placeholder, editor.Text, t => editor.Text = t);
+                        AddField(editor, editor.Placeholder, editor.Text, t => TypeInto(editor, () => editor.Text = t));
+                        return;
+                    case DatePicker datePicker:
+                        AddField(datePicker, Numbered("date", ref _dates), datePicker.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), t =>
+                        {
+                            if (DateTime.TryParseExact(t, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)) datePicker.Date = date;
+                            else Console.WriteLine($"[screen] \"{t}\" is not a date (yyyy-MM-dd)");
+                        });
+                        return;
+                    case TimePicker timePicker:
+                        AddField(timePicker, Numbered("time", ref _times), timePicker.Time.ToString(@"hh\:mm"), t =>
+                        {
+                            if (TimeSpan.TryParseExact(t, @"h\:mm", CultureInfo.InvariantCulture, out var time)) timePicker.Time = time;
+                            else Console.WriteLine($"[screen] \"{t}\" is not a time (HH:mm)");
+                        });
+                        return;
+                    case Slider slider:
+                        // The user drags the slider to a value: "type slider 8".
+                        AddField(slider, "slider", slider.Value.ToString(CultureInfo.InvariantCulture), t =>
+                        {
+                            if (double.TryParse(t, NumberStyles.Float, CultureInfo.InvariantCulture, out var value)) slider.Value = value;
+                            else Console.WriteLine($"[screen] \"{t}\" is not a number");
+                        });
                         return;
                     case SearchBar searchBar:
                         AddField(searchBar, searchBar.Placeholder, searchBar.Text, t => { searchBar.Text = t; ((ISearchBarController)searchBar).OnSearchButtonPressed(); });
@@ -546,7 +581,7 @@ namespace AndroidStandIn
                         if (indicator.IsRunning) _lines.Add("(busy)");
                         return;
                     case WebView webView:
-                        _lines.Add($"[web: {(webView.Source as UrlWebViewSource)?.Url}]");
+                        _lines.Add($"[web: {(webView.Source as UrlWebViewSource)?.Url ?? HtmlText(webView.Source)}]");
                         return;
                     case ListView listView:
                         RenderList(listView);
@@ -558,7 +593,14 @@ namespace AndroidStandIn
                         if (Tappable(image) != null) AddTappable(image, $"image {Source(image.Source)}");
                         return;
                     case Xamarin.Forms.View view when Tappable(view) != null:
-                        AddTappable(view, string.Join(" | ", Texts(view)));
+                        var tappableText = string.Join(" | ", Texts(view));
+                        AddTappable(view, tappableText);
+                        // A field inside stays typable (a poll's "other" answer), named by the view's text.
+                        foreach (var field in Descendants(view).Where(d => d is Entry || d is Editor).ToList())
+                        {
+                            _lastLabel = tappableText;
+                            Visit(field);
+                        }
                         return;
                 }
 
@@ -580,11 +622,22 @@ namespace AndroidStandIn
                         AddToggle((VisualElement)renderer.Element, $"{(button.Checked ? "[x]" : "[ ]")} {button.Text}".TrimEnd(), () => button.Checked = !button.Checked, button.Text);
                         return true;
                     case Android.Webkit.WebView webView:
-                        _lines.Add($"[web: {webView.Url}]");
+                        _lines.Add($"[web: {webView.Url ?? HtmlText(((WebView)renderer.Element).Source)}]");
                         return true;
                     default:
                         return false;
                 }
+            }
+
+            /// <summary>"date" for the first date picker on the page, then "date 2", "date 3"...</summary>
+            private static string Numbered(string kind, ref int count) => ++count == 1 ? kind : $"{kind} {count}";
+
+            /// <summary>The user taps into the field, types, and moves on: Focused, the text, then Unfocused (pages may save then).</summary>
+            private static void TypeInto(VisualElement field, Action type)
+            {
+                ((IElementController)field).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                type();
+                ((IElementController)field).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
             }
 
             private void AddLine(string line, Item item)
@@ -612,13 +665,34 @@ namespace AndroidStandIn
                 AddLine($"[ {text} ]", new Item { Text = text, Parts = Texts(view), Tap = () => recognizer.SendTapped(view) });
             }
 
-            private void AddRow(Xamarin.Forms.View row, Action tap) => AddRow(Texts(row), tap);
+            private void AddRow(Xamarin.Forms.View row, Action tap) => AddRow(Texts(row), tap, row);
 
-            private void AddRow(List<string> texts, Action tap)
+            private void AddRow(List<string> texts, Action tap, Element row = null)
             {
                 var number = ++_rows;
                 var text = string.Join(" | ", texts);
-                AddLine($"{number}. {text}", new Item { Text = text, Parts = texts, Row = number, Tap = tap });
+                AddLine($"{number}. {text}", new Item { Text = text, Parts = texts, Row = number, Tap = tap, Inside = row == null ? new List<Item>() : TappablesInside(row) });
+            }
+
+            private static List<Item> TappablesInside(Element row)
+            {
+                var items = new List<Item>();
+                foreach (var element in Descendants(row))
+                {
+                    switch (element)
+                    {
+                        case Button button:
+                            items.Add(new Item { Text = button.Text ?? "", Tap = () => { if (button.IsEnabled) ((IButtonController)button).SendClicked(); } });
+                            break;
+                        case ImageButton imageButton:
+                            items.Add(new Item { Text = Source(imageButton.Source), Tap = () => { if (imageButton.IsEnabled) ((IButtonController)imageButton).SendClicked(); } });
+                            break;
+                        case Label label when Tappable(label) != null:
+                            items.Add(new Item { Text = LabelText(label) ?? "", Tap = () => Tappable(label).SendTapped(label) });
+                            break;
+                    }
+                }
+                return items;
             }
 
             private void RenderList(ListView listView)
@@ -635,8 +709,10 @@ namespace AndroidStandIn
                         for (var i = 0; i < group.Count; i++)
                         {
                             var cell = group[i];
+                            _screen.Appear(controller, cell);
                             var (groupIndex, index) = (g, i);
-                            if (cell.IsEnabled) AddRow(CellTexts(cell), () => controller.NotifyRowTapped(groupIndex, index, cell));
+                            var view = (cell as ViewCell)?.View;
+                            if (cell.IsEnabled) AddRow(CellTexts(cell), () => { if (view == null || !TapInside(view)) controller.NotifyRowTapped(groupIndex, index, cell); }, view);
                         }
                     }
                     return;
@@ -644,8 +720,10 @@ namespace AndroidStandIn
                 for (var i = 0; i < cells.Count; i++)
                 {
                     var cell = cells[i];
+                    _screen.Appear(controller, cell);
                     var index = i;
-                    AddRow(CellTexts(cell), () => controller.NotifyRowTapped(index, cell));
+                    var view = (cell as ViewCell)?.View;
+                    AddRow(CellTexts(cell), () => { if (view == null || !TapInside(view)) controller.NotifyRowTapped(index, cell); }, view);
                 }
             }
 
@@ -683,9 +761,9 @@ namespace AndroidStandIn
                         recognizer.SendTapped(view);
                         return true;
                     }
-                    if (element is Button button)
+                    if (element is Button || element is ImageButton)
                     {
-                        ((IButtonController)button).SendClicked();
+                        ((IButtonController)element).SendClicked();
                         return true;
                     }
                 }
@@ -725,6 +803,7 @@ namespace AndroidStandIn
                     {
                         case Label label: texts.Add(LabelText(label)); break;
                         case Button button: texts.Add(button.Text); break;
+                        case ImageButton imageButton: texts.Add($"image {Source(imageButton.Source)}"); break;
                         case Entry entry: texts.Add(entry.Text ?? entry.Placeholder); break;
                         case Switch toggle: texts.Add(toggle.IsToggled ? "on" : "off"); break;
                     }
@@ -737,6 +816,10 @@ namespace AndroidStandIn
                 }
                 return texts;
             }
+
+            /// <summary>What an HTML source shows: its text, the tags dropped.</summary>
+            private static string HtmlText(WebViewSource source) =>
+                source is HtmlWebViewSource html ? System.Text.RegularExpressions.Regex.Replace(html.Html ?? "", @"(\s*<[^>]*>\s*)+", " ").Trim() : null;
 
             private static string LabelText(Label label) =>
                 label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
@@ -766,6 +849,17 @@ namespace AndroidStandIn
                 }
                 return null;
             }
+        }
+
+        private readonly System.Runtime.CompilerServices.ConditionalWeakTable<Cell, object> _appearedCells =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<Cell, object>();
+
+        /// <summary>A list row shown for the first time appears (ItemAppearing), as the platform's list does for the rows it shows.</summary>
+        private void Appear(IListViewController list, Cell cell)
+        {
+            if (_appearedCells.TryGetValue(cell, out _)) return;
+            _appearedCells.Add(cell, null);
+            _loop.Post(() => Guard(() => list.SendCellAppearing(cell)));
         }
 
         /// <summary>The view an ItemsView's template makes for an item, made once and kept while the item is listed.</summary>

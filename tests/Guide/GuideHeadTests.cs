@@ -1,0 +1,84 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Dalladex.Fentevik.Guide.PCL.LocalizedResources;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Fentevik.Tests.Guide
+{
+    /// <summary>The jobs of the Guide's Android head: push, local files, language, sign-out.</summary>
+    public class GuideHeadTests : GuideAppTest
+    {
+        [Fact]
+        public void PushMessageIsShownAsANotification()
+        {
+            StartApp();
+            Screen.WaitFor(strings.EmailRequiredMessage);
+
+            Screen.Send("push The keynote starts in ten minutes");
+
+            WaitForOutput("[notification] Fentevik Guide: The keynote starts in ten minutes");
+        }
+
+        [Fact]
+        public void TokenIssuedAtLogInIsRegisteredAndTheServerRecordsThePushTags()
+        {
+            LogIn();
+
+            Assert.Matches(@"\[notification hub\] .*: register template FenteVikGuide for fcm-\w+, tags u-3:", Screen.Output);
+            lock (Server.Store) Assert.Equal(new[] { "e-101", "e-105", "e-106", "u-3" }, Server.Store.FindAccount(Maria).PushTags.OrderBy(t => t));
+        }
+
+        [Fact]
+        public void ExhibitorDocumentIsSavedInTheLocalFolderAndOpenedInAnotherApp()
+        {
+            LogIn();
+            Do($"tap {FjordDevDays}", "(WelcomeImagePage)");
+            Do("back", strings.Exhibitors);
+            Do($"tap {strings.Exhibitors}", "Cloudwise");
+            Do("tap Cloudwise", "Price list");
+
+            Screen.Send("pick 2 View");
+
+            var file = Path.Combine(FilesFolder, "cloudwise-price-list.txt");
+            WaitForOutput($"[launcher] open file {file}");
+            Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "files", "cloudwise-price-list.txt")), File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void LanguageChosenInSettingsIsSetThroughLocalizeAtStart()
+        {
+            LogIn();
+            Screen.Send("menu");
+            Do($"tap {strings.Settings}", strings.Language);
+            Do("pick 1", $"--- choose: {strings.SelectLanguage} ---");
+            Do("answer Deutsch", $"{strings.Language} | Deutsch");
+
+            StartApp();
+
+            Screen.WaitFor(FjordDevDays);
+            // Localize.SetLocale set the culture of the UI thread, where the app formats its text.
+            var culture = new TaskCompletionSource<string>();
+            Device.BeginInvokeOnMainThread(() => culture.SetResult(CultureInfo.CurrentUICulture.Name + " " + CultureInfo.CurrentCulture.Name));
+            Assert.Equal("de-DE de-DE", culture.Task.Result);
+        }
+
+        [Fact]
+        public void SignOutUnregistersFromPush()
+        {
+            LogIn();
+            var token = Regex.Match(Screen.Output, @"register template FenteVikGuide for (fcm-\w+)").Groups[1].Value;
+            var signedIn = Screen.Output.Length;
+
+            Screen.Send("menu");
+            Do($"tap {strings.LogOut}", strings.EmailRequiredMessage);
+
+            WaitForOutput($"unregister all for {token}", signedIn);
+        }
+    }
+}
