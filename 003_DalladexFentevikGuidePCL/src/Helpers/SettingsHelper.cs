@@ -291,6 +291,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             try
             {
                 Email = Preferences.Get(EmailKey, string.Empty);
+                UserId = Preferences.Get(UserIdKey, 0);
                 // Goes through the Password setter, so the decrypted value is encrypted and
                 // written back again on every start.
                 Password = Crypto.DecryptString(Preferences.Get(PasswordKey, string.Empty));
