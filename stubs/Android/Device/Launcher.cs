@@ -107,7 +107,7 @@ namespace AndroidStandIn
             Android.Content.Context.GrantedPermissions.Clear();
             while (Screen.Popups().Count > 0) Screen.PopPopup();
             // Android always gives the app its private files folder (SpecialFolder.Personal here).
-            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify));
         }
     }
 }
