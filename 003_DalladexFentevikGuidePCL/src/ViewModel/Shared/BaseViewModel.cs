@@ -90,6 +90,18 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Shared
                     case ResultCodes.InvalidParameter:
                         ShowErrorMessage(strings.InvalidParameterErrorTitle, strings.InvalidParameterErrorMessage);
                         return;
+                    // As on BaseContentPage: invalid credentials and denied access sign the user out;
+                    // an account not activated goes to the activation page when there is an email.
+                    case ResultCodes.InvalidCredentials:
+                    case ResultCodes.AccessDenied:
+                        NavigationService.LogOutAndGoToLogInEmailPage();
+                        return;
+                    case ResultCodes.AccountNotActivated:
+                        if (!string.IsNullOrEmpty(email))
+                        {
+                            NavigationService.GoToActivationRequiredPage(email);
+                        }
+                        return;
                     case ResultCodes.DatabaseError:
                         ShowErrorMessage(strings.DataFetchErrorTitle, strings.DataFetchErrorMessage);
                         return;
