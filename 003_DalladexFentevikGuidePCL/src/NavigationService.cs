@@ -590,7 +590,7 @@ namespace Dalladex.Fentevik.Guide.PCL
                     return;
                 }
 
-                ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PushAsync(new AttendeeSelectionPopupPage());
+                Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new AttendeeSelectionPopupPage());
             }
             catch (Exception e)
             {

@@ -128,7 +128,8 @@ namespace FentevikApi
 
         /// <summary>
         /// Checks the meeting's fields and resolves its participants other than the caller to
-        /// registrants of the event (by UserId or email); at least one is required.
+        /// registrants of the event (by UserId or email); at least one is required. Each needs an
+        /// account, as a participant signs in to see the meeting and answer.
         /// </summary>
         private static List<Registration> MeetingGuests(ApiRequest r, Event e, Account caller, MeetingModel info)
         {
@@ -143,6 +144,8 @@ namespace FentevikApi
                 if (Store.SameEmail(email, caller.Email) || guests.Any(g => Store.SameEmail(g.Email, email))) continue;
                 guests.Add(r.Store.Registrations.FirstOrDefault(x => x.EventId == e.EventId && Store.SameEmail(x.Email, email))
                            ?? throw new ApiError(ResultCodes.InvalidParameter, $"{email} is not an attendee of this event."));
+                if (r.Store.FindAccount(email) == null)
+                    throw new ApiError(ResultCodes.InvalidParameter, $"{email} has no account and can't take part in meetings.");
             }
             if (guests.Count == 0)
                 throw new ApiError(ResultCodes.InvalidParameter, "A meeting needs at least one participant besides you.");

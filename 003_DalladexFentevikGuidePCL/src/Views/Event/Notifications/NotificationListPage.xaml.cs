@@ -43,6 +43,12 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Notifications
                     Command = new Command(() => NavigationService.GoToEventDashboardPage()),
                     IconImageSource = StringHelper.PrependFolderNameToUwpImageName("ic_home_blue.png")
                 });
+
+                // The event's staff send notifications from their list.
+                if (SelectedEventHelper.Instance.IsModeratorForEvent)
+                {
+                    ToolbarItems.Add(new ToolbarItem { Text = LocalizedResources.strings.SendNotificationsTitle, Command = new Command(NavigationService.GoToSendNotificationPage) });
+                }
             }
 		    catch (System.Exception ex)
 		    {
