@@ -73,7 +73,8 @@ namespace FentevikApi
             var reg = r.Store.RegistrationOf(e.EventId, caller);
             var detail = Copy<EventSessionDetailModel>(s);
             detail.SessionDocuments ??= new List<DocumentModel>();
-            detail.SessionDocuments.ForEach(d => d.DocumentUri = Url(r, d.DocumentUri));
+            // As for exhibitors' documents: the app withholds a flagged one, so registrants get the flag cleared.
+            detail.SessionDocuments.ForEach(d => { d.DocumentUri = Url(r, d.DocumentUri); d.NotAvailableToUnregistered &= reg == null; });
             detail.SpeakerList = r.Store.Speakers.Where(sp => s.SpeakerIds.Contains(sp.EventSpeakerId)).Select(sp => SpeakerSummary(r, caller, sp)).ToList();
             detail.SponsorList = r.Store.Sponsors.Where(sp => s.SponsorIds.Contains(sp.SponsorId)).Select(sp => SponsorSummary(r, sp)).ToList();
             detail.AttendeeList = r.Store.Registrations.Where(x => x.EventId == e.EventId && CanAttend(s, x)).Select(x => x.RegistrationId).ToList();

@@ -16,5 +16,8 @@ namespace Rg.Plugins.Popup.Pages
 
         /// <summary>True when a tap on the area around the popup should close it.</summary>
         protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
+
+        /// <summary>The back button closes the popup unless the page overrides this to keep it open.</summary>
+        protected override bool OnBackButtonPressed() => false;
     }
 }

@@ -117,6 +117,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.EventDashboard
                 AddRow(MenuItem.Destinations.MyRegistration, "My Registration");
             if (!string.IsNullOrEmpty(eventInfo.MoreInfo))
                 AddRow(MenuItem.Destinations.MoreInfo, "More Info");
+            if (eventInfo.HasSessions)
+                AddRow(MenuItem.Destinations.Polls, "Polls");
 
             return rows;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
@@ -143,6 +144,12 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Dashboard
                     case MenuItem.Destinations.SignOut:
                         NavigationService.LogOutAndGoToLogInEmailPage();
                         break;
+                    case MenuItem.Destinations.Polls:
+                        // As from the side menu: moderators pick a session to post polls in, others to answer them.
+                        NavigationService.GoToPollSessionSelectionPage(SelectedEventHelper.Instance.IsModeratorForEvent
+                            ? NavigationService.PollSessionSelectionNextPage.PostPollPage
+                            : NavigationService.PollSessionSelectionNextPage.PollsPage);
+                        break;
                     case MenuItem.Destinations.AllNotes:
                         NavigationService.GoToNotesSummaryPage();
                         break;
@@ -190,7 +197,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Dashboard
                 // The popup closes on its own after the display period, with no user action
                 // needed.
                 await Task.Delay(WelcomeImageDisplayPeriod);
-                await PopupNavigation.Instance.PopAsync(true);
+                // Unless the user closed it already: then the popup on top is another one.
+                if (PopupNavigation.Instance.PopupStack.LastOrDefault() == welcomePage)
+                    await PopupNavigation.Instance.PopAsync(true);
             }
             catch (Exception exception)
             {

@@ -91,7 +91,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Sessions
                     }
                     // MakeVisible scrolls only as far as needed to bring the item into view, and
                     // the scroll is animated.
-                    ListViewDaySessions.ScrollTo(indexToScroll, null, ScrollToPosition.MakeVisible, true);
+                    ListViewDaySessions.ScrollTo(indexToScroll, ScrollToPosition.MakeVisible, true);
                 });
             }
             catch (Exception ex)
