@@ -103,7 +103,9 @@ namespace FentevikApi
             detail.ExhibitorName = x.Name;
             detail.LogoUri = Url(r, detail.LogoUri);
             detail.ExhibitorDocuments ??= new List<DocumentModel>();
-            detail.ExhibitorDocuments.ForEach(d => d.DocumentUri = Url(r, d.DocumentUri));
+            // The app withholds a document whose flag it gets; registrants get the flag cleared.
+            var registered = r.Store.RegistrationOf(e.EventId, caller) != null;
+            detail.ExhibitorDocuments.ForEach(d => { d.DocumentUri = Url(r, d.DocumentUri); d.NotAvailableToUnregistered &= !registered; });
             detail.Rating = RatingOf(r, caller, ExhibitorKind, x.ExhibitorId);
             detail.IsFavorite = IsFavorite(r, caller, ExhibitorKind, x.ExhibitorId);
             return detail;

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Dalladex.Fentevik.Api.Models;
 using Dalladex.Fentevik.Api.Models.Guide;
@@ -19,6 +20,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Profile
     {
         private const int MaxLengthName = 50;
 
+        private readonly SemaphoreSlim _saveLock = new SemaphoreSlim(1, 1);
         private AttendeeModel _savedProfile;
         private string _firstName;
         private string _lastName;
@@ -166,24 +168,34 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Profile
                     ShareProfile = ShareProfile
                 };
 
-                if (profile.FirstName == _savedProfile.FirstName && profile.LastName == _savedProfile.LastName &&
-                    profile.Title == _savedProfile.Title && profile.Organization == _savedProfile.Organization &&
-                    profile.ShareProfile == _savedProfile.ShareProfile)
+                // One save at a time, each compared with what the one before it saved, so that
+                // hiding the profile and at once cancelling sends both changes, in order.
+                await _saveLock.WaitAsync();
+                try
                 {
-                    return;
-                }
+                    if (profile.FirstName == _savedProfile.FirstName && profile.LastName == _savedProfile.LastName &&
+                        profile.Title == _savedProfile.Title && profile.Organization == _savedProfile.Organization &&
+                        profile.ShareProfile == _savedProfile.ShareProfile)
+                    {
+                        return;
+                    }
 
-                var apiResult = await Task.Run(() => GuideApiClient.UpdateAttendee(profile));
-                if (apiResult == null || apiResult.ResultCode != ResultCodes.Success || !apiResult.Data)
+                    var apiResult = await Task.Run(() => GuideApiClient.UpdateAttendee(profile));
+                    if (apiResult == null || apiResult.ResultCode != ResultCodes.Success || !apiResult.Data)
+                    {
+                        GeneralErrorApiResultHandle(apiResult?.ResultCode);
+                        return;
+                    }
+
+                    _savedProfile = profile;
+                    SelectedEventHelper.Instance.UserProfile = profile;
+                    // The menu header shows the name, so it is rebuilt.
+                    MessagingCenter.Send(string.Empty, nameof(RootPage.Messages.ProfileImageUpdated));
+                }
+                finally
                 {
-                    GeneralErrorApiResultHandle(apiResult?.ResultCode);
-                    return;
+                    _saveLock.Release();
                 }
-
-                _savedProfile = profile;
-                SelectedEventHelper.Instance.UserProfile = profile;
-                // The menu header shows the name, so it is rebuilt.
-                MessagingCenter.Send(string.Empty, nameof(RootPage.Messages.ProfileImageUpdated));
             }
             catch (Exception ex)
             {
