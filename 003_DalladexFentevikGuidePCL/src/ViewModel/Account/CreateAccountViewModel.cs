@@ -40,7 +40,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Account
 
                     if (password != ConfirmPassword)
                     {
-                        ErrorMessage = "The passwords do not match.";
+                        ErrorMessage = strings.PasswordsDoNotMatch;
                         return;
                     }
 

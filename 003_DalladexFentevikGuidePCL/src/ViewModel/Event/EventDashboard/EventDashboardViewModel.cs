@@ -90,7 +90,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.EventDashboard
             void AddRow(MenuItem.Destinations destination, string title, int alertCount = 0) =>
                 rows.Add(new MenuItem { Destination = destination, Title = title, AlertCount = alertCount });
 
-            AddRow(MenuItem.Destinations.EventInfo, "Event Info");
+            AddRow(MenuItem.Destinations.EventInfo, strings.EventInfo);
             if (eventInfo.HasSessions)
                 AddRow(MenuItem.Destinations.Agenda, eventInfo.GetAgendaDisplayNameOrDefault());
             if (eventInfo.HasSpeakers)
@@ -101,24 +101,24 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.EventDashboard
             if (!string.IsNullOrEmpty(eventInfo.ExhibitorsFloorPlanUri))
                 AddRow(MenuItem.Destinations.EventFloorPlan, strings.FloorPlan);
             if (eventInfo.ShowAttendeeList)
-                AddRow(MenuItem.Destinations.Attendees, "Attendees");
+                AddRow(MenuItem.Destinations.Attendees, strings.Attendees);
             if (eventInfo.ShowEventMessagesInApp)
-                AddRow(MenuItem.Destinations.EventMessages, "Messages", helper.UnreadMessagesCount);
+                AddRow(MenuItem.Destinations.EventMessages, strings.Messages, helper.UnreadMessagesCount);
             if (eventInfo.ShowEventMeetingsInApp)
-                AddRow(MenuItem.Destinations.EventMeetings, "Meetings", helper.PendingMeetingsCount);
-            AddRow(MenuItem.Destinations.EventNotifications, "Notifications", helper.UnreadNotificationsCount);
+                AddRow(MenuItem.Destinations.EventMeetings, strings.Meetings, helper.PendingMeetingsCount);
+            AddRow(MenuItem.Destinations.EventNotifications, strings.Notifications, helper.UnreadNotificationsCount);
             if (eventInfo.ShowAllNotesInApp)
                 AddRow(MenuItem.Destinations.AllNotes, strings.Notes);
-            AddRow(MenuItem.Destinations.Surveys, "Surveys");
-            AddRow(MenuItem.Destinations.Photos, "Photos");
+            AddRow(MenuItem.Destinations.Surveys, strings.Surveys);
+            AddRow(MenuItem.Destinations.Photos, strings.Photos);
             if (eventInfo.AreGamesEnabled)
-                AddRow(MenuItem.Destinations.GamesAndPrizes, "Games and Prizes");
+                AddRow(MenuItem.Destinations.GamesAndPrizes, strings.GamesAndPrizes);
             if (helper.IsUserRegisteredForEvent())
-                AddRow(MenuItem.Destinations.MyRegistration, "My Registration");
+                AddRow(MenuItem.Destinations.MyRegistration, strings.MyRegistration);
             if (!string.IsNullOrEmpty(eventInfo.MoreInfo))
-                AddRow(MenuItem.Destinations.MoreInfo, "More Info");
+                AddRow(MenuItem.Destinations.MoreInfo, strings.MoreInfo);
             if (eventInfo.HasSessions)
-                AddRow(MenuItem.Destinations.Polls, "Polls");
+                AddRow(MenuItem.Destinations.Polls, strings.Polls);
 
             return rows;
         }

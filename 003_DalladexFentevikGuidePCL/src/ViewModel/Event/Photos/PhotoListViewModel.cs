@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Dalladex.Fentevik.Api.Models.Guide;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
+using Dalladex.Fentevik.Guide.PCL.LocalizedResources;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Shared;
 using Xamarin.Forms;
 
@@ -21,7 +22,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Photos
         private List<EventPhotoModel> _eventPhotos = new List<EventPhotoModel>();
         private ObservableCollection<EventPhotoModel> _eventPhotosForDisplay = new ObservableCollection<EventPhotoModel>();
 
-        public string PhotosDisplayName => "Photos";
+        public string PhotosDisplayName => strings.Photos;
 
         public ObservableCollection<EventPhotoModel> EventPhotosForDisplay
         {

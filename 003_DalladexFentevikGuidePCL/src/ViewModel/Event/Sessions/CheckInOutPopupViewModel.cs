@@ -53,11 +53,11 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Sessions
 
         public int MaxCodeLen => 20;
 
-        public string Title => IsCheckIn ? "Check in" : "Check out";
+        public string Title => IsCheckIn ? strings.CheckIn : strings.CheckOut;
 
         public string Instructions => IsCodeRequired
-            ? (IsCheckIn ? "Enter the check-in code for this session." : "Enter the check-out code for this session.")
-            : (IsCheckIn ? "Check in to this session?" : "Check out of this session?");
+            ? (IsCheckIn ? strings.CheckInCodeInstructions : strings.CheckOutCodeInstructions)
+            : (IsCheckIn ? strings.CheckInConfirmInstructions : strings.CheckOutConfirmInstructions);
 
         public string Code
         {

@@ -37,7 +37,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Sessions
                 SessionTypesList = new ObservableCollection<SessionTypesViewModel>
                 {
                     new SessionTypesViewModel { Title = strings.AllSessions, SessionType = SessionTypes.All, IsSelected = sessionType == SessionTypes.All },
-                    new SessionTypesViewModel { Title = "My Sessions", SessionType = SessionTypes.Allowed, IsSelected = sessionType == SessionTypes.Allowed }
+                    new SessionTypesViewModel { Title = strings.MySessions, SessionType = SessionTypes.Allowed, IsSelected = sessionType == SessionTypes.Allowed }
                 };
 
                 FavoriteTypesList = new ObservableCollection<SessionTypesViewModel>
