@@ -1,9 +1,8 @@
 using System;
-using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
-using AndroidStandIn;
 using Dalladex.Fentevik.Guide.Android;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.LocalizedResources;
@@ -12,62 +11,104 @@ using FentevikApi;
 namespace Fentevik.Tests.Guide
 {
     /// <summary>
-    /// A Guide job run as a user runs it: the API replacement started in-process with a fresh store,
-    /// a fresh preferences folder and files folder (a new install), and the app started through its
+    /// A Guide job run as a user runs it, most of them at Fjord Developer Days: the API replacement
+    /// started in-process with a fresh store, a fresh install, and the app started through its
     /// MainActivity.
     /// </summary>
-    public abstract class GuideAppTest : IDisposable
+    public abstract class GuideAppTest : AppTest
     {
-        protected const string Maria = "maria@attendee.example";
-        protected const string MariaPassword = "Attend-1";
         protected const string FjordDevDays = "Fjord Developer Days 2035";
+        protected const int MariaUserId = 3;
+        protected const int MariaRegistrationId = 331;
 
-        protected readonly ApiServer Server = ApiServer.Start();
-        private readonly string _install = Path.Combine(Path.GetTempPath(), "fentevik-tests", Guid.NewGuid().ToString("N"));
-        private readonly CultureInfo _culture = CultureInfo.CurrentCulture;
-        private readonly CultureInfo _uiCulture = CultureInfo.CurrentUICulture;
-
-        protected GuideAppTest()
+        protected GuideAppTest() : base(typeof(MainActivity).Assembly, "FENTEVIK_GUIDE_API_URL", server => server.GuideApiUrl)
         {
-            Environment.SetEnvironmentVariable("FENTEVIK_GUIDE_API_URL", Server.GuideApiUrl);
-            Environment.SetEnvironmentVariable("FENTEVIK_PREFERENCES_DIR", Path.Combine(_install, "preferences"));
-            // The app's private files folder (Android's files dir; SpecialFolder.Personal, which .NET
-            // on Linux takes from XDG_DOCUMENTS_DIR).
-            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(FilesFolder).FullName);
         }
 
-        protected Screen Screen { get; private set; }
+        /// <summary>A file of the replacement's seed (the files folder beside the tests).</summary>
+        protected static string SeedFile(string name) => Path.Combine(AppContext.BaseDirectory, "files", name);
 
-        protected string FilesFolder => Path.Combine(_install, "files");
-
-        /// <summary>Starts the app, or starts it again as after a restart of its process.</summary>
-        protected void StartApp()
+        /// <summary>Starts the app signed out and continues from the email step with this address.</summary>
+        protected void EnterEmail(string email)
         {
-            Screen?.Dispose();
-            ForgetSingletons();
-            Screen = Launcher.Start(typeof(MainActivity).Assembly);
-        }
-
-        protected static string Page(string title) => $"=== {title} ===";
-
-        /// <summary>Sends the command and waits until the screen shows the text.</summary>
-        protected void Do(string command, string thenShows)
-        {
-            Screen.Send(command);
-            Screen.WaitFor(thenShows);
+            StartApp();
+            Screen.WaitFor(strings.EmailRequiredMessage);
+            Screen.Send($"type Email {email}");
+            Screen.Send($"tap {strings.Continue}");
         }
 
         /// <summary>Starts the app and logs in (as Maria unless told otherwise); My Events shows (with Fjord Developer Days unless told otherwise).</summary>
         protected void LogIn(string email = Maria, string password = MariaPassword, string thenShows = FjordDevDays)
         {
-            StartApp();
-            Screen.WaitFor(strings.EmailRequiredMessage);
-            Screen.Send($"type Email {email}");
-            Do($"tap {strings.Continue}", strings.EnterYourPassword);
+            EnterEmail(email);
+            Screen.WaitFor(strings.EnterYourPassword);
             Screen.Send($"type {strings.Password} {password}");
             Do($"tap {strings.LogIn}", Page(strings.MyEvents));
             Screen.WaitFor(thenShows);
         }
+
+        /// <summary>Logs out through the side menu, so that the next start asks who logs in.</summary>
+        protected void LogOut()
+        {
+            Screen.Send("menu");
+            Do($"tap {strings.LogOut}", strings.EmailRequiredMessage);
+        }
+
+        /// <summary>Searches the events from the side menu; Fjord Developer Days is among those found.</summary>
+        protected void SearchEvents(string text)
+        {
+            Screen.Send("menu");
+            Do($"tap {strings.SearchEvents}", $"{strings.SearchEvents}: []");
+            Do($"type {strings.SearchEvents} {text}", FjordDevDays);
+        }
+
+        /// <summary>
+        /// Taps Fjord Developer Days in the list that shows it; its dashboard shows. The welcome image
+        /// either is closed at once, or (for jobs that open a popup) is left to close itself: five
+        /// seconds on, it closes whatever popup is on top.
+        /// </summary>
+        protected void OpenDashboard(bool popupsFollow = false)
+        {
+            Do($"tap {FjordDevDays}", "(WelcomeImagePage)");
+            if (popupsFollow) Screen.WaitFor(Page(FjordDevDays));
+            else Do("back", Page(FjordDevDays));
+            Screen.WaitFor("Event Info");
+        }
+
+        /// <summary>Logs in (as Maria unless told otherwise) and opens Fjord Developer Days' dashboard.</summary>
+        protected void OpenEvent(string email = Maria, string password = MariaPassword, bool popupsFollow = false)
+        {
+            LogIn(email, password);
+            OpenDashboard(popupsFollow);
+        }
+
+        /// <summary>Logs in, opens Fjord Developer Days and then the dashboard row.</summary>
+        protected void Open(string row, string thenShows, string email = Maria, string password = MariaPassword, bool popupsFollow = false)
+        {
+            OpenEvent(email, password, popupsFollow);
+            Do($"tap {row}", thenShows);
+        }
+
+        /// <summary>Taps a row or link and waits until the page it opens has loaded.</summary>
+        protected void OpenLoaded(string command, string thenShows)
+        {
+            Do(command, thenShows);
+            WaitUntilGone("(busy)");
+        }
+
+        /// <summary>Waits until the condition holds (what the app sent the replacement, say).</summary>
+        protected void WaitUntil(Func<bool> condition, string what, int timeoutMs = 15000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) throw new TimeoutException($"Timed out: {what}. The screen shows:\n{Screen.Text}");
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>Waits until the screen no longer shows the text (a list reloaded without it, say).</summary>
+        protected void WaitUntilGone(string text) => WaitUntil(() => !Screen.Text.Contains(text), $"\"{text}\" still shows");
 
         /// <summary>Waits until the app has printed the text (after the given position of its output).</summary>
         protected void WaitForOutput(string text, int from = 0)
@@ -80,25 +121,23 @@ namespace Fentevik.Tests.Guide
             }
         }
 
-        public void Dispose()
+        /// <summary>Reads or changes the replacement's store as a request does, under its lock.</summary>
+        protected T InStore<T>(Func<Store, T> read)
         {
-            Screen?.Dispose();
-            Server.Dispose();
-            Environment.SetEnvironmentVariable("FENTEVIK_GUIDE_API_URL", null);
-            Environment.SetEnvironmentVariable("FENTEVIK_PREFERENCES_DIR", null);
-            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", null);
-            ForgetSingletons();
-            CultureInfo.CurrentCulture = _culture;
-            CultureInfo.CurrentUICulture = _uiCulture;
-            if (Directory.Exists(_install)) Directory.Delete(_install, true);
+            lock (Server.Store) return read(Server.Store);
         }
 
+        protected bool IsMariasFavorite(string kind, int id) =>
+            InStore(s => s.Favorites.Any(f => f.UserId == MariaUserId && f.Kind == kind && f.TargetId == id));
+
+        protected int MariasRating(string kind, int id) =>
+            InStore(s => s.Ratings.FirstOrDefault(f => f.UserId == MariaUserId && f.Kind == kind && f.TargetId == id)?.Value ?? 0);
+
         /// <summary>
-        /// The app's statics live as long as the test process, where a real restart makes them anew:
-        /// the singletons (SettingsHelper and the other helpers' Lazy instances) are forgotten, to be
+        /// The singletons (SettingsHelper and the other helpers' Lazy instances) are forgotten, to be
         /// made again from the preferences file on first use, and the strings' culture is unset.
         /// </summary>
-        private static void ForgetSingletons()
+        protected override void ForgetAppState(bool starting)
         {
             const BindingFlags instance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             foreach (var type in typeof(SettingsHelper).Assembly.GetTypes())

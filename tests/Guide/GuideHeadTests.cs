@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -31,23 +30,20 @@ namespace Fentevik.Tests.Guide
             LogIn();
 
             Assert.Matches(@"\[notification hub\] .*: register template FenteVikGuide for fcm-\w+, tags u-3:", Screen.Output);
-            lock (Server.Store) Assert.Equal(new[] { "e-101", "e-105", "e-106", "u-3" }, Server.Store.FindAccount(Maria).PushTags.OrderBy(t => t));
+            Assert.Equal(new[] { "e-101", "e-105", "e-106", "u-3" }, InStore(s => s.FindAccount(Maria).PushTags.OrderBy(t => t).ToList()));
         }
 
         [Fact]
         public void ExhibitorDocumentIsSavedInTheLocalFolderAndOpenedInAnotherApp()
         {
-            LogIn();
-            Do($"tap {FjordDevDays}", "(WelcomeImagePage)");
-            Do("back", strings.Exhibitors);
-            Do($"tap {strings.Exhibitors}", "Cloudwise");
+            Open(strings.Exhibitors, "Cloudwise");
             Do("tap Cloudwise", "Price list");
 
             Screen.Send("pick 2 View");
 
             var file = Path.Combine(FilesFolder, "cloudwise-price-list.txt");
             WaitForOutput($"[launcher] open file {file}");
-            Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "files", "cloudwise-price-list.txt")), File.ReadAllText(file));
+            Assert.Equal(File.ReadAllText(SeedFile("cloudwise-price-list.txt")), File.ReadAllText(file));
         }
 
         [Fact]
@@ -75,8 +71,7 @@ namespace Fentevik.Tests.Guide
             var token = Regex.Match(Screen.Output, @"register template FenteVikGuide for (fcm-\w+)").Groups[1].Value;
             var signedIn = Screen.Output.Length;
 
-            Screen.Send("menu");
-            Do($"tap {strings.LogOut}", strings.EmailRequiredMessage);
+            LogOut();
 
             WaitForOutput($"unregister all for {token}", signedIn);
         }

@@ -32,7 +32,7 @@ namespace Fentevik.Tests.Guide
         public void SavedLogInThatNoLongerWorksGoesToTheLogInEmailPage()
         {
             LogIn();
-            lock (Server.Store) Server.Store.FindAccount(Maria).Password = "Changed-9";
+            InStore(s => s.FindAccount(Maria).Password = "Changed-9");
 
             StartApp();
 

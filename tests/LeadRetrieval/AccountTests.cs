@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Dalladex.Fentevik.LeadRetrieval.PCL.LocalizedResources;
 using Xunit;
@@ -35,7 +34,7 @@ namespace Fentevik.Tests.LeadRetrieval
             Do($"tap {strings.ForgotPassword}", strings.ForgotPasswordDescription);
 
             Do($"tap {strings.SendResetPasswordEmail}", strings.PasswordResetEmailSent);
-            var mail = File.ReadAllText(Outbox("*-mail.txt").Single());
+            var mail = Outbox("*-mail.txt").Single();
             Assert.Contains($"To: {Lena}", mail);
             Assert.Contains("account/resetpassword?token=", mail);
         }
@@ -52,27 +51,27 @@ namespace Fentevik.Tests.LeadRetrieval
             var account = Server.Store.FindAccount("omar@contoso.example");
             Assert.Equal("Omar-2035", account.Password);
             Assert.False(account.IsActivated);
-            Assert.Contains("account/activate?token=", File.ReadAllText(Outbox("*-mail.txt").Single()));
+            Assert.Contains("account/activate?token=", Outbox("*-mail.txt").Single());
         }
 
         [Fact]
         public void UnactivatedAccountIsAskedToActivateAndCanResendTheMail()
         {
-            EnterEmail("sam@northwind.example");
+            EnterEmail(Sam);
             Screen.WaitFor(strings.ActivationRequiredDescription);
 
             Do($"tap {strings.ResendActivationEmail}", strings.ActivationEmailSentDescription);
-            Assert.Contains("To: sam@northwind.example", File.ReadAllText(Outbox("*-mail.txt").Single()));
+            Assert.Contains($"To: {Sam}", Outbox("*-mail.txt").Single());
         }
 
         [Fact]
         public void EmailWithoutExhibitorAccessIsTurnedAwayToTryAnother()
         {
-            EnterEmail("maria@attendee.example");
+            EnterEmail(Maria);
             Screen.WaitFor(strings.EmailNotGivenAccessDescription);
 
             Do($"tap {strings.TryDifferentEmail}", strings.EnterYourEmail);
-            Assert.Contains($"{strings.Email}: [maria@attendee.example]", Screen.Text);
+            Assert.Contains($"{strings.Email}: [{Maria}]", Screen.Text);
         }
     }
 }

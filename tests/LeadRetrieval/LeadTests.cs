@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Dalladex.Fentevik.LeadRetrieval.PCL.LocalizedResources;
 using Xunit;
@@ -75,9 +74,9 @@ namespace Fentevik.Tests.LeadRetrieval
             Screen.Send($"select {strings.FileType} Excel");
             Do($"tap {strings.SendEmail}", Page(strings.LeadList));
 
-            Assert.Contains("Eva,Novak,eva.novak@baltic.example,4,Wants a demo in October.", File.ReadAllText(Outbox("*-leads.csv").Single()));
+            Assert.Contains("Eva,Novak,eva.novak@baltic.example,4,Wants a demo in October.", Outbox("*-leads.csv").Single());
             Assert.Single(Outbox("*-leads.xlsx"));
-            Assert.All(Outbox("*-mail.txt"), mail => Assert.Contains("To: boss@northwind.example", File.ReadAllText(mail)));
+            Assert.All(Outbox("*-mail.txt"), mail => Assert.Contains("To: boss@northwind.example", mail));
         }
 
         [Fact]

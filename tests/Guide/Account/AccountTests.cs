@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Dalladex.Fentevik.Guide.PCL.LocalizedResources;
 using Xunit;
@@ -8,17 +7,6 @@ namespace Fentevik.Tests.Guide.Account
     /// <summary>Log-in and account jobs: the email step decides which page comes next.</summary>
     public class AccountTests : GuideAppTest
     {
-        /// <summary>Starts the app signed out and continues from the email step with this address.</summary>
-        private void EnterEmail(string email)
-        {
-            StartApp();
-            Screen.WaitFor(strings.EmailRequiredMessage);
-            Screen.Send($"type Email {email}");
-            Screen.Send($"tap {strings.Continue}");
-        }
-
-        private string[] Mails() => Directory.GetFiles(Server.OutboxDir, "*-mail.txt").OrderBy(f => f).ToArray();
-
         [Fact]
         public void LogInByEmailThenPasswordShowsTheUsersUpcomingEvents()
         {
@@ -59,7 +47,7 @@ namespace Fentevik.Tests.Guide.Account
             var account = Server.Store.FindAccount("chloe.martin@atelier.example");
             Assert.Equal("Chloe-2035", account.Password);
             Assert.False(account.IsActivated);
-            var mail = File.ReadAllText(Mails().Single());
+            var mail = Outbox("*-mail.txt").Single();
             Assert.Contains("To: chloe.martin@atelier.example", mail);
             Assert.Contains($"account/activate?token={account.ActivationToken}", mail);
 
@@ -79,7 +67,7 @@ namespace Fentevik.Tests.Guide.Account
 
             Do("tap Continue as guest", Page(strings.SearchEvents));
             Assert.Contains($"[ {strings.LogIn} ]", Screen.Text);
-            Assert.Empty(Mails());
+            Assert.Empty(Outbox("*-mail.txt"));
         }
 
         [Fact]
@@ -90,7 +78,7 @@ namespace Fentevik.Tests.Guide.Account
 
             Do($"tap {strings.ForgotPassword}", "We will send a link to reset your password");
             Do($"tap {strings.Send}", "Password reset email sent");
-            var mail = File.ReadAllText(Mails().Single());
+            var mail = Outbox("*-mail.txt").Single();
             Assert.Contains($"To: {Maria}", mail);
             Assert.Contains($"account/resetpassword?token={Server.Store.FindAccount(Maria).ResetToken}", mail);
 
@@ -106,7 +94,7 @@ namespace Fentevik.Tests.Guide.Account
             Assert.DoesNotContain(strings.EnterYourPassword, Screen.Text);
 
             Do("tap Send activation email", "Activation email sent");
-            var mail = File.ReadAllText(Mails().Single());
+            var mail = Outbox("*-mail.txt").Single();
             Assert.Contains("To: noah@attendee.example", mail);
             Assert.Contains("account/activate?token=activate-noah", mail);
         }
@@ -115,7 +103,7 @@ namespace Fentevik.Tests.Guide.Account
         public void EventOpenedAfterThePasswordChangedSignsTheUserOut()
         {
             LogIn();
-            lock (Server.Store) Server.Store.FindAccount(Maria).Password = "Changed-9";
+            InStore(s => s.FindAccount(Maria).Password = "Changed-9");
 
             Screen.Send($"tap {FjordDevDays}");
 

@@ -24,16 +24,13 @@ namespace Fentevik.Tests.Guide.Account
         {
             StartApp();
             Screen.WaitFor(strings.EmailRequiredMessage);
-            Screen.Send("menu");
-            Do($"tap {strings.SearchEvents}", $"{strings.SearchEvents}: []");
 
-            Do($"type {strings.SearchEvents} 2035", FjordDevDays);
+            SearchEvents("2035");
             Assert.Contains("Harbour Tech Expo 2035", Screen.Text);
             Assert.DoesNotContain("Northwind Partner Summit 2035", Screen.Text);
             Assert.DoesNotContain(FjordDevDays2024, Screen.Text);
 
-            Do($"tap {FjordDevDays}", "(WelcomeImagePage)");
-            Do("back", Page(FjordDevDays));
+            OpenDashboard();
             Assert.Contains("Event Info", Screen.Text);
             Assert.DoesNotContain("My Registration", Screen.Text);
         }
@@ -83,7 +80,7 @@ namespace Fentevik.Tests.Guide.Account
         public void ReloadEventFetchesItAgain()
         {
             OpenPastEvent();
-            lock (Server.Store) Server.Store.FindEvent(106).EventName = "Fjord Developer Days 2024 (archive)";
+            InStore(s => s.FindEvent(106).EventName = "Fjord Developer Days 2024 (archive)");
 
             Screen.Send("menu");
             Do($"tap {strings.ReloadEvent}", Page("Fjord Developer Days 2024 (archive)"));
@@ -111,15 +108,13 @@ namespace Fentevik.Tests.Guide.Account
         [Fact]
         public void FloorPlanIsFetchedAndShownInThePdfViewer()
         {
-            LogIn();
-            Do($"tap {FjordDevDays}", "(WelcomeImagePage)");
-            Do("back", strings.FloorPlan);
+            OpenEvent();
 
             Do($"tap {strings.FloorPlan}", "floor-plan.pdf");
 
             Assert.Contains(Page(strings.FloorPlan), Screen.Text);
             Assert.Contains("[web: file:///android_asset/pdfjs/web/viewer.html?file=", Screen.Text);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "files", "floor-plan.pdf")),
+            Assert.Equal(File.ReadAllBytes(SeedFile("floor-plan.pdf")),
                 File.ReadAllBytes(Path.Combine(FilesFolder, "floor-plan.pdf")));
         }
 

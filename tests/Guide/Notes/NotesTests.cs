@@ -16,31 +16,14 @@ namespace Fentevik.Tests.Guide.Notes
     /// </summary>
     public class NotesTests : GuideAppTest
     {
-        private const int MariaUserId = 3;
-
-        /// <summary>Opens Fjord Developer Days from My Events; its dashboard shows.</summary>
-        private void OpenEvent()
-        {
-            Do($"tap {FjordDevDays}", "(WelcomeImagePage)");
-            Do("back", Page(FjordDevDays));
-            Screen.WaitFor("Event Info");
-        }
-
         /// <summary>Logs in as Maria, opens the event and its notes summary.</summary>
-        private void OpenNotesSummary()
-        {
-            LogIn();
-            OpenEvent();
-            Do($"tap {strings.Notes}", "Speakers | 1");
-        }
+        private void OpenNotesSummary() => Open(strings.Notes, "Speakers | 1");
 
         /// <summary>The number of the list row that starts with the text.</summary>
         private int RowOf(string text) => int.Parse(Regex.Match(Screen.Text, $@"(\d+)\. {Regex.Escape(text)}").Groups[1].Value);
 
-        private List<Note> MariasNotes(string kind)
-        {
-            lock (Server.Store) return Server.Store.Notes.Where(n => n.UserId == MariaUserId && n.Kind == kind).ToList();
-        }
+        private List<Note> MariasNotes(string kind) =>
+            InStore(s => s.Notes.Where(n => n.UserId == MariaUserId && n.Kind == kind).ToList());
 
         [Fact]
         public void SummaryCountsTheNotesOfEachKindAndOpensTheirList()
@@ -90,9 +73,7 @@ namespace Fentevik.Tests.Guide.Notes
         [Fact]
         public void SpeakerNoteIsAddedEditedAndDeletedFromTheSpeakersPage()
         {
-            LogIn();
-            OpenEvent();
-            Do("tap Speakers", "Priya Raman");
+            Open("Speakers", "Priya Raman");
             Do("tap Priya Raman", "Priya has built developer tools");
             Do($"tap {strings.Notes}", Page(string.Format(strings.NotesFor, "Priya Raman")));
             Screen.WaitFor("1. Follow up on her slides about build caches.");
@@ -182,11 +163,9 @@ namespace Fentevik.Tests.Guide.Notes
         public void NotesNeedARegistrationForTheEvent()
         {
             // Lena has an account but is not registered for Fjord Developer Days: she finds it by search.
-            LogIn("lena@northwind.example", "Booth-2035", Page(strings.MyEvents));
-            Screen.Send("menu");
-            Do($"tap {strings.SearchEvents}", $"{strings.SearchEvents}: []");
-            Do($"type {strings.SearchEvents} Fjord", FjordDevDays);
-            OpenEvent();
+            LogIn(Lena, LenaPassword, Page(strings.MyEvents));
+            SearchEvents("Fjord");
+            OpenDashboard();
 
             Do($"tap {strings.Notes}", strings.RegistrationRequiredToAccessNotesMessage);
             Assert.Contains(Page(strings.Notes), Screen.Text);

@@ -6,7 +6,7 @@ using Xunit;
 namespace Fentevik.Tests.Guide.People
 {
     /// <summary>The attendees of Fjord Developer Days: the list and an attendee's page.</summary>
-    public class AttendeeTests : PeopleTest
+    public class AttendeeTests : GuideAppTest
     {
         [Fact]
         public void AttendeeListShowsSharedProfilesAndIsSearched()

@@ -6,7 +6,7 @@ using Xunit;
 namespace Fentevik.Tests.Guide.People
 {
     /// <summary>Documents of sessions and exhibitors: who may open them, and one that cannot be fetched.</summary>
-    public class DocumentTests : PeopleTest
+    public class DocumentTests : GuideAppTest
     {
         [Fact]
         public void RegistrantOnlyDocumentOpensForARegistrantButNotForAGuest()
@@ -15,14 +15,10 @@ namespace Fentevik.Tests.Guide.People
             OpenLoaded("tap Opening keynote: the next ten years of developer tools", "2. Keynote slides | View | Download | Share");
             Do("pick 2 View", "[web: file:///android_asset/pdfjs/web/viewer.html?file=");
             Assert.Contains(Page("Keynote slides"), Screen.Text);
-            Screen.Send("menu");
-            Do($"tap {strings.LogOut}", strings.EmailRequiredMessage);
+            LogOut();
 
-            Screen.Send("menu");
-            Do($"tap {strings.SearchEvents}", $"{strings.SearchEvents}: []");
-            Do($"type {strings.SearchEvents} 2035", FjordDevDays);
-            Do($"tap {FjordDevDays}", "(WelcomeImagePage)");
-            Do("back", Page(FjordDevDays));
+            SearchEvents("2035");
+            OpenDashboard();
             Do("tap Exhibitors", "2. Contoso Labs");
             OpenLoaded("tap Contoso Labs", "1. Research brochure | View | Download | Share");
             Assert.DoesNotContain("Rating:", Screen.Text);

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Dalladex.Fentevik.Guide.PCL.LocalizedResources;
@@ -7,7 +6,7 @@ using Xunit;
 namespace Fentevik.Tests.Guide.People
 {
     /// <summary>The exhibitors of Fjord Developer Days: the list, an exhibitor's page and its documents.</summary>
-    public class ExhibitorTests : PeopleTest
+    public class ExhibitorTests : GuideAppTest
     {
         [Fact]
         public void ExhibitorListIsSearchedAndAFavouriteFiltersIt()
@@ -33,7 +32,7 @@ namespace Fentevik.Tests.Guide.People
         {
             var downloaded = Path.Combine(Path.GetTempPath(), "android-storage", "Download", "FentevikGuide", "cloudwise-product-sheet.pdf");
             if (File.Exists(downloaded)) File.Delete(downloaded);
-            var sheet = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "files", "cloudwise-product-sheet.pdf"));
+            var sheet = File.ReadAllBytes(SeedFile("cloudwise-product-sheet.pdf"));
             var priceList = Path.Combine(FilesFolder, "cloudwise-price-list.txt");
             Open("Exhibitors", "1. Cloudwise");
             OpenLoaded("tap Cloudwise", "2. Price list | View | Download | Share");

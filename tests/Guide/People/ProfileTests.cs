@@ -8,15 +8,13 @@ using Xunit;
 namespace Fentevik.Tests.Guide.People
 {
     /// <summary>Maria's own profile at Fjord Developer Days, opened from the side menu.</summary>
-    public class ProfileTests : PeopleTest
+    public class ProfileTests : GuideAppTest
     {
         private Registration Marias => InStore(s => s.Registrations.Single(x => x.RegistrationId == MariaRegistrationId));
 
         private void OpenProfile()
         {
-            LogIn();
-            Do($"tap {FjordDevDays}", "(WelcomeImagePage)");
-            Do("back", Page(FjordDevDays));
+            OpenEvent();
             Screen.Send("menu");
             OpenLoaded("tap Maria Lopez", "Organization: [Lopez Consulting]");
             Assert.Contains(Page(strings.ProfileSettings), Screen.Text);
@@ -58,7 +56,7 @@ namespace Fentevik.Tests.Guide.People
         public void PhotoFromTheLibraryIsUploadedAndCanBeRemoved()
         {
             var picture = Path.Combine(FilesFolder, "..", "me.png");
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "files", "person.png"), picture);
+            File.Copy(SeedFile("person.png"), picture);
             Environment.SetEnvironmentVariable("FENTEVIK_MEDIA_FILE", picture);
             try
             {

@@ -4,7 +4,7 @@ using Xunit;
 namespace Fentevik.Tests.Guide.People
 {
     /// <summary>The speakers of Fjord Developer Days: the list and a speaker's page.</summary>
-    public class SpeakerTests : PeopleTest
+    public class SpeakerTests : GuideAppTest
     {
         [Fact]
         public void SpeakerListIsSearchedFilteredByFavouritesAndMarksAFavourite()

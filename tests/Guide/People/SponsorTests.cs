@@ -3,7 +3,7 @@ using Xunit;
 namespace Fentevik.Tests.Guide.People
 {
     /// <summary>The sponsors of Fjord Developer Days.</summary>
-    public class SponsorTests : PeopleTest
+    public class SponsorTests : GuideAppTest
     {
         [Fact]
         public void SponsorListIsSearchedAndASponsorsPageOpensItsLinks()

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Dalladex.Fentevik.Guide.PCL.LocalizedResources;
 using Xunit;
 
@@ -9,9 +8,6 @@ namespace Fentevik.Tests.Guide.Sessions
     /// <summary>The agenda and a session's detail: search, filters, favourites, rating, required options, the virtual session, self check-in.</summary>
     public class AgendaTests : SessionsAppTest
     {
-        private bool IsFavorite(int sessionId) =>
-            InStore(s => s.Favorites.Any(f => f.UserId == MariaUserId && f.Kind == "Session" && f.TargetId == sessionId));
-
         [Fact]
         public void BrowseTheAgendaWithSearchFiltersAndFavourites()
         {
@@ -21,7 +17,7 @@ namespace Fentevik.Tests.Guide.Sessions
 
             Screen.Send("tap Search");
             Screen.Send("type Search sessions CLOUD");
-            WaitGone(Keynote);
+            WaitUntilGone(Keynote);
             Assert.Contains($"1. {CloudTalk}", Screen.Text);
             Assert.DoesNotContain(KubernetesWorkshop, Screen.Text);
             Do("tap Search", $"3. {KubernetesWorkshop}");
@@ -29,12 +25,12 @@ namespace Fentevik.Tests.Guide.Sessions
             // The star in a row makes the session a favourite at once and on the server.
             Do("pick 2 ic_favorite.png", $"2. {CloudTalk} | 10:30 AM - 11:30 AM | Room A | {strings.Favorites}");
             var cloudTalk = SessionTitled(CloudTalk).EventSessionId;
-            Assert.True(SpinWait.SpinUntil(() => IsFavorite(cloudTalk), 5000));
+            WaitUntil(() => IsMariasFavorite("Session", cloudTalk), "the cloud talk is saved as a favourite", 5000);
 
             Do($"tap {strings.FilterOptions}", strings.Apply.ToUpper());
             Screen.Send($"tap {strings.Favorites}");
             Do($"tap {strings.Apply.ToUpper()}", Page("Agenda"));
-            WaitGone(KubernetesWorkshop);
+            WaitUntilGone(KubernetesWorkshop);
             Assert.Contains($"1. {Keynote}", Screen.Text);
             Assert.Contains($"2. {CloudTalk}", Screen.Text);
 
@@ -45,7 +41,7 @@ namespace Fentevik.Tests.Guide.Sessions
             Do($"tap {strings.FilterOptions}", strings.Apply.ToUpper());
             Screen.Send("tap My Sessions");
             Do($"tap {strings.Apply.ToUpper()}", Page("Agenda"));
-            WaitGone(MauiWorkshop);
+            WaitUntilGone(MauiWorkshop);
             Assert.Contains($"1. {OfflineTalk}", Screen.Text);
         }
 
@@ -60,10 +56,9 @@ namespace Fentevik.Tests.Guide.Sessions
             Assert.Contains("The stream opens ten minutes before the session.", Screen.Text);
 
             Do("tap Add to favorites", "Remove from favorites");
-            Assert.True(SpinWait.SpinUntil(() => IsFavorite(offlineTalk), 5000));
+            WaitUntil(() => IsMariasFavorite("Session", offlineTalk), "the offline talk is saved as a favourite", 5000);
             Do("select Rating 4", "Rating: <4>");
-            Assert.True(SpinWait.SpinUntil(() => InStore(s => s.Ratings.Any(r =>
-                r.UserId == MariaUserId && r.Kind == "Session" && r.TargetId == offlineTalk && r.Value == 4)), 5000));
+            WaitUntil(() => MariasRating("Session", offlineTalk) == 4, "the rating is saved", 5000);
 
             // The stream opens five minutes before the session starts, not earlier.
             Do("tap Join the live stream", strings.SessionHasNotStartedMessage);
@@ -71,8 +66,7 @@ namespace Fentevik.Tests.Guide.Sessions
             Do($"answer {strings.Ok}", "Join the live stream");
             InStore(s => s.Sessions.Single(x => x.EventSessionId == offlineTalk).StartDate = DateTime.UtcNow.AddMinutes(-10));
             Do("back", $"2. {MauiWorkshop}");
-            Do($"tap {OfflineTalk}", "Join the live stream");
-            WaitGone("(busy)");
+            OpenLoaded($"tap {OfflineTalk}", "Join the live stream");
             Screen.Send("tap Join the live stream");
             WaitForOutput("[browser] open https://stream.fjorddevdays.example/mobile-offline");
 

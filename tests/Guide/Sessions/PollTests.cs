@@ -39,7 +39,7 @@ namespace Fentevik.Tests.Guide.Sessions
             Do($"tap {RegionsPoll}", $"[ {strings.Yes} ]");
             Screen.Send($"tap {strings.Yes}");
             Do($"tap {strings.Submit}", $"1. {CloudsPoll}");
-            WaitGone(RegionsPoll);
+            WaitUntilGone(RegionsPoll);
             Assert.Equal("Yes", MariasResponse(RegionsPoll));
 
             // "Other" starts ticked in a multiple choice poll; its text makes it an answer.
@@ -121,7 +121,7 @@ namespace Fentevik.Tests.Guide.Sessions
             Do("answer A friend or colleague", "2. A friend or colleague");
             Do($"pick 3 {strings.Delete}", strings.DeleteOptionMessage);
             Do($"answer {strings.Delete}", "[ Save ]");
-            WaitGone("Social media");
+            WaitUntilGone("Social media");
             Do("tap Save", "[ New Poll ]");
             Assert.Equal(new[] { "Agenda", "A friend or colleague" }, PollAsked(HeardPoll).Items);
 

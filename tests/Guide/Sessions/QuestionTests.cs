@@ -62,7 +62,7 @@ namespace Fentevik.Tests.Guide.Sessions
 
             Do($"select Status {strings.QuestionStatusAccepted}", "2. Which tool surprised you most this year? | Ana Silva | Accepted");
             Do($"pick 2 {strings.Reject.ToUpper()}", "1. Will the slides be shared after the talk?");
-            WaitGone("Which tool surprised you most this year?");
+            WaitUntilGone("Which tool surprised you most this year?");
             Assert.Equal(QuestionsForSessionsHelper.QuestionStatus.Rejected, StatusOf("Which tool surprised you most this year?"));
 
             Do($"tap {strings.AcceptQuestions}", $"{strings.AcceptQuestions}: {strings.Off}");

@@ -4,7 +4,7 @@ using Xunit;
 namespace Fentevik.Tests.Guide.Social
 {
     /// <summary>What the event shows each attendee: its photos, the games leaderboard, their registration.</summary>
-    public class EventContentTests : SocialTest
+    public class EventContentTests : GuideAppTest
     {
         [Fact]
         public void EventPhotosAreListedInOrderAndOpenOneByOne()

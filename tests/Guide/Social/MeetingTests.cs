@@ -6,7 +6,7 @@ using Xunit;
 namespace Fentevik.Tests.Guide.Social
 {
     /// <summary>Meetings: the lists, scheduling one with participants, answering an invitation, editing and cancelling.</summary>
-    public class MeetingTests : SocialTest
+    public class MeetingTests : GuideAppTest
     {
         private const string Meetings = "(MeetingListPage)";
 

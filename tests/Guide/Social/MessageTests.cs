@@ -5,7 +5,7 @@ using Xunit;
 namespace Fentevik.Tests.Guide.Social
 {
     /// <summary>Conversations between attendees: the list, a chat, and a new one started from the attendee picker.</summary>
-    public class MessageTests : SocialTest
+    public class MessageTests : GuideAppTest
     {
         [Fact]
         public void MessageSentInAChatIsReadBackByItsReceiver()

@@ -5,7 +5,7 @@ using Xunit;
 namespace Fentevik.Tests.Guide.Social
 {
     /// <summary>Notifications: an attendee reads theirs; an organiser sends one to chosen registration options.</summary>
-    public class NotificationTests : SocialTest
+    public class NotificationTests : GuideAppTest
     {
         [Fact]
         public void ReadingANotificationMarksItRead()
@@ -16,7 +16,7 @@ namespace Fentevik.Tests.Guide.Social
 
             Screen.Send("tap Workshop room change");
             var notification = Server.Store.Notifications.Single(n => n.Name == "Workshop room change");
-            Assert.True(SpinWaitUntil(() => notification.ReadByUserIds.Contains(3)));
+            WaitUntil(() => notification.ReadByUserIds.Contains(3), "the notification is marked read", 10000);
 
             Do("back", Page(FjordDevDays));
             Screen.WaitFor("Notifications | 1");
@@ -45,8 +45,5 @@ namespace Fentevik.Tests.Guide.Social
             LogOut();
             Open("Notifications", "Workshop lunch");
         }
-
-        private static bool SpinWaitUntil(System.Func<bool> condition) =>
-            System.Threading.SpinWait.SpinUntil(condition, 10000);
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 namespace Fentevik.Tests.Guide.Social
 {
     /// <summary>Surveys: the open and submitted lists, and a form with every kind of element.</summary>
-    public class SurveyTests : SocialTest
+    public class SurveyTests : GuideAppTest
     {
         /// <summary>Opens the event feedback survey, which has an element of each type.</summary>
         private void OpenEventFeedback()
@@ -29,7 +29,7 @@ namespace Fentevik.Tests.Guide.Social
         }
 
         private MobileFormElements Answer(MobileFormElementType type) =>
-            Server.Store.SurveyResponses.Single(r => r.SurveyId == 1001 && r.RegistrationId == 331).Form.Single(f => f.ElementType == type);
+            Server.Store.SurveyResponses.Single(r => r.SurveyId == 1001 && r.RegistrationId == MariaRegistrationId).Form.Single(f => f.ElementType == type);
 
         [Fact]
         public void SurveyWithEveryElementTypeIsSubmittedAndNoLongerOpen()
@@ -67,7 +67,7 @@ namespace Fentevik.Tests.Guide.Social
 
             Do($"tap {strings.Submit}", $"6. How was the venue? * {strings.RequiredField}");
             Assert.DoesNotContain($"1. Your company * {strings.RequiredField}", Screen.Text);
-            Assert.Empty(Server.Store.SurveyResponses.Where(r => r.RegistrationId == 331));
+            Assert.Empty(Server.Store.SurveyResponses.Where(r => r.RegistrationId == MariaRegistrationId));
         }
     }
 }
