@@ -53,7 +53,10 @@ namespace Fentevik.Tests.Guide
             Screen.Send("menu");
             Do($"tap {strings.Settings}", strings.Language);
             Do("pick 1", $"--- choose: {strings.SelectLanguage} ---");
-            Do("answer Deutsch", $"{strings.Language} | Deutsch");
+            // The app reloads to My Events right after the choice, so the Settings row may show only briefly.
+            var chosen = Screen.Output.Length;
+            Screen.Send("answer Deutsch");
+            WaitForOutput($"{strings.Language} | Deutsch", chosen);
 
             StartApp();
 
