@@ -1,8 +1,12 @@
 // Stands in for Firebase Cloud Messaging (Xamarin.Firebase.Messaging) and the Google Play services
-// task it returns: the token is made on this device; push messages come from the screen's "push"
-// command, which calls the head's messaging service as FCM would.
+// task it returns: the device's token is kept in the app's folder, issued at the first start and
+// rotated by the screen's "newtoken" command, each time handed to the head's messaging service;
+// push messages come from the screen's "push" command, which calls that service as FCM would.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
@@ -24,12 +28,44 @@ namespace Firebase.Messaging
 
     public class FirebaseMessaging : Java.Lang.Object
     {
-        private static readonly string DeviceToken = "fcm-" + Guid.NewGuid().ToString("N");
-
         public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
 
-        /// <summary>This device's registration token (one per process run).</summary>
-        public Android.Gms.Tasks.Task GetToken() => new Android.Gms.Tasks.Task(Task.FromResult(new Java.Lang.Object(DeviceToken)));
+        /// <summary>This device's registration token.</summary>
+        public Android.Gms.Tasks.Task GetToken() => new Android.Gms.Tasks.Task(Task.FromResult(new Java.Lang.Object(File.ReadAllText(TokenFile()))));
+
+        /// <summary>The head's messaging service: the class that takes the MESSAGING_EVENT intent.</summary>
+        internal static FirebaseMessagingService Service()
+        {
+            var type = AndroidStandIn.Launcher.Head.GetTypes().FirstOrDefault(t => typeof(FirebaseMessagingService).IsAssignableFrom(t)
+                && t.GetCustomAttribute<Android.App.IntentFilterAttribute>()?.Actions.Contains("com.google.firebase.MESSAGING_EVENT") == true);
+            return type == null ? null : (FirebaseMessagingService)Activator.CreateInstance(type);
+        }
+
+        /// <summary>At the app's start: a device that has no token yet is issued one.</summary>
+        internal static void Start()
+        {
+            if (Service() != null && !File.Exists(TokenFile())) IssueToken();
+        }
+
+        /// <summary>Issues a new token, keeps it and hands it to the app on its main loop; false when the app takes no messages.</summary>
+        internal static bool IssueToken()
+        {
+            var service = Service();
+            if (service == null) return false;
+            var token = "fcm-" + Guid.NewGuid().ToString("N");
+            File.WriteAllText(TokenFile(), token);
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => service.OnNewToken(token));
+            return true;
+        }
+
+        /// <summary>Kept beside the app's preferences, so the token lasts across starts on one device.</summary>
+        private static string TokenFile()
+        {
+            var folder = Environment.GetEnvironmentVariable("FENTEVIK_PREFERENCES_DIR");
+            folder = string.IsNullOrEmpty(folder) ? AppContext.BaseDirectory : folder;
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, "firebase-token");
+        }
     }
 }
 

@@ -195,7 +195,8 @@ namespace FentevikApi
                 Organization = reg.Organization,
                 Title = reg.Title,
                 PhotoUri = Url(r, reg.PhotoUri),
-                ShareProfile = reg.ShareProfile
+                ShareProfile = reg.ShareProfile,
+                RegisteredSessionIds = r.Store.Sessions.Where(s => s.EventId == e.EventId && CanAttend(s, reg)).Select(s => s.EventSessionId).ToList()
             };
         }
 

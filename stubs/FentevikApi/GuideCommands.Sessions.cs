@@ -289,28 +289,33 @@ namespace FentevikApi
             };
         }
 
-        private static PollSessionSelectionModel SessionSelection(ApiRequest r, Event e, Account caller, IEnumerable<Session> sessions) => new PollSessionSelectionModel
+        /// <summary>The sessions; allSessions: first an entry with session id 0, the whole event ("All Sessions", the event's days).</summary>
+        private static PollSessionSelectionModel SessionSelection(ApiRequest r, Event e, Account caller, IEnumerable<Session> sessions, bool allSessions) => new PollSessionSelectionModel
         {
             IsUserModeratorForEvent = IsModerator(e, caller),
-            AllowedSessionList = sessions.OrderBy(s => s.StartDate).Select(s => SessionSummary(r, caller, s)).ToList()
+            AllowedSessionList = (allSessions ? new[] { new EventSessionSummaryModel { EventId = e.EventId, Title = "All Sessions", IsVisible = true,
+                    StartDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(e.StartUtc, e.Guide.EventTimeZone), EndDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(e.EndUtc, e.Guide.EventTimeZone) } }
+                : new EventSessionSummaryModel[0])
+                .Concat(sessions.OrderBy(s => s.StartDate).Select(s => SessionSummary(r, caller, s))).ToList()
         };
 
-        /// <summary>Sessions with posted polls that the caller may attend.</summary>
+        /// <summary>Sessions with posted polls that the caller may attend; the whole event (session id 0) if it has posted polls.</summary>
         private static object GetAllowedSessionsForUser(ApiRequest r)
         {
             var caller = OptionalCaller(r);
             var e = GuideEvent(r, caller);
             var reg = r.Store.RegistrationOf(e.EventId, caller);
             return SessionSelection(r, e, caller, r.Store.Sessions.Where(s => s.EventId == e.EventId && !s.IsCancelled && (reg == null || CanAttend(s, reg)) &&
-                r.Store.Polls.Any(p => p.SessionId == s.EventSessionId && p.PostedOn != null && !p.IsDeleted)));
+                r.Store.Polls.Any(p => p.SessionId == s.EventSessionId && p.PostedOn != null && !p.IsDeleted)),
+                r.Store.Polls.Any(p => p.EventId == e.EventId && p.SessionId == 0 && p.PostedOn != null && !p.IsDeleted));
         }
 
-        /// <summary>Moderators get every session; others none (IsUserModeratorForEvent false).</summary>
+        /// <summary>Moderators get the whole event (session id 0) and every session; others none (IsUserModeratorForEvent false).</summary>
         private static object GetAllowedSessionsForModerator(ApiRequest r)
         {
             var caller = r.Caller();
             var e = GuideEvent(r, caller);
-            return SessionSelection(r, e, caller, r.Store.Sessions.Where(s => s.EventId == e.EventId && !s.IsCancelled && IsModerator(e, caller)));
+            return SessionSelection(r, e, caller, r.Store.Sessions.Where(s => s.EventId == e.EventId && !s.IsCancelled && IsModerator(e, caller)), IsModerator(e, caller));
         }
 
         /// <summary>Posted polls of a session (sessionId 0: of the whole event).</summary>

@@ -287,14 +287,14 @@ namespace FentevikApi
             return true;
         }
 
-        /// <summary>An organiser sends to the holders of the options (none: everyone); pushed to their devices.</summary>
+        /// <summary>An organiser or moderator sends to the holders of the options (none: everyone); pushed to their devices.</summary>
         private static object SendNotification(ApiRequest r)
         {
             var model = r.BodyAs<SendNotificationModel>();
             var caller = r.Store.Authenticate(model);
             var e = GuideEvent(r, caller, model.EventId);
-            if (!IsOrganiser(e, caller))
-                throw new ApiError(ResultCodes.AccessDenied, "Only the event's organisers can send notifications.");
+            if (!IsModerator(e, caller))
+                throw new ApiError(ResultCodes.AccessDenied, "Only the event's organisers and moderators can send notifications.");
             var name = model.NotificationName?.Trim();
             var text = model.NotificationText?.Trim();
             if (string.IsNullOrEmpty(name) || name.Length > 55)

@@ -260,12 +260,12 @@ namespace FentevikApi
 
         #region Events
 
-        /// <summary>Public events whose name holds the search term (all of them for an empty term).</summary>
+        /// <summary>Events whose name holds the search term (all of them for an empty term); private ones too, which only their registrants and staff open.</summary>
         private static object GetEventListItems(ApiRequest r)
         {
             var term = r.Text("searchTerm")?.Trim() ?? "";
             return r.Store.Events
-                .Where(e => !e.IsPrivate && e.EventName.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0)
+                .Where(e => e.EventName.IndexOf(term, StringComparison.OrdinalIgnoreCase) >= 0)
                 .OrderBy(e => e.StartUtc)
                 .Select(e => new EventListItemModel { EventId = e.EventId, EventName = e.EventName })
                 .ToList();
@@ -330,13 +330,13 @@ namespace FentevikApi
             return SetRating(r, caller, EventKind, e.EventId, true);
         }
 
-        /// <summary>The event's registration options, to address notifications: organisers only.</summary>
+        /// <summary>The event's registration options, to address notifications: organisers and moderators only.</summary>
         private static object GetEventRegistrationOptions(ApiRequest r)
         {
             var caller = r.Caller();
             var e = GuideEvent(r, caller);
-            if (!IsOrganiser(e, caller))
-                throw new ApiError(ResultCodes.AccessDenied, "Only the event's organisers can send notifications.");
+            if (!IsModerator(e, caller))
+                throw new ApiError(ResultCodes.AccessDenied, "Only the event's organisers and moderators can send notifications.");
             return r.Store.RegistrationOptions.Where(o => o.EventId == e.EventId)
                 .Select(o => new RegistrationOptionModel { RegistrationOptionId = o.OptionId, Title = o.Title, RegistrationOptionGroupTitle = o.GroupTitle })
                 .ToList();

@@ -35,11 +35,11 @@ namespace FentevikApi
         public DateTime EndUtc { get; set; }
         public bool IsLeadsAppEnabled { get; set; }
         public bool IsSearchByNameEnabled { get; set; }
-        /// <summary>Private events are not found by search, and only their registrants and staff open them.</summary>
+        /// <summary>Private events are found by search, but only their registrants and staff open them.</summary>
         public bool IsPrivate { get; set; }
         /// <summary>Organisers moderate everything and may send notifications.</summary>
         public List<string> OrganiserEmails { get; set; } = new List<string>();
-        /// <summary>Moderators run the Q&amp;A and polls of every session.</summary>
+        /// <summary>Moderators run the Q&amp;A and polls of every session, and may send notifications.</summary>
         public List<string> ModeratorEmails { get; set; } = new List<string>();
         /// <summary>The Guide's settings of the event; null: no guide.</summary>
         public EventInfoModel Guide { get; set; }

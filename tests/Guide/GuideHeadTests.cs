@@ -31,6 +31,15 @@ namespace Fentevik.Tests.Guide
 
             Assert.Matches(@"\[notification hub\] .*: register template FenteVikGuide for fcm-\w+, tags u-3:", Screen.Output);
             Assert.Equal(new[] { "e-101", "e-105", "e-106", "u-3" }, InStore(s => s.FindAccount(Maria).PushTags.OrderBy(t => t).ToList()));
+
+            // Firebase rotates the token: the head registers the new one and the server records the tags again.
+            var first = Regex.Match(Screen.Output, @"register template FenteVikGuide for (fcm-\w+)").Groups[1].Value;
+            InStore(s => s.FindAccount(Maria).PushTags = null);
+            var rotated = Screen.Output.Length;
+            Screen.Send("newtoken");
+            WaitForOutput("register template FenteVikGuide for fcm-", rotated);
+            Assert.DoesNotContain(first, Screen.Output.Substring(rotated));
+            WaitUntil(() => InStore(s => s.FindAccount(Maria).PushTags?.Count) == 4, "the server records the tags again");
         }
 
         [Fact]

@@ -26,6 +26,7 @@ namespace Dalladex.Fentevik.Api.Models.Guide
         public string Title { get; set; }
         public string PhotoUri { get; set; }
         public bool ShareProfile { get; set; }
+        public List<int> RegisteredSessionIds { get; set; }
     }
 
     public class UpdateAttendeeModel : GuideCredentialsModel

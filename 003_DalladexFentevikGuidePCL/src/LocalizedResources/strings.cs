@@ -205,6 +205,7 @@ namespace Dalladex.Fentevik.Guide.PCL.LocalizedResources
         public static string SessionHasNotStartedMessage => ResourceManager.GetString("SessionHasNotStartedMessage", Culture);
         public static string SessionHasNotStartedTitle => ResourceManager.GetString("SessionHasNotStartedTitle", Culture);
         public static string SessionNotIncludedInRegistrationMessage => ResourceManager.GetString("SessionNotIncludedInRegistrationMessage", Culture);
+        public static string TicketRequiredToViewSessionAttendeesMessage => ResourceManager.GetString("TicketRequiredToViewSessionAttendeesMessage", Culture);
         public static string Sessions => ResourceManager.GetString("Sessions", Culture);
         public static string Settings => ResourceManager.GetString("Settings", Culture);
         public static string ShortNameErrorMessage => ResourceManager.GetString("ShortNameErrorMessage", Culture);
@@ -253,7 +254,6 @@ namespace Dalladex.Fentevik.Guide.PCL.LocalizedResources
         public static string AddToFavorites => ResourceManager.GetString("AddToFavorites", Culture);
         public static string RemoveFromFavorites => ResourceManager.GetString("RemoveFromFavorites", Culture);
         public static string BookMeeting => ResourceManager.GetString("BookMeeting", Culture);
-        public static string Rating => ResourceManager.GetString("Rating", Culture);
         public static string Facebook => ResourceManager.GetString("Facebook", Culture);
         public static string Twitter => ResourceManager.GetString("Twitter", Culture);
         public static string LinkedIn => ResourceManager.GetString("LinkedIn", Culture);

@@ -1,5 +1,6 @@
 // Stands in for Android's app launcher: starts the head's activity marked MainLauncher (OnCreate,
-// then OnStart) on the UI loop and gives back the screen that shows it and takes commands.
+// then OnStart) on the UI loop, with Firebase issuing a first token, and gives back the screen that
+// shows it and takes commands.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,6 +60,7 @@ namespace AndroidStandIn
                     activity.OnApplyThemeResource(new Android.Content.Res.Resources.Theme(), 0, true);
                     activity.OnCreate(null);
                     activity.OnStart();
+                    Firebase.Messaging.FirebaseMessaging.Start();
                 });
                 loop.Invoke(screen.Refresh);
             }

@@ -243,7 +243,9 @@ namespace AndroidStandIn
                 case "answer": Answer(rest); break;
                 case "scan": Scan(rest); break;
                 case "push": Push(rest); break;
-                default: Console.WriteLine($"[screen] unknown command \"{command}\"; commands: tap TEXT, type FIELD TEXT, pick N, toggle FIELD, select FIELD ITEM, back, menu, answer TEXT, scan CODE, push MESSAGE, quit"); break;
+                case "newtoken": if (!Firebase.Messaging.FirebaseMessaging.IssueToken()) Console.WriteLine("[screen] the app takes no push messages"); break;
+                case "refresh": PullToRefresh(); break;
+                default: Console.WriteLine($"[screen] unknown command \"{command}\"; commands: tap TEXT, type FIELD TEXT, pick N, toggle FIELD, select FIELD ITEM, back, menu, answer TEXT, scan CODE, push MESSAGE, newtoken, refresh, quit"); break;
             }
         }
 
@@ -375,15 +377,32 @@ namespace AndroidStandIn
         /// <summary>Delivers a push message to the head's messaging service, as FCM would.</summary>
         private void Push(string message)
         {
-            var serviceType = Launcher.Head.GetTypes()
-                .FirstOrDefault(t => !t.IsAbstract && typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(t));
-            if (serviceType == null)
+            var service = Firebase.Messaging.FirebaseMessaging.Service();
+            if (service == null)
             {
                 Console.WriteLine("[screen] the app takes no push messages");
                 return;
             }
-            var service = (Firebase.Messaging.FirebaseMessagingService)Activator.CreateInstance(serviceType);
             service.OnMessageReceived(new Firebase.Messaging.RemoteMessage(new Dictionary<string, string> { ["message"] = message }));
+        }
+
+        /// <summary>Pulls down the first list on the page on top that refreshes when pulled, as a finger would.</summary>
+        private void PullToRefresh()
+        {
+            Shown(out var page);
+            var pulled = page == null ? null : PageText.Descendants(page).FirstOrDefault(e => e is ListView l && l.IsPullToRefreshEnabled || e is RefreshView);
+            switch (pulled)
+            {
+                case ListView listView:
+                    ((IListViewController)listView).SendRefreshing();
+                    break;
+                case RefreshView refreshView when refreshView.IsEnabled:
+                    refreshView.IsRefreshing = true;
+                    break;
+                default:
+                    Console.WriteLine("[screen] nothing on this screen refreshes when pulled");
+                    break;
+            }
         }
 
         private static bool Same(string a, string b) => a != null && string.Equals(a.Trim(), b.Trim(), StringComparison.OrdinalIgnoreCase);
@@ -621,6 +640,16 @@ namespace AndroidStandIn
                     case Android.Widget.CompoundButton button:
                         AddToggle((VisualElement)renderer.Element, $"{(button.Checked ? "[x]" : "[ ]")} {button.Text}".TrimEnd(), () => button.Checked = !button.Checked, button.Text);
                         return true;
+                    case Android.Widget.LinearLayout row when row.ChildCount > 0 && Enumerable.Range(0, row.ChildCount).All(i => row.GetChildAt(i) is Android.Widget.ImageView):
+                        // A row of star images (the head's rating): "*" for a filled star, "." for an empty one; "tap star N" clicks one.
+                        var stars = Enumerable.Range(0, row.ChildCount).Select(i => (Android.Widget.ImageView)row.GetChildAt(i)).ToList();
+                        _lines.Add($"rating: [{string.Concat(stars.Select(s => DrawableName(s.ImageResource) == "yellowstar" ? '*' : '.'))}]");
+                        for (var i = 0; i < stars.Count; i++)
+                        {
+                            var star = stars[i];
+                            Items.Add(new Item { Text = $"star {i + 1}", Tap = star.PerformClick });
+                        }
+                        return true;
                     case Android.Webkit.WebView webView:
                         _lines.Add($"[web: {webView.Url ?? HtmlText(((WebView)renderer.Element).Source)}]");
                         return true;
@@ -628,6 +657,11 @@ namespace AndroidStandIn
                         return false;
                 }
             }
+
+            /// <summary>The name of one of the head's drawables (its Resource.Drawable id), as its file is named.</summary>
+            private static string DrawableName(int id) =>
+                Launcher.Head.GetTypes().Where(t => t.Name == "Drawable" && t.DeclaringType?.Name == "Resource")
+                    .SelectMany(t => t.GetFields()).FirstOrDefault(f => f.IsLiteral && Equals(f.GetRawConstantValue(), id))?.Name;
 
             /// <summary>"date" for the first date picker on the page, then "date 2", "date 3"...</summary>
             private static string Numbered(string kind, ref int count) => ++count == 1 ? kind : $"{kind} {count}";
@@ -770,7 +804,7 @@ namespace AndroidStandIn
                 return false;
             }
 
-            private static IEnumerable<Element> Descendants(Element element)
+            internal static IEnumerable<Element> Descendants(Element element)
             {
                 yield return element;
                 foreach (var child in ((IElementController)element).LogicalChildren.ToList())

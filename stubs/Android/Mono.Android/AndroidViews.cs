@@ -58,6 +58,8 @@ namespace Android.Views
         }
 
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
+
+        public int ChildCount => _children.Count;
     }
 }
 

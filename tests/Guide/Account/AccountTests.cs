@@ -63,6 +63,9 @@ namespace Fentevik.Tests.Guide.Account
 
             Do("tap Try a different email", strings.EmailRequiredMessage);
             Assert.Contains("Email: [someone@elsewhere.example]", Screen.Text);
+            Screen.Send("type Email someone@elsewhere");
+            Do($"tap {strings.Continue}", strings.EmailMissingMessage);
+            Screen.Send("type Email someone@elsewhere.example");
             Do($"tap {strings.Continue}", "Continue as guest");
 
             Do("tap Continue as guest", Page(strings.SearchEvents));

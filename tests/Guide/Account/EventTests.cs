@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Dalladex.Fentevik.Guide.PCL.LocalizedResources;
 using Xunit;
 
@@ -27,8 +28,13 @@ namespace Fentevik.Tests.Guide.Account
 
             SearchEvents("2035");
             Assert.Contains("Harbour Tech Expo 2035", Screen.Text);
-            Assert.DoesNotContain("Northwind Partner Summit 2035", Screen.Text);
             Assert.DoesNotContain(FjordDevDays2024, Screen.Text);
+
+            // A private event is found, but only its registrants open it.
+            Do("tap Northwind Partner Summit 2035", $"--- alert: {strings.PrivateEvent} ---\n{strings.PrivateEventAlertMessage}");
+            Do($"answer {strings.Ok}", FjordDevDays);
+            WaitUntilGone(strings.PrivateEventAlertMessage);
+            Assert.Contains($"{strings.SearchEvents}: [2035]", Screen.Text);
 
             OpenDashboard();
             Assert.Contains("Event Info", Screen.Text);
@@ -59,6 +65,10 @@ namespace Fentevik.Tests.Guide.Account
 
             Do($"tap {strings.Upcoming}", FjordDevDays);
             Assert.DoesNotContain(FjordDevDays2024, Screen.Text);
+
+            // Pulled down, the list is fetched again.
+            InStore(s => s.Events.Single(e => e.EventId == 105).EventName = "Fjord Developer Days 2035 (sold out)");
+            Do("refresh", "Fjord Developer Days 2035 (sold out)");
         }
 
         [Fact]

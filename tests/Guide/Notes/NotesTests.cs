@@ -130,6 +130,9 @@ namespace Fentevik.Tests.Guide.Notes
             Do("tap Export Notes", "File type: <Csv>");
             Assert.Contains($"3\n{strings.Notes}", Screen.Text);
 
+            Screen.Send("type Email maria.work@attendee");
+            Do($"tap {strings.Send}", strings.EmailMissingMessage);
+            Do($"answer {strings.Ok}", "File type: <Csv>");
             Screen.Send("type Email maria.work@attendee.example");
             Screen.Send("select File type Excel");
             Do($"tap {strings.Send}", "[ Export Notes ]");

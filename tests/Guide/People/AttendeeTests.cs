@@ -52,6 +52,12 @@ namespace Fentevik.Tests.Guide.People
 
             OpenLoaded("tap Ben Carter", Page("Ben Carter"));
             Assert.Contains("Operations manager\nHarbourline Shipping", Screen.Text);
+            // Ben's full conference pass takes him to the sessions that need no workshop ticket.
+            Screen.WaitFor("2. Building resilient cloud services | 10:30 AM - 11:30 AM");
+            Assert.Contains("1. Opening keynote: the next ten years of developer tools | 9:00 AM - 10:00 AM", Screen.Text);
+            Assert.DoesNotContain("Hands-on: Kubernetes from zero", Screen.Text);
+            OpenLoaded("tap Building resilient cloud services", "Sun, Jun 10 10:30 AM - 11:30 AM");
+            Do("back", "[ New Meeting ]");
             Do($"tap {strings.Message}", "Great, I will save you a seat.");
             Do("back", "[ New Meeting ]");
             Do("tap New Meeting", "2. Ben Carter | Harbourline Shipping | Remove");

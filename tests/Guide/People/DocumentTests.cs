@@ -21,7 +21,7 @@ namespace Fentevik.Tests.Guide.People
             OpenDashboard();
             Do("tap Exhibitors", "2. Contoso Labs");
             OpenLoaded("tap Contoso Labs", "1. Research brochure | View | Download | Share");
-            Assert.DoesNotContain("Rating:", Screen.Text);
+            Assert.DoesNotContain("rating: [", Screen.Text);
 
             Do("pick 1 View", strings.DocumentNotAvailableToUnregistered);
             Do($"answer {strings.Close}", "[ Add to favorites ]");

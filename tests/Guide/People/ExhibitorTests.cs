@@ -44,7 +44,7 @@ namespace Fentevik.Tests.Guide.People
             WaitForOutput("[phone] dial +47 555 0206", from);
             Do("tap Add to favorites", "[ Remove from favorites ]");
             WaitUntil(() => IsMariasFavorite("Exhibitor", 206), "Cloudwise is saved as a favourite");
-            Do("select Rating 5", "Rating: <5>");
+            Do("tap star 5", "rating: [*****]");
             WaitUntil(() => MariasRating("Exhibitor", 206) == 5, "the rating is saved");
 
             Do("pick 1 View", "[web: file:///android_asset/pdfjs/web/viewer.html?file=");
@@ -59,6 +59,15 @@ namespace Fentevik.Tests.Guide.People
             WaitUntil(() => File.Exists(downloaded) && File.ReadAllBytes(downloaded).SequenceEqual(sheet), "the product sheet is in Downloads");
 
             Do($"tap {strings.Notes}", "Ask for the Nordic region pricing.");
+
+            // Cloudwise's contact, Sigrid Lund, shares her profile: she can be messaged and met.
+            Do("back", $"[ {strings.BookMeeting} ]");
+            Do($"tap {strings.Message}", Page("Sigrid Lund"));
+            Screen.Send($"type {strings.Message} Is there a demo at ten?");
+            Do($"tap {strings.Send}", "Is there a demo at ten? | ");
+            Assert.Equal((3, 10), InStore(s => (s.Messages.Last().FromUserId, s.Messages.Last().ToUserId)));
+            Do("back", $"[ {strings.BookMeeting} ]");
+            Do($"tap {strings.BookMeeting}", "2. Sigrid Lund | Cloudwise | Remove");
         }
     }
 }

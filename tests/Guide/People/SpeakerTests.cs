@@ -37,8 +37,11 @@ namespace Fentevik.Tests.Guide.People
             Assert.Contains("1. Opening keynote: the next ten years of developer tools | 9:00 AM - 10:00 AM", Screen.Text);
             Assert.Contains("[ priya@speakers.example ]", Screen.Text);
             Assert.Contains("[ Remove from favorites ]", Screen.Text);
+            var from = Screen.Output.Length;
+            Screen.Send($"tap {strings.LinkedIn}");
+            WaitForOutput("[launcher] open https://linkedin.com/in/priyaraman", from);
 
-            Do("select Rating 4", "Rating: <4>");
+            Do("tap star 4", "rating: [****.]");
             WaitUntil(() => MariasRating("Speaker", 601) == 4, "the rating is saved");
             Do("tap Remove from favorites", "[ Add to favorites ]");
             WaitUntil(() => !IsMariasFavorite("Speaker", 601), "the favourite is taken back");
@@ -48,6 +51,13 @@ namespace Fentevik.Tests.Guide.People
             Do($"tap {strings.Message}", Page("Priya Raman"));
             Do("back", "[ Book a meeting ]");
             Do("tap Book a meeting", "2. Priya Raman | Cloudwise | Remove");
+
+            // The stars tapped are kept: a new start shows them again.
+            StartApp();
+            Screen.WaitFor(FjordDevDays);
+            OpenDashboard();
+            Do("tap Speakers", "3. Priya Raman");
+            OpenLoaded("tap Priya Raman", "rating: [****.]");
         }
 
         [Fact]

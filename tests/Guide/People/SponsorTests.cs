@@ -1,3 +1,5 @@
+using System.Linq;
+using Dalladex.Fentevik.Guide.PCL.LocalizedResources;
 using Xunit;
 
 namespace Fentevik.Tests.Guide.People
@@ -22,6 +24,18 @@ namespace Fentevik.Tests.Guide.People
 
             WaitForOutput("[launcher] open https://cloudwise.example", from);
             WaitForOutput("[launcher] open mailto:events@cloudwise.example", from);
+
+            // Cloudwise's contact, Tove Strand, shares her profile: she can be messaged and met.
+            Do($"tap {strings.Message}", Page("Tove Strand"));
+            Do("back", $"[ {strings.BookMeeting} ]");
+            Do($"tap {strings.BookMeeting}", "2. Tove Strand | Cloudwise | Remove");
+            Screen.Send("type Title Sponsor check-in");
+            Screen.Send("type Location Booth B12");
+            Screen.Send("type date 2035-06-11");
+            Screen.Send("type time 15:00");
+            Screen.WaitFor("time 2: [16:00]");
+            Do($"tap {strings.Submit}", "Cloudwise sponsors the opening keynote");
+            Assert.Contains(InStore(s => s.Meetings.Single(m => m.Title == "Sponsor check-in").MeetingUsers), u => u.Email == "events@cloudwise.example");
         }
     }
 }

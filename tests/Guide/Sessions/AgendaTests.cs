@@ -57,7 +57,7 @@ namespace Fentevik.Tests.Guide.Sessions
 
             Do("tap Add to favorites", "Remove from favorites");
             WaitUntil(() => IsMariasFavorite("Session", offlineTalk), "the offline talk is saved as a favourite", 5000);
-            Do("select Rating 4", "Rating: <4>");
+            Do("tap star 4", "rating: [****.]");
             WaitUntil(() => MariasRating("Session", offlineTalk) == 4, "the rating is saved", 5000);
 
             // The stream opens five minutes before the session starts, not earlier.
@@ -73,6 +73,7 @@ namespace Fentevik.Tests.Guide.Sessions
             Do("back", $"2. {MauiWorkshop}");
             OpenSession(MauiWorkshop, "Mon, Jun 11 1:00 PM - 4:00 PM");
             Assert.Contains(strings.SessionNotIncludedInRegistrationMessage, Screen.Text);
+            Assert.Contains(strings.TicketRequiredToViewSessionAttendeesMessage, Screen.Text);
             Do($"tap {strings.RequiredOptions}", "(RequiredOptionsForSessionPopupPage)");
             Assert.Contains("1. MAUI workshop", Screen.Text);
             Do("back", "Add to favorites");

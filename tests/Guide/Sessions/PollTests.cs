@@ -12,6 +12,7 @@ namespace Fentevik.Tests.Guide.Sessions
         private const string RegionsPoll = "Do you run services in more than one region?";
         private const string CloudsPoll = "Which clouds do you use?";
         private const string HeardPoll = "How did you hear about this talk?";
+        private const string DaysPoll = "Which day are you looking forward to most?";
 
         private Poll PollAsked(string question) => InStore(s => s.Polls.Single(p => p.Question == question));
 
@@ -29,7 +30,8 @@ namespace Fentevik.Tests.Guide.Sessions
         public void AttendeePicksASessionAndAnswersSingleAndMultipleChoicePolls()
         {
             OpenEvent();
-            Do("tap Polls", $"1. {CloudTalk}");
+            Do("tap Polls", $"2. {CloudTalk}");
+            Assert.Contains($"1. {strings.AllSessions} | 9:00 AM - 5:00 PM", Screen.Text);
             Assert.Contains(Page(strings.Sessions), Screen.Text);
             Assert.DoesNotContain(Keynote, Screen.Text);
 
@@ -52,6 +54,15 @@ namespace Fentevik.Tests.Guide.Sessions
 
             Do("tap Submitted", $"2. {RegionsPoll} | {CloudTalk} | {strings.Yes}");
             Assert.Contains($"1. {CloudsPoll}", Screen.Text);
+
+            // The event-wide poll is under All Sessions.
+            Do("tap image ic_home_blue.png", "Event Info");
+            Do("tap Polls", $"2. {CloudTalk}");
+            Do($"tap {strings.AllSessions}", $"1. {DaysPoll} | {strings.AllSessions} | Posted");
+            Do($"tap {DaysPoll}", "Day 2");
+            Screen.Send("tap Day 2");
+            Do($"tap {strings.Submit}", strings.NoPollsActiveMessage);
+            Assert.Equal("Day 2", MariasResponse(DaysPoll));
         }
 
         [Fact]
@@ -82,8 +93,9 @@ namespace Fentevik.Tests.Guide.Sessions
         public void ModeratorListsDraftAndPostedPollsAndPostsADraft()
         {
             OpenEvent(Moderator, ModeratorPassword);
-            Do("tap Polls", $"6. Closing remarks and prizes");
+            Do("tap Polls", $"7. Closing remarks and prizes");
             Assert.Contains(Keynote, Screen.Text);
+            Assert.Contains($"1. {strings.AllSessions}", Screen.Text);
 
             Do($"tap {CloudTalk}", $"1. {HeardPoll} | {strings.Draft} | {strings.Post}");
             Assert.Contains(Page(strings.PostPoll), Screen.Text);
@@ -123,7 +135,7 @@ namespace Fentevik.Tests.Guide.Sessions
             Do($"answer {strings.Delete}", "[ Save ]");
             WaitUntilGone("Social media");
             Do("tap Save", "[ New Poll ]");
-            Assert.Equal(new[] { "Agenda", "A friend or colleague" }, PollAsked(HeardPoll).Items);
+            Assert.Equal(new[] { "Agenda*!*The printed or in-app agenda", "A friend or colleague" }, PollAsked(HeardPoll).Items);
 
             Do($"tap {HeardPoll}", "2. A friend or colleague");
             Do($"tap {strings.PostPoll}", strings.PostPollConfirmationMessage);

@@ -78,7 +78,7 @@ namespace Fentevik.Tests.Guide.Social
             Open("Meetings", "Coffee with Maria");
             Do("tap Coffee with Maria", "(MeetingDetailsPage)");
             Screen.WaitFor("Catch up before the workshop.");
-            Assert.Contains("1. Ben Carter | Harbourline Shipping", Screen.Text);
+            Assert.Contains("1. Ben Carter | Harbourline Shipping | Accepted", Screen.Text);
 
             Do("tap Accept", "Invited by Ben Carter | Accepted");
             Assert.Equal(MeetingUserStatuses.Accepted, StatusOf("Coffee with Maria", Maria));
@@ -86,6 +86,12 @@ namespace Fentevik.Tests.Guide.Social
             Do("tap Coffee with Maria", "(MeetingDetailsPage)");
             Do("tap Decline", "Invited by Ben Carter | Declined");
             Assert.Equal(MeetingUserStatuses.Declined, StatusOf("Coffee with Maria", Maria));
+
+            // The creator sees each participant's answer.
+            LogOut();
+            Open("Meetings", "Coffee with Maria", Ben, BenPassword);
+            Do("tap Coffee with Maria", "(UpdateMeetingPage)");
+            Screen.WaitFor("Maria Lopez | Lopez Consulting | Declined");
         }
 
         [Fact]
@@ -94,6 +100,8 @@ namespace Fentevik.Tests.Guide.Social
             Open("Meetings", "Project sync");
             Do("tap Project sync", "(UpdateMeetingPage)");
             Screen.WaitFor("Location: [Meeting room C]");
+            Assert.Contains("Ana Silva | Fjord Analytics | Accepted", Screen.Text);
+            Assert.Contains("Ben Carter | Harbourline Shipping | Invited", Screen.Text);
             Screen.Send("type Location Meeting room D");
             Do($"tap {strings.Submit}", strings.SendMeetingUpdateNotificationsMessage);
             Do($"answer {strings.Yes}", "Project sync | 12:00 PM - 12:30 PM | Meeting room D | Accepted");

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Fentevik.Tests.Guide.Social
 {
-    /// <summary>Notifications: an attendee reads theirs; an organiser sends one to chosen registration options.</summary>
+    /// <summary>Notifications: an attendee reads theirs; a moderator sends one to chosen registration options.</summary>
     public class NotificationTests : GuideAppTest
     {
         [Fact]
@@ -23,9 +23,9 @@ namespace Fentevik.Tests.Guide.Social
         }
 
         [Fact]
-        public void OrganiserSendsANotificationToTheChosenRegistrationOptions()
+        public void ModeratorSendsANotificationToTheChosenRegistrationOptions()
         {
-            Open("Notifications", "Welcome!", Olivia, OliviaPassword, popupsFollow: true);
+            Open("Notifications", "Welcome!", Moderator, ModeratorPassword, popupsFollow: true);
             Do($"tap {strings.SendNotificationsTitle}", Page(strings.SendNotificationsTitle));
             Screen.Send($"type {strings.NotificationName} Workshop lunch");
             Screen.Send($"type {strings.Message} Lunch for the Kubernetes workshop is served in Lab 2.");

@@ -31,7 +31,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Account
                     var address = Email?.Trim();
                     if (string.IsNullOrEmpty(address) || !StringHelper.IsEmailAddressValid(address))
                     {
-                        ErrorMessage = strings.EmailRequiredMessage;
+                        ErrorMessage = strings.EmailMissingMessage;
                         return;
                     }
 

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Dalladex.Fentevik.Api.Models;
 using Dalladex.Fentevik.Guide.PCL.Helpers;
 using Dalladex.Fentevik.Guide.PCL.Helpers.Extensions;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.AttendeeList;
+using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Sessions;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Shared;
 
 namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Attendee
@@ -20,6 +23,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Attendee
         private string _photoUri;
         private bool _showMessagingLink;
         private bool _showMeetingLink;
+        private List<SessionListItemViewModel> _sessionList;
 
         public string Email { get; }
 
@@ -57,6 +61,15 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Attendee
         {
             get => _showMeetingLink;
             set => SetProperty(ref _showMeetingLink, value);
+        }
+
+        /// <summary>
+        /// The event's sessions that the attendee is registered for.
+        /// </summary>
+        public List<SessionListItemViewModel> SessionList
+        {
+            get => _sessionList;
+            set => SetProperty(ref _sessionList, value);
         }
 
         public AttendeeViewModel(AttendeeListItemViewModel attendeeListItemViewModel)
@@ -122,6 +135,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Attendee
                     PhotoUri = apiResult.Data.PhotoUri;
                 }
 
+                SessionList = (await Task.Run(() => SelectedEventHelper.Instance.SessionList))?
+                    .Where(s => apiResult.Data.RegisteredSessionIds?.Contains(s.EventSessionId) == true).ToList();
                 IsLoaded = true;
             }
             catch (Exception ex)

@@ -26,6 +26,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
         private bool _includeOtherOption;
         private bool _showActionSuccessfulMessage;
         private ObservableCollection<string> _answerOptions = new ObservableCollection<string>();
+        private List<string> _loadedItems = new List<string>();
 
         public int SelectedSessionId { get; }
         public string SelectedSessionTitle { get; }
@@ -141,7 +142,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                 SelectedQuestionType = PollQuestionTypes.FirstOrDefault(t => t.QuestionType == poll.QuestionType) ?? PollQuestionTypes[0];
                 IncludeOtherOption = poll.IncludeOtherOption;
                 DefaultAnswer = poll.DefaultValue;
-                AnswerOptions = new ObservableCollection<string>((poll.Items ?? new List<string>())
+                _loadedItems = poll.Items ?? new List<string>();
+                AnswerOptions = new ObservableCollection<string>(_loadedItems
                     .Select(item => item.Split(new[] { "*!*" }, StringSplitOptions.None)[0]));
                 IsLoaded = true;
             }
@@ -219,7 +221,10 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                 }
 
                 IsBusy = true;
-                var answerOptions = ShowAnswerOptions ? AnswerOptions.ToList() : new List<string>();
+                // An option left as loaded keeps its "*!*description".
+                var answerOptions = ShowAnswerOptions
+                    ? AnswerOptions.Select(option => _loadedItems.FirstOrDefault(item => item.Split(new[] { "*!*" }, StringSplitOptions.None)[0] == option) ?? option).ToList()
+                    : new List<string>();
                 var questionType = QuestionType;
                 var saved = false;
                 ResultCodes? resultCode = null;
