@@ -52,10 +52,10 @@ namespace Fentevik.Tests.Guide.People
             Do("back", "[ Book a meeting ]");
             Do("tap Book a meeting", "2. Priya Raman | Cloudwise | Remove");
 
-            // The stars tapped are kept: a new start shows them again.
+            // The stars tapped are kept: a new start (which reopens the event) shows them again.
             StartApp();
-            Screen.WaitFor(FjordDevDays);
-            OpenDashboard();
+            Screen.WaitFor("(WelcomeImagePage)");
+            Do("back", "Event Info");
             Do("tap Speakers", "3. Priya Raman");
             OpenLoaded("tap Priya Raman", "rating: [****.]");
         }
