@@ -31,7 +31,7 @@ namespace Firebase.Messaging
         public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
 
         /// <summary>This device's registration token.</summary>
-        public Android.Gms.Tasks.Task GetToken() => new Android.Gms.Tasks.Task(Task.FromResult(new Java.Lang.Object(File.ReadAllText(TokenFile()))));
+        public Android.Gms.Tasks.Task GetToken() => new Android.Gms.Tasks.Task(Task.FromResult(new Java.Lang.Object(Token())));
 
         /// <summary>The head's messaging service: the class that takes the MESSAGING_EVENT intent.</summary>
         internal static FirebaseMessagingService Service()
@@ -44,18 +44,21 @@ namespace Firebase.Messaging
         /// <summary>At the app's start: a device that has no token yet is issued one.</summary>
         internal static void Start()
         {
-            if (Service() != null && !File.Exists(TokenFile())) IssueToken();
+            if (Service() != null) Token();
         }
 
-        /// <summary>Issues a new token, keeps it and hands it to the app on its main loop; false when the app takes no messages.</summary>
-        internal static bool IssueToken()
+        /// <summary>The token kept on this device; the first one is issued when it is first needed.</summary>
+        private static string Token() => File.Exists(TokenFile()) ? File.ReadAllText(TokenFile()) : IssueToken();
+
+        /// <summary>Issues a new token, keeps it and hands it to the app on its main loop; null when the app takes no messages.</summary>
+        internal static string IssueToken()
         {
             var service = Service();
-            if (service == null) return false;
+            if (service == null) return null;
             var token = "fcm-" + Guid.NewGuid().ToString("N");
             File.WriteAllText(TokenFile(), token);
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() => service.OnNewToken(token));
-            return true;
+            return token;
         }
 
         /// <summary>Kept beside the app's preferences, so the token lasts across starts on one device.</summary>

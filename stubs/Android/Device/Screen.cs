@@ -243,7 +243,7 @@ namespace AndroidStandIn
                 case "answer": Answer(rest); break;
                 case "scan": Scan(rest); break;
                 case "push": Push(rest); break;
-                case "newtoken": if (!Firebase.Messaging.FirebaseMessaging.IssueToken()) Console.WriteLine("[screen] the app takes no push messages"); break;
+                case "newtoken": if (Firebase.Messaging.FirebaseMessaging.IssueToken() == null) Console.WriteLine("[screen] the app takes no push messages"); break;
                 case "refresh": PullToRefresh(); break;
                 default: Console.WriteLine($"[screen] unknown command \"{command}\"; commands: tap TEXT, type FIELD TEXT, pick N, toggle FIELD, select FIELD ITEM, back, menu, answer TEXT, scan CODE, push MESSAGE, newtoken, refresh, quit"); break;
             }
@@ -928,22 +928,18 @@ namespace AndroidStandIn
 
             public override Encoding Encoding => _inner.Encoding;
 
+            // The console is written outside the record's lock: writing standard error takes the
+            // lock of Console.Out, which a writer of Console.Out holds while it waits for the record.
             public override void Write(char value)
             {
-                lock (_record)
-                {
-                    _record.Append(value);
-                    _inner.Write(value);
-                }
+                lock (_record) _record.Append(value);
+                _inner.Write(value);
             }
 
             public override void Write(string value)
             {
-                lock (_record)
-                {
-                    _record.Append(value);
-                    _inner.Write(value);
-                }
+                lock (_record) _record.Append(value);
+                _inner.Write(value);
             }
 
             public override void WriteLine(string value) => Write(value + Environment.NewLine);
