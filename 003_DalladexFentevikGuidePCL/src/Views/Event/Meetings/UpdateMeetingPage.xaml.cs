@@ -31,8 +31,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Meetings
                 _viewModel.ShowErrorMessageEvent += OnShowErrorMessage;
                 _viewModel.ScrollToTopEvent += OnScrollToTopEvent;
                 _viewModel.ScrollToEndEvent += OnScrollToEndEvent;
-                _viewModel.GetData();
+                // Bound before GetData: binding the loaded start time would move the end to an hour after it.
                 BindingContext = _viewModel;
+                _viewModel.GetData();
                 // The profile button is added only for users registered for the selected event;
                 // the home button is always added.
                 if (SelectedEventHelper.Instance.IsUserRegisteredForEvent())
