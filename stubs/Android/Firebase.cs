@@ -44,11 +44,15 @@ namespace Firebase.Messaging
         /// <summary>At the app's start: a device that has no token yet is issued one.</summary>
         internal static void Start()
         {
-            if (Service() != null) Token();
+            if (!File.Exists(TokenFile())) IssueToken();
         }
 
         /// <summary>The token kept on this device; the first one is issued when it is first needed.</summary>
-        private static string Token() => File.Exists(TokenFile()) ? File.ReadAllText(TokenFile()) : IssueToken();
+        private static string Token()
+        {
+            var file = TokenFile();
+            return File.Exists(file) ? File.ReadAllText(file) : IssueToken();
+        }
 
         /// <summary>Issues a new token, keeps it and hands it to the app on its main loop; null when the app takes no messages.</summary>
         internal static string IssueToken()

@@ -643,7 +643,8 @@ namespace AndroidStandIn
                     case Android.Widget.LinearLayout row when row.ChildCount > 0 && Enumerable.Range(0, row.ChildCount).All(i => row.GetChildAt(i) is Android.Widget.ImageView):
                         // A row of star images (the head's rating): "*" for a filled star, "." for an empty one; "tap star N" clicks one.
                         var stars = Enumerable.Range(0, row.ChildCount).Select(i => (Android.Widget.ImageView)row.GetChildAt(i)).ToList();
-                        _lines.Add($"rating: [{string.Concat(stars.Select(s => DrawableName(s.ImageResource) == "yellowstar" ? '*' : '.'))}]");
+                        var filled = DrawableId("yellowstar");
+                        _lines.Add($"rating: [{string.Concat(stars.Select(s => s.ImageResource == filled ? '*' : '.'))}]");
                         for (var i = 0; i < stars.Count; i++)
                         {
                             var star = stars[i];
@@ -658,10 +659,10 @@ namespace AndroidStandIn
                 }
             }
 
-            /// <summary>The name of one of the head's drawables (its Resource.Drawable id), as its file is named.</summary>
-            private static string DrawableName(int id) =>
-                Launcher.Head.GetTypes().Where(t => t.Name == "Drawable" && t.DeclaringType?.Name == "Resource")
-                    .SelectMany(t => t.GetFields()).FirstOrDefault(f => f.IsLiteral && Equals(f.GetRawConstantValue(), id))?.Name;
+            /// <summary>The id (in the head's Resource.Drawable) of the drawable whose file has this name.</summary>
+            private static int? DrawableId(string name) =>
+                (int?)Launcher.Head.GetTypes().Where(t => t.Name == "Drawable" && t.DeclaringType?.Name == "Resource")
+                    .SelectMany(t => t.GetFields()).FirstOrDefault(f => f.IsLiteral && f.Name == name)?.GetRawConstantValue();
 
             /// <summary>"date" for the first date picker on the page, then "date 2", "date 3"...</summary>
             private static string Numbered(string kind, ref int count) => ++count == 1 ? kind : $"{kind} {count}";

@@ -144,7 +144,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                 DefaultAnswer = poll.DefaultValue;
                 _loadedItems = poll.Items ?? new List<string>();
                 AnswerOptions = new ObservableCollection<string>(_loadedItems
-                    .Select(item => item.Split(new[] { "*!*" }, StringSplitOptions.None)[0]));
+                    .Select(ItemText));
                 IsLoaded = true;
             }
             catch (Exception ex)
@@ -223,7 +223,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                 IsBusy = true;
                 // An option left as loaded keeps its "*!*description".
                 var answerOptions = ShowAnswerOptions
-                    ? AnswerOptions.Select(option => _loadedItems.FirstOrDefault(item => item.Split(new[] { "*!*" }, StringSplitOptions.None)[0] == option) ?? option).ToList()
+                    ? AnswerOptions.Select(option => _loadedItems.FirstOrDefault(item => ItemText(item) == option) ?? option).ToList()
                     : new List<string>();
                 var questionType = QuestionType;
                 var saved = false;
@@ -349,5 +349,10 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
             ShowActionSuccessfulMessage = false;
             await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();
         }
+
+        /// <summary>
+        /// The text of a poll item, without the "*!*description" that may follow it.
+        /// </summary>
+        private static string ItemText(string item) => item.Split(new[] { "*!*" }, StringSplitOptions.None)[0];
     }
 }
