@@ -310,12 +310,12 @@ namespace FentevikApi
                 r.Store.Polls.Any(p => p.EventId == e.EventId && p.SessionId == 0 && p.PostedOn != null && !p.IsDeleted));
         }
 
-        /// <summary>Moderators get the whole event (session id 0) and every session; others none (IsUserModeratorForEvent false).</summary>
+        /// <summary>Moderators get every session, and no whole-event entry: the moderator's poll list takes only session ids above 0; others none (IsUserModeratorForEvent false).</summary>
         private static object GetAllowedSessionsForModerator(ApiRequest r)
         {
             var caller = r.Caller();
             var e = GuideEvent(r, caller);
-            return SessionSelection(r, e, caller, r.Store.Sessions.Where(s => s.EventId == e.EventId && !s.IsCancelled && IsModerator(e, caller)), IsModerator(e, caller));
+            return SessionSelection(r, e, caller, r.Store.Sessions.Where(s => s.EventId == e.EventId && !s.IsCancelled && IsModerator(e, caller)), false);
         }
 
         /// <summary>Posted polls of a session (sessionId 0: of the whole event).</summary>

@@ -93,9 +93,9 @@ namespace Fentevik.Tests.Guide.Sessions
         public void ModeratorListsDraftAndPostedPollsAndPostsADraft()
         {
             OpenEvent(Moderator, ModeratorPassword);
-            Do("tap Polls", $"7. Closing remarks and prizes");
+            Do("tap Polls", $"6. Closing remarks and prizes");
             Assert.Contains(Keynote, Screen.Text);
-            Assert.Contains($"1. {strings.AllSessions}", Screen.Text);
+            Assert.DoesNotContain(strings.AllSessions, Screen.Text);
 
             Do($"tap {CloudTalk}", $"1. {HeardPoll} | {strings.Draft} | {strings.Post}");
             Assert.Contains(Page(strings.PostPoll), Screen.Text);
