@@ -19,7 +19,7 @@ namespace Dalladex.Fentevik.Guide.Android.Helpers
         private const string ChannelName = "Event Alerts";
         private const string NotificationTitle = "Fentevik Guide";
         private const string MessageField = "message";
-        private static Context CurrentContext => Xamarin.Essentials.Platform.CurrentActivity;
+        private static Context CurrentContext => Xamarin.Essentials.Platform.CurrentActivity ?? Application.Context;
 
         // Runs when Firebase issues or rotates the token; registration is skipped unless a user is
         // signed in.
@@ -84,9 +84,9 @@ namespace Dalladex.Fentevik.Guide.Android.Helpers
                     intent.PutExtra(key, data[key]);
                 }
 
-                // Request code 0 with no update flag means later notifications may reuse an
-                // earlier PendingIntent and its extras.
-                var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Immutable);
+                // Request code 0 with the update flag means the PendingIntent carries the extras of
+                // the latest message.
+                var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
 
                 // Channels exist only from API 26 (O); older versions set sound, lights and
                 // vibration on each notification.

@@ -74,6 +74,7 @@ namespace Android.App
     public enum PendingIntentFlags
     {
         Immutable = 67108864,
+        UpdateCurrent = 134217728,
     }
 
     public sealed class PendingIntent : Java.Lang.Object
