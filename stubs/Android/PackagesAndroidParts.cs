@@ -12,6 +12,8 @@ namespace Xamarin.Essentials
         /// <summary>The activity on screen (the one that called Init).</summary>
         public static Activity CurrentActivity { get; private set; }
 
+        public static Android.Content.Context AppContext => Application.Context;
+
         public static void Init(Activity activity, Bundle bundle) => CurrentActivity = activity;
 
         /// <summary>Essentials' permission requests are answered at once by its stand-in, so no result waits here.</summary>

@@ -24,7 +24,7 @@ namespace Dalladex.Fentevik.Guide.Android.Helpers
                     fileUri = localFolder.GetLocalFolderFilePathForFile(fileName);
 
                     // The app reports failure when no installed app can handle the local file.
-                    if (!await Launcher.CanOpenAsync(fileUri))
+                    if (!CanOpenLocalFile(fileUri))
                     {
                         return false;
                     }
@@ -43,6 +43,16 @@ namespace Dalladex.Fentevik.Guide.Android.Helpers
                 ex.LogException();
                 return false;
             }
+        }
+
+        private static bool CanOpenLocalFile(string filePath)
+        {
+            var extension = System.IO.Path.GetExtension(filePath).TrimStart('.').ToLowerInvariant();
+            var mimeType = global::Android.Webkit.MimeTypeMap.Singleton.GetMimeTypeFromExtension(extension) ?? "*/*";
+            var intent = new Intent(Intent.ActionView);
+            intent.SetDataAndType(global::Android.Net.Uri.FromFile(new global::Java.IO.File(filePath)), mimeType);
+            var activities = Xamarin.Essentials.Platform.AppContext.PackageManager.QueryIntentActivities(intent, global::Android.Content.PM.PackageInfoFlags.MatchDefaultOnly);
+            return activities != null && activities.Count > 0;
         }
     }
 }

@@ -16,6 +16,8 @@ namespace Android.Content
 
         public Resources Resources => Resources.Device;
 
+        public PackageManager PackageManager => PackageManager.Device;
+
         public Permission CheckSelfPermission(string permission) =>
             GrantedPermissions.Contains(permission) ? Permission.Granted : Permission.Denied;
     }
@@ -31,12 +33,14 @@ namespace Android.Content
     public class Intent : Java.Lang.Object
     {
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
+        public const string ActionView = "android.intent.action.VIEW";
         private const string ActionChooser = "android.intent.action.CHOOSER";
 
         private readonly Dictionary<string, string> _extras = new Dictionary<string, string>();
         private string _action;
         private string _type;
         private string _component;
+        private Android.Net.Uri _data;
         private ActivityFlags _flags;
 
         public Intent() { }
@@ -48,6 +52,12 @@ namespace Android.Content
         public Intent SetType(string type) { _type = type; return this; }
 
         public Intent SetAction(string action) { _action = action; return this; }
+
+        public Intent SetDataAndType(Android.Net.Uri data, string type) { _data = data; _type = type; return this; }
+
+        internal string Action => _action;
+        internal string Type => _type;
+        internal Android.Net.Uri Data => _data;
 
         public Intent AddFlags(ActivityFlags flags) { _flags |= flags; return this; }
 
@@ -80,6 +90,26 @@ namespace Android.Content.PM
     {
         Denied = -1,
         Granted = 0,
+    }
+
+    [Flags]
+    public enum PackageInfoFlags
+    {
+        MatchDefaultOnly = 65536,
+    }
+
+    public class ResolveInfo : Java.Lang.Object { }
+
+    public class PackageManager : Java.Lang.Object
+    {
+        internal static readonly PackageManager Device = new PackageManager();
+
+        /// <summary>The phone's file viewer is the one activity here that views files: it takes a file: URI of any type MimeTypeMap knows.</summary>
+        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) =>
+            intent.Action == Intent.ActionView && intent.Data?.ToString().StartsWith("file:") == true
+                && Android.Webkit.MimeTypeMap.Singleton.HasMimeType(intent.Type)
+                ? new List<ResolveInfo> { new ResolveInfo() }
+                : new List<ResolveInfo>();
     }
 }
 

@@ -62,6 +62,8 @@ namespace Android.Net
 
         public static Uri Parse(string uri) => new Uri(uri);
 
+        public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(file.AbsolutePath).AbsoluteUri);
+
         public override string ToString() => _uri;
     }
 }

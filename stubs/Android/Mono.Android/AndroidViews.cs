@@ -216,6 +216,20 @@ namespace Android.Graphics.Drawables
 
 namespace Android.Webkit
 {
+    public class MimeTypeMap : Java.Lang.Object
+    {
+        private static readonly Dictionary<string, string> Types = new Dictionary<string, string>
+        {
+            ["pdf"] = "application/pdf", ["txt"] = "text/plain", ["png"] = "image/png", ["jpg"] = "image/jpeg", ["jpeg"] = "image/jpeg",
+        };
+
+        public static MimeTypeMap Singleton { get; } = new MimeTypeMap();
+
+        public string GetMimeTypeFromExtension(string extension) => Types.TryGetValue(extension, out var type) ? type : null;
+
+        public bool HasMimeType(string mimeType) => Types.ContainsValue(mimeType);
+    }
+
     public class WebSettings : Java.Lang.Object
     {
         public bool JavaScriptEnabled { get; set; }
