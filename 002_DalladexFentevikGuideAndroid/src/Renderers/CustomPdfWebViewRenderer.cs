@@ -36,7 +36,7 @@ namespace Dalladex.Fentevik.Guide.Android.Renderers
                 Control.Settings.AllowContentAccess = true;
                 Control.Settings.AllowFileAccess = true;
                 Control.Settings.AllowFileAccessFromFileURLs = true;
-                Control.Settings.AllowUniversalAccessFromFileURLs = true;
+                Control.Settings.AllowUniversalAccessFromFileURLs = false;
 
                 // Load Uri
                 if (!string.IsNullOrEmpty(_customPdfWebView.Uri))
