@@ -85,7 +85,7 @@ namespace Dalladex.Fentevik.Guide.Android.Renderers
             try
             {
                 // Set star value when value property changed
-                if (e.PropertyName == RatingControl.ValueProperty.PropertyName && !_isReadOnly)
+                if (e.PropertyName == RatingControl.ValueProperty.PropertyName)
                 {
                     var ratingView = sender as RatingControl;
                     if (ratingView != null)
