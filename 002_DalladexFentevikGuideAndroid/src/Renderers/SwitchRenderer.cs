@@ -36,11 +36,10 @@ namespace Dalladex.Fentevik.Guide.Android.Renderers
         {
             base.OnElementChanged(e);
 
-            // Ignore
+            // Detach from the old element
             if (e.OldElement != null)
             {
-                this.Element.Toggled -= ElementToggled;
-                return;
+                e.OldElement.Toggled -= ElementToggled;
             }
 
             if (this.Element == null)
