@@ -43,6 +43,8 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls.CheckBox
                     // Detach the previous boxes so they can no longer write into SelectedIndexes.
                     foreach (var item in control.Items)
                         item.CheckedChanged -= control.OnCheckedChanged;
+                    control.Items.Clear();
+                    control.SelectedIndexes.Clear();
 
                     // This also removes hint labels and any "other" field already added.
                     control.Children.Clear();
