@@ -24,7 +24,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls.DataFormElements
 
             var datePicker = new DatePicker
             {
-                Date = DateTime.Parse(FormElement.Value ?? FormElement.DefaultValue ?? DateTime.Now.ToString(CultureInfo.InvariantCulture)),
+                Date = DateTime.Parse(FormElement.Value ?? FormElement.DefaultValue ?? DateTime.Now.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture),
                 TextColor = (Color)Application.Current.Resources["TextColor"],
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalOptions = LayoutOptions.Start
