@@ -18,9 +18,11 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls.DataFormElements
                 return;
             }
 
-            // Resets the value to the default on every build, so an earlier answer is replaced
-            // before the group is shown.
-            FormElement.Value = FormElement.DefaultValue;
+            // Applies the default only when no answer has been stored yet.
+            if (FormElement.Value == null)
+            {
+                FormElement.Value = FormElement.DefaultValue;
+            }
 
             var bindableRadioGroup = new RadioButtonGroupControl
             {
