@@ -60,11 +60,16 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls.DataFormElements
                 {
                     Caption = FormElement.Caption,
                     CaptionForegroundColor = (Color)Application.Current.Resources["TextColor"],
-                    Checked = FormElement.DefaultValue == "Yes",
+                    Checked = string.IsNullOrEmpty(FormElement.Value) ? FormElement.DefaultValue == "Yes" : FormElement.Value == "Yes",
                     FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label))
                 };
 
                 checkBox.CheckedChanged += OnCheckedChanged;
+
+                if (string.IsNullOrEmpty(FormElement.Value) && checkBox.Checked)
+                {
+                    FormElement.Value = "Yes";
+                }
 
                 if (Device.RuntimePlatform == Device.iOS)
                 {
@@ -161,6 +166,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls.DataFormElements
                 if (e.PropertyName == nameof(FormElement.ValidationErrors))
                 {
                     ErrorLabel.Text = FormElement.ValidationErrors;
+                    ErrorLabel.IsVisible = FormElement.HasValidationErrors;
                 }
             }
             catch (System.Exception ex)
