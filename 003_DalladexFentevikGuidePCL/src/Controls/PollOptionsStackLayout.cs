@@ -42,8 +42,17 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls
     {
       try
       {
-        // Existing children are kept. Items from each newly assigned source are appended after
-        // them.
+        // Existing children are removed. Items from each newly assigned source replace them.
+        foreach (var existing in Children)
+        {
+          if (existing is PollOtherOptionGrid oldOther)
+          {
+            oldOther.OtherTextBoxFocusedEvent -= OtherTextBoxFocused;
+            oldOther.OtherTextBoxOnTextChangedEvent -= OtherTextBoxOnTextChangedEvent;
+          }
+        }
+        Children.Clear();
+
         if (ItemsSource == null)
           return;
 
