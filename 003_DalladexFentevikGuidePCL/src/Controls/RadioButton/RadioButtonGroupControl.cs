@@ -46,6 +46,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls.RadioButton
                                                                                                        // layout.
                                                                                                        foreach (var item in group.Items)
                                                                                                            item.CheckedChanged -= group.OnCheckedChanged;
+                                                                                                       group.Items.Clear();
 
                                                                                                        // This also removes any "other" stack built earlier.
                                                                                                        // HasOther therefore has to be set after
@@ -279,6 +280,13 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls.RadioButton
                                                                                                      try
                                                                                                      {
                                                                                                          if (!(bindable is RadioButtonGroupControl radioButtonGroup))
+                                                                                                             return;
+
+                                                                                                         // While "other" is selected, its own typed text is the answer and must not
+                                                                                                         // move the selection to a regular option with the same caption.
+                                                                                                         if (radioButtonGroup.HasOther && radioButtonGroup.OtherEntry != null
+                                                                                                             && radioButtonGroup.SelectedIndex == ((radioButtonGroup.ItemsSource as ICollection<string>)?.Count ?? 0)
+                                                                                                             && (string)newValue == radioButtonGroup.OtherEntry.Text)
                                                                                                              return;
 
                                                                                                          foreach (var button in radioButtonGroup.Items)
