@@ -251,7 +251,10 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             {
                 // Leaves out attendees who do not share their profile, those without an email, and
                 // the signed-in user. Reading it fetches the attendee list on first use.
-                return new List<AttendeeListItemViewModel>(AttendeeList.Where(x => x.ShareProfile && x.Email != null && x.Email != UserProfile.Email));
+                var attendees = AttendeeList;
+                if (attendees == null) return new List<AttendeeListItemViewModel>();
+                var userEmail = UserProfile?.Email;
+                return new List<AttendeeListItemViewModel>(attendees.Where(x => x.ShareProfile && x.Email != null && x.Email != userEmail));
             }
         }
 
