@@ -114,11 +114,18 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
                     url = "http://" + url;
                 }
 
-                // The Uri is built when the command runs, so a malformed url throws then, outside
-                // this method's catch.
+                // The Uri is built when the command runs, so a malformed url throws then and is
+                // caught inside the command.
                 return new Command(() =>
                 {
-                    Launcher.OpenAsync(new Uri(url));
+                    try
+                    {
+                        Launcher.OpenAsync(new Uri(url));
+                    }
+                    catch (Exception ex)
+                    {
+                        ex.LogException();
+                    }
                 });
             }
             catch (Exception ex)
