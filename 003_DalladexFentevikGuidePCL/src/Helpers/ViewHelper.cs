@@ -34,18 +34,18 @@ namespace Dalladex.Fentevik.Guide.PCL.Helpers
             {
                 if (element == null) { return default(Xamarin.Forms.Rectangle); }
 
-                // Sums X/Y and left/top margins up the parent chain; non-View parents such as
+                // Sums X/Y up the parent chain; non-View parents such as
                 // pages add nothing. Scroll offsets and transforms are not included.
-                var absoluteX = element.X + element.Margin.Left;
-                var absoluteY = element.Y + element.Margin.Top;
+                var absoluteX = element.X;
+                var absoluteY = element.Y;
                 var parent = element.Parent;
                 while (parent != null)
                 {
                     var parentView = parent as View;
                     if (parentView != null)
                     {
-                        absoluteX += parentView.X + parentView.Margin.Left;
-                        absoluteY += parentView.Y + parentView.Margin.Top;
+                        absoluteX += parentView.X;
+                        absoluteY += parentView.Y;
                     }
 
                     parent = parent.Parent;
