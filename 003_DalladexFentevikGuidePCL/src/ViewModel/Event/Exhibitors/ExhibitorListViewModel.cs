@@ -154,8 +154,10 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Exhibitors
                         // Only visible exhibitors are kept, sorted by name. Paging takes items in
                         // this order.
                         IOrderedEnumerable<EventExhibitorSummaryViewModel> exhibitorsToDisplay =
-                            SelectedEventHelper.Instance.ExhibitorList.Where(e => e.IsVisible).OrderBy(e => e.ExhibitorName);
-                        _unfilteredExhibitorList = new List<EventExhibitorSummaryViewModel>(exhibitorsToDisplay);
+                            SelectedEventHelper.Instance.ExhibitorList?.Where(e => e.IsVisible).OrderBy(e => e.ExhibitorName);
+                        _unfilteredExhibitorList = exhibitorsToDisplay == null
+                            ? null
+                            : new List<EventExhibitorSummaryViewModel>(exhibitorsToDisplay);
                     });
 
                     if (_unfilteredExhibitorList == null)
