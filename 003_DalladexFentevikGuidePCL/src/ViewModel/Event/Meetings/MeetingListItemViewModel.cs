@@ -60,9 +60,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
                 // stays null when the creator is not in the event attendee list.
                 if (!IsMeetingCreatedByCurrentUser)
                 {
-                    // MeetingUsers is dereferenced here without a null check. If it is null, the
-                    // exception is caught and the remaining fields keep their defaults.
-                    var meetingCreator = apiMeetingDetails.MeetingUsers.FirstOrDefault(m => m.IsMeetingCreator);
+                    // MeetingUsers may be null, in which case no creator is found and the
+                    // remaining fields are still set.
+                    var meetingCreator = apiMeetingDetails.MeetingUsers?.FirstOrDefault(m => m.IsMeetingCreator);
                     if (meetingCreator != null)
                     {
 #pragma warning disable 618
