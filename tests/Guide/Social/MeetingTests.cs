@@ -35,6 +35,15 @@ namespace Fentevik.Tests.Guide.Social
             Assert.Contains("Project sync | 12:00 PM - 12:30 PM | Meeting room C | Accepted", Screen.Text);
             Assert.DoesNotContain("Planning call", Screen.Text);
 
+            // A search stays applied when the list is pulled down to reload.
+            Screen.Send($"type {strings.Search} Coffee");
+            WaitUntilGone("Project sync");
+            InStore(s => Meeting("Coffee with Maria").Title = "Coffee with Maria and Ben");
+            Do("refresh", "Coffee with Maria and Ben");
+            Assert.DoesNotContain("Project sync", Screen.Text);
+            Screen.Send($"type {strings.Search} ");
+            Screen.WaitFor("Project sync");
+
             Do($"tap {strings.Ended}", "Planning call");
             Assert.DoesNotContain("Coffee with Maria", Screen.Text);
             Assert.DoesNotContain("New Meeting", Screen.Text);

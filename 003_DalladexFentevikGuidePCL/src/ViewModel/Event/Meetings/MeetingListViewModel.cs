@@ -560,9 +560,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
                         .OrderByDescending(m => m.StartDate));
                 }
 
-                //group the meeting lists
-                GroupedUpcomingMeetingList = GroupMeetings(UpcomingMeetingList);
-                GroupedPastMeetingList = GroupMeetings(PastMeetingList);
+                //filter and group the meeting lists
+                ApplyFilter();
 
                 //if showing all meetings show the past meetings first, otherwise show the upcoming meetings
                 if (MeetingListFilter == MyListFilters.All)
