@@ -148,11 +148,11 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
                 ShowActionSuccessfulMessage = true;
                 // The success message stays visible for 2 seconds before the page closes. The
                 // check skips the reset if something already hid it.
-                await Task.Delay(2000).ContinueWith(_ =>
+                await Task.Delay(2000);
+                if (ShowActionSuccessfulMessage) // Skip if already hidden
                 {
-                    if (!ShowActionSuccessfulMessage) return; // Already hidden
                     ShowActionSuccessfulMessage = false;
-                });
+                }
 
                 // Auto-close
                 await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();
@@ -293,11 +293,11 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
 
                 // Show success message
                 ShowActionSuccessfulMessage = true;
-                await Task.Delay(2000).ContinueWith(_ =>
+                await Task.Delay(2000);
+                if (ShowActionSuccessfulMessage) // Skip if already hidden
                 {
-                    if (!ShowActionSuccessfulMessage) return; // Already hidden
                     ShowActionSuccessfulMessage = false;
-                });
+                }
 
                 // Auto-close
                 await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();
