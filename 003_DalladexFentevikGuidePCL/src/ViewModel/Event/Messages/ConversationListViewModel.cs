@@ -25,6 +25,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
         private int _lastRetrievedMessageId;
         private string _mustBeRegisteredUserMessage;
         private StoppableTimer _refreshConversationListTimer;
+        private bool _pollingStoppedByPage;
         private Command _refreshCommand;
         private ICommand _showAttendeeList;
 
@@ -121,6 +122,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
         {
             try
             {
+                _pollingStoppedByPage = true;
                 _refreshConversationListTimer?.Stop();
             }
             catch (Exception e)
@@ -167,6 +169,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
             try
             {
                 IsBusy = true;
+                _pollingStoppedByPage = false;
                 MustBeRegisteredUserMessage = null;
                     
 
@@ -252,8 +255,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
                 try
                 {       
                     // Polling stops while a fetch is in flight so ticks cannot overlap. The
-                    // finally block always starts it again.
-                    StopConversationListTimer();
+                    // finally block starts it again unless the page has stopped polling.
+                    _refreshConversationListTimer?.Stop();
 
                     if (reloadList)
                     {
@@ -356,7 +359,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
             }
             finally
             {
-                RestartConversationListTimer();
+                if (!_pollingStoppedByPage)
+                    RestartConversationListTimer();
             }
         }
 
