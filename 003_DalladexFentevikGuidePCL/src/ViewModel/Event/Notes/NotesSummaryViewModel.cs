@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using MenuItem = Dalladex.Fentevik.Guide.PCL.Models.MenuItem;
 
@@ -91,7 +92,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
         #region Data Retrieval
         public void GetData()
         {
-            Device.BeginInvokeOnMainThread(() =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 try
                 {
@@ -119,7 +120,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
 
                     // On failure the rows are still built, using the counts from the previous
                     // successful call or 0.
-                    ResultCodes noteRetrievalResult = UpdateSessionList();
+                    ResultCodes noteRetrievalResult = await Task.Run(() => UpdateSessionList());
                     if (noteRetrievalResult != ResultCodes.Success)
                     {
                         GeneralErrorApiResultHandle(noteRetrievalResult);
