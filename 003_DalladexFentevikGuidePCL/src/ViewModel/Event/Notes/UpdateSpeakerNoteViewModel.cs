@@ -223,11 +223,14 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                     if (succeeded)
                         return;
 
+                    if (DataFetchResultCode == ResultCodes.Success)
+                        DataFetchResultCode = ResultCodes.GeneralError;
+
                     if (!string.IsNullOrEmpty(result.ErrorMessage)) 
                         errorMessage = result.ErrorMessage;
                 });
 
-                // A false Data with a Success code skips this branch and is handled as a success.
+                // A false Data with a Success code is recorded as a general error and enters this branch.
                 if (DataFetchResultCode != ResultCodes.Success)
                 {
                     // Messages over 40 characters go to a dialog; shorter ones show inline through
