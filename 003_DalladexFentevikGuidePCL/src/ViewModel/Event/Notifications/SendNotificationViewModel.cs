@@ -205,6 +205,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notifications
                     }
 
                     SendFailedMessage = errorMessage;
+                    RaisePropertyChange(nameof(SendFailedMessage));
                     return;
                 }
 
