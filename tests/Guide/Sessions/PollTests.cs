@@ -109,6 +109,19 @@ namespace Fentevik.Tests.Guide.Sessions
         }
 
         [Fact]
+        public void APostThatTheServerRefusesLeavesThePollADraft()
+        {
+            OpenEvent(Moderator, ModeratorPassword);
+            OpenPollsOf(CloudTalk, $"1. {HeardPoll} | {strings.Draft} | {strings.Post}");
+
+            // The moderator's password is changed on another device meanwhile.
+            InStore(s => s.FindAccount(Moderator).Password = "Changed-1");
+            Do($"pick 1 {strings.Post}", strings.PostPollConfirmationMessage);
+            Do($"answer {strings.Post}", strings.InvalidCredentialsMessage);
+            Assert.Null(PollAsked(HeardPoll).PostedOn);
+        }
+
+        [Fact]
         public void ModeratorCreatesEditsPostsAndDeletesDraftPolls()
         {
             OpenEvent(Moderator, ModeratorPassword);

@@ -321,7 +321,10 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                     }
 
                     if (apiResult.ResultCode != ResultCodes.Success)
+                    {
                         errorMessage = strings.InvalidCredentialsMessage;
+                        return;
+                    }
 
                     // Every branch either marks the poll as posted or sets a message, so the
                     // message is only replaced by the fallback if it was left empty.
