@@ -256,6 +256,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 
                     ResponsesCountMessage = string.Format(strings.ResponsesCount, pollDetailModel.ResponsesCount.ToString());
 
+                    PollOptions.Clear();
+
                     // The index counts only the items from the server list. SingleCheckbox sets its own
                     // indexes of 0 and 1 and never adds server items, so an "Other" entry after
                     // SingleCheckbox would start at 0.
@@ -275,10 +277,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                             var yesChecked = DefaultValue == "Yes";
                             var noChecked = DefaultValue == "No";
 
-                            // PollOptions is appended to and never cleared or replaced. Calling
-                            // GetData again adds a second set of choices, and because the list
-                            // instance does not change, no PollOptions change notification is
-                            // raised.
+                            // PollOptions is cleared at the start of each load and then appended
+                            // to, never replaced. Because the list instance does not change, no
+                            // PollOptions change notification is raised.
                             PollOptions.Add(new PollOptionModel()
                             {
                                 IsSelected = yesChecked,
