@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using Dalladex.Fentevik.Api.Models.Guide;
 using Xamarin.Forms;
 using System.Timers;
@@ -125,12 +126,12 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 
         private void GetPollResults()
         {
-            Device.BeginInvokeOnMainThread(() =>
+            Task.Run(() =>
             {
                 try
                 {
-                    // This call runs synchronously on the main thread, so the UI waits for the
-                    // whole request.
+                    // This call runs synchronously on a background thread, so the UI does not
+                    // wait for the request.
                     var result = GuideApiClient.GetPollResponsesCounts(PollId);
                     // On a connection failure the previous counts stay on screen, and the finally
                     // block still restarts the timer so polling carries on.
@@ -147,10 +148,13 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                         return;
                     }
 
-                    ResponsesCount = pollResponses.TotalCountOfAllResponses;
-                    PollResponses = pollResponses.ResponsesCounts;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        ResponsesCount = pollResponses.TotalCountOfAllResponses;
+                        PollResponses = pollResponses.ResponsesCounts;
 
-                    DisplayPollResults();
+                        DisplayPollResults();
+                    });
                 }
                 catch (Exception ex)
                 {
@@ -161,7 +165,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                     // The Elapsed handler stops the timer before each fetch and the timer is
                     // restarted here, so fetches never overlap. If StopTimer has set the timer to
                     // null, the chain ends.
-                    RefreshTimer?.Start();
+                    Device.BeginInvokeOnMainThread(() => RefreshTimer?.Start());
                 }
             });
         }
