@@ -194,6 +194,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                         DataFetchResultCode = result.ResultCode;
 
                         if (success) return;
+                        if (DataFetchResultCode == ResultCodes.Success) DataFetchResultCode = ResultCodes.GeneralError;
                         if (!string.IsNullOrEmpty(result.ErrorMessage))
                         {
                             errorMessage = result.ErrorMessage;
