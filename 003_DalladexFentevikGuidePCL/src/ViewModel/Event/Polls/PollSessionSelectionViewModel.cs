@@ -6,6 +6,7 @@ using Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Sessions;
 using Dalladex.Fentevik.Guide.PCL.ViewModel.Shared;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
@@ -92,7 +93,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 
 		public void GetData()
 		{
-			Device.BeginInvokeOnMainThread(() => {
+			Device.BeginInvokeOnMainThread(async () => {
 				try
 				{
 					IsBusy = true;
@@ -107,9 +108,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 					}
 
 					ShowMustBeRegisteredUserMessage = false;
-					// The session list call runs on the UI thread here, unlike the poll list fetch
+					// The session list call runs off the UI thread here, like the poll list fetch
 					// which uses Task.Run.
-					var resultCode = UpdateSessionList();
+					var resultCode = await Task.Run(() => UpdateSessionList());
 					if (resultCode != ResultCodes.Success) GeneralErrorApiResultHandle(resultCode);
 					// Checked after a failed result too, so an error also shows the "no active
 					// polls" text beside the general error handling.
@@ -179,7 +180,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
 				// first.
 				var items = new ObservableCollection<SessionListItemViewModel>(allowedSessionItems.OrderBy(x => x.StartDateInEventTimeZone)
 																				.ThenByDescending(x => x.EndDateInEventTimeZone));
-				SessionList.AddRange(items);
+				SessionList = items;
 				return apiResult.ResultCode;
 			}
 			catch (Exception ex)
