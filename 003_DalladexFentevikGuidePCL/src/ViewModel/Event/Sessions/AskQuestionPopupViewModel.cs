@@ -123,12 +123,12 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Sessions
                     IsBusy = false;
                     ShowActionSuccessfulMessage = true;
 
-                    // The continuation runs on a thread-pool thread, so ClosePopup handlers are
-                    // not invoked on the main thread.
+                    // The continuation is scheduled on the main thread's context, so ClosePopup
+                    // handlers are invoked on the main thread.
                     await Task.Delay(2000).ContinueWith(_ =>
                     {
                         ClosePopup?.Invoke();
-                    });
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
                 }
                 catch (Exception ex)
                 {
