@@ -311,7 +311,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Speakers
 
 				// Search is a case-insensitive substring match on the name, done by lower-casing
 				// both sides.
-				List<EventSpeakerSummaryViewModel> filteredSpeakerList = string.IsNullOrEmpty(FilterText) ? new List<EventSpeakerSummaryViewModel>(_unfilteredSpeakerList) : new List<EventSpeakerSummaryViewModel>(_unfilteredSpeakerList.Where(x => x.Name.ToLower().Contains(FilterText.ToLower())));
+				List<EventSpeakerSummaryViewModel> filteredSpeakerList = string.IsNullOrEmpty(FilterText) ? new List<EventSpeakerSummaryViewModel>(_unfilteredSpeakerList) : new List<EventSpeakerSummaryViewModel>(_unfilteredSpeakerList.Where(x => (x.Name ?? string.Empty).ToLower().Contains(FilterText.ToLower())));
 				if (IsFavoriteFilterApplied)
 				{
 					filteredSpeakerList = filteredSpeakerList.Where(e => e.IsFavorite).ToList();
