@@ -224,6 +224,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Surveys
                     // await, so the value is already set when it is checked here.
                     if (DataFetchResultCode != ResultCodes.Success)
                     {
+                        IsBusy = false;
                         if (string.IsNullOrEmpty(errorMessage))
                             GeneralErrorApiResultHandle(DataFetchResultCode);
                         else
