@@ -88,9 +88,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.SearchEvents
                         this.EventFetchFailed = true;
                         this.EventList = new ObservableCollection<EventListItemModel>();
 
-                        // The error is reported with EventListHelper's last result code, not this
-                        // call's ResultCode.
-                        this.GeneralErrorApiResultHandle(EventListHelper.Instance.LastFetchResultCode, "");
+                        // The error is reported with this call's ResultCode, or GeneralError when
+                        // no result came back.
+                        this.GeneralErrorApiResultHandle(eventListApiResult != null ? eventListApiResult.ResultCode : ResultCodes.GeneralError, "");
 
                         return;
                     }
