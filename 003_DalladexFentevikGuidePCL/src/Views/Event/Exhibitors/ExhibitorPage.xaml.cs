@@ -207,6 +207,10 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Exhibitors
             catch (Exception exception)
             {
                 exception.LogException();
+                if (_viewModel != null)
+                {
+                    _viewModel.IsBusy = false;
+                }
             }
         }
     }
