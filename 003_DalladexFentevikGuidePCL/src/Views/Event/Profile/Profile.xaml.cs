@@ -46,45 +46,18 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Profile
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var action = await DisplayActionSheet(strings.ChangeProfilePic, strings.Cancel, null,
-                        strings.ChooseFromLibrary, strings.TakePhoto, strings.RemovePhoto);
-
-                    // Initialize runs after the sheet returns, including when Cancel is chosen.
-                    await CrossMedia.Current.Initialize();
-
-                    if (action == strings.ChooseFromLibrary)
+                    try
                     {
-                        var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions()
-                        {
-                            PhotoSize = PhotoSize.Small,
-                            CompressionQuality = 70,
-                            SaveMetaData = false
-                        });
+                        var action = await DisplayActionSheet(strings.ChangeProfilePic, strings.Cancel, null,
+                            strings.ChooseFromLibrary, strings.TakePhoto, strings.RemovePhoto);
 
-                        if (file != null)
-                        {
-                            // The preview reads from the picked file again on each stream request,
-                            // while the bytes for the view model are read once from the same path.
-                            ProfilePicImageView.Source = ImageSource.FromStream(() => file.GetStream());
-                            _viewModel.UpdateProfileImage(System.IO.File.ReadAllBytes(file.Path));
-                        }
-                    }
-                    else if (action == strings.TakePhoto)
-                    {
-                        // Shows an alert instead of opening the camera when the device has none or
-                        // can't take photos.
-                        if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
-                        {
-                            await DisplayAlert(strings.NoCamera, strings.NoCameraAvailable, strings.Ok.ToUpper());
-                            return;
-                        }
+                        // Initialize runs after the sheet returns, including when Cancel is chosen.
+                        await CrossMedia.Current.Initialize();
 
-                        if (CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakePhotoSupported)
+                        if (action == strings.ChooseFromLibrary)
                         {
-                            var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+                            var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions()
                             {
-                                AllowCropping = false,
-                                DefaultCamera = CameraDevice.Front,
                                 PhotoSize = PhotoSize.Small,
                                 CompressionQuality = 70,
                                 SaveMetaData = false
@@ -92,16 +65,50 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Profile
 
                             if (file != null)
                             {
+                                // The preview reads from the picked file again on each stream request,
+                                // while the bytes for the view model are read once from the same path.
                                 ProfilePicImageView.Source = ImageSource.FromStream(() => file.GetStream());
                                 _viewModel.UpdateProfileImage(System.IO.File.ReadAllBytes(file.Path));
                             }
+                        }
+                        else if (action == strings.TakePhoto)
+                        {
+                            // Shows an alert instead of opening the camera when the device has none or
+                            // can't take photos.
+                            if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
+                            {
+                                await DisplayAlert(strings.NoCamera, strings.NoCameraAvailable, strings.Ok.ToUpper());
+                                return;
+                            }
+
+                            if (CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakePhotoSupported)
+                            {
+                                var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+                                {
+                                    AllowCropping = false,
+                                    DefaultCamera = CameraDevice.Front,
+                                    PhotoSize = PhotoSize.Small,
+                                    CompressionQuality = 70,
+                                    SaveMetaData = false
+                                });
+
+                                if (file != null)
+                                {
+                                    ProfilePicImageView.Source = ImageSource.FromStream(() => file.GetStream());
+                                    _viewModel.UpdateProfileImage(System.IO.File.ReadAllBytes(file.Path));
+                                }
+                            } 
                         } 
-                    } 
-                    else if(action == strings.RemovePhoto)
+                        else if(action == strings.RemovePhoto)
+                        {
+                            // Null means no photo; the preview is not cleared here, so its update
+                            // depends on the view model.
+                            _viewModel.UpdateProfileImage(null);
+                        }
+                    }
+                    catch (Exception ex)
                     {
-                        // Null means no photo; the preview is not cleared here, so its update
-                        // depends on the view model.
-                        _viewModel.UpdateProfileImage(null);
+                        ex.LogException();
                     }
                 });
             }
