@@ -12,6 +12,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Shared
     public partial class ViewPdfPage : BaseContentPage
     {
         private readonly ViewDocumentViewModel _viewModel;
+        private CustomPdfWebView _pdfWebView;
         
         public ViewPdfPage(DocumentModel documentModel)
         {
@@ -47,14 +48,14 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Shared
             }
         }
         /// <summary>
-        /// Runs on every appearance, so each return to this page loads the document again and adds
-        /// another web view to the grid.
+        /// Runs on every appearance, but loads the document and adds the web view to the grid only
+        /// until a viewer has been shown.
         /// </summary>
         protected override async void OnAppearing()
         {
             try
             {
-                if (_viewModel == null)
+                if (_viewModel == null || _pdfWebView != null)
                 {
                     return;
                 }
@@ -72,6 +73,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Shared
                 var pdfWebView = new CustomPdfWebView{ Uri = _viewModel.DocumentLocalUri};
                 Grid.SetRow(pdfWebView ,0);
                 MainGrid.Children.Add(pdfWebView);
+                _pdfWebView = pdfWebView;
             }
             catch (Exception e)
             {
