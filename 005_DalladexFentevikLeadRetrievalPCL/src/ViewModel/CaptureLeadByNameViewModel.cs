@@ -366,14 +366,14 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.ViewModel
                 ShowIndicator = false;
                 ShowCaptureSuccessfulMessage = true;
                 // countdown to dismiss success message
-                await Task.Delay(10000).ContinueWith(_ =>
+                await Task.Delay(10000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
                 {
                     // If the user already closed the note or opened the details, the filter the
                     // user may have typed since is left alone.
                     if (!ShowCaptureSuccessfulMessage) return;
                     FilterText = string.Empty;
                     ShowCaptureSuccessfulMessage = false;
-                });
+                }));
             }
             catch (Exception ex)
             {
