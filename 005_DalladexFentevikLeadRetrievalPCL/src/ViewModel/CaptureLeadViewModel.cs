@@ -299,13 +299,13 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.ViewModel
                 // Auto-dismisses the success message after 10 000 ms (10 s). If the user already
                 // closed it, FilterText is left alone.
                 await System.Threading.Tasks.Task.Delay(10000)
-                    .ContinueWith(_ =>
+                    .ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
                     {
                         if (!ShowCaptureSuccessfulMessage) return;
 
                         FilterText = string.Empty;
                         ShowCaptureSuccessfulMessage = false;
-                    });
+                    }));
             }
             catch (Exception ex)
             {
