@@ -37,7 +37,6 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.Views
 
                 _viewModel = new LeadDetailsViewModel(leadDetails);
                 _viewModel.ShowErrorMessageEvent += OnShowErrorMessage;
-                ClearFilterText += OnClearFilterText;
                 BindingContext = _viewModel;
                 // Reads the fields through _viewModel, so this call must stay after the view model
                 // is created.
