@@ -124,7 +124,12 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.AttendeeList
                         _numListItemsLoaded = 0;
                         // Only attendees who share their profile and whose registration type is
                         // listed are kept, sorted by the same key order as GroupLabel.
-                        var query = SelectedEventHelper.Instance.AttendeeList.Where(m => m.ShareProfile && m.RegistrationTypeIncludedInAttendeeList);
+                        var query = SelectedEventHelper.Instance.AttendeeList?.Where(m => m.ShareProfile && m.RegistrationTypeIncludedInAttendeeList);
+                        if (query == null)
+                        {
+                            UnfilteredSortedAttendeeList = null;
+                            return;
+                        }
                         query = SelectedEventHelper.Instance.EventInfo.SortAttendeesByFirstNameLastName
                     ? query.OrderBy(a => a.FirstName).ThenBy(a => a.LastName)
                     : query.OrderBy(a => a.LastName).ThenBy(a => a.FirstName);

@@ -129,7 +129,12 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Shared
                         // Only attendees who share their profile and whose registration type is
                         // included are listed.
                         var attendeeListItemsWithPublicProfiles = SelectedEventHelper.Instance.AttendeeList
-                            .Where(m => m.ShareProfile && m.RegistrationTypeIncludedInAttendeeList);
+                            ?.Where(m => m.ShareProfile && m.RegistrationTypeIncludedInAttendeeList);
+                        if (attendeeListItemsWithPublicProfiles == null)
+                        {
+                            _unfilteredSortedAttendeeList = null;
+                            return;
+                        }
 
                         var unfilteredSortedAttendeeList = SelectedEventHelper.Instance.EventInfo
                             .SortAttendeesByFirstNameLastName
@@ -144,8 +149,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Shared
                         AttendeesWithPublicProfilesCount = _unfilteredSortedAttendeeList.Count;
                     });
 
-                    // The list is assigned inside the background task, so this check only matters
-                    // when that task threw before the assignment.
+                    // The list stays null when the attendee list could not be fetched.
                     if (_unfilteredSortedAttendeeList == null)
                     {
                         _unfilteredSortedAttendeeList = new ObservableCollection<AttendeeListItemViewModel>();

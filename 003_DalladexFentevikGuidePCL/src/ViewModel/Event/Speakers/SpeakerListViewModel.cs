@@ -143,8 +143,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Speakers
 
 					await Task.Run(() =>
 					{
-						var eventSpeakerList = SelectedEventHelper.Instance.SpeakerList.Where(e => e.IsVisible).OrderBy(e => e.Name);
-						_unfilteredSpeakerList = new List<EventSpeakerSummaryViewModel>(eventSpeakerList);
+						var eventSpeakerList = SelectedEventHelper.Instance.SpeakerList?.Where(e => e.IsVisible).OrderBy(e => e.Name);
+						_unfilteredSpeakerList = eventSpeakerList == null ? null : new List<EventSpeakerSummaryViewModel>(eventSpeakerList);
 					});
 
 					if (_unfilteredSpeakerList == null)
