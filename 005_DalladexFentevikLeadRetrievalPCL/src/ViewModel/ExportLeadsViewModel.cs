@@ -84,13 +84,13 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.ViewModel
 					ShowActionSuccessfulMessage = true;
 					// The success message is cleared after two seconds unless something already
 					// cleared it. The page is popped only after this wait.
-					await Task.Delay(2000).ContinueWith(_ =>
+					await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
 					{
 						if (!ShowActionSuccessfulMessage)
                             return;
 
 						ShowActionSuccessfulMessage = false;
-					});
+					}));
 
 					// If MainPage is not a FlyoutPage this cast throws, and the catch block logs
 					// it.

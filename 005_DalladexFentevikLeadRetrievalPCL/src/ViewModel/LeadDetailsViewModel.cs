@@ -154,13 +154,13 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.ViewModel
                 ActionSuccessfulMessage = strings.LeadDeleted;
 
                 // The success message shows for up to two seconds before going to the home page.
-                await Task.Delay(2000).ContinueWith(_ =>
+                await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
                 {
                     if (!ShowActionSuccessfulMessage)
                         return;
 
                     ShowActionSuccessfulMessage = false;
-                });
+                }));
 
                 NavigationService.GoToHomePage(false);
             }
@@ -216,13 +216,13 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.ViewModel
                 ShowActionSuccessfulMessage = true;
                 ActionSuccessfulMessage = strings.RecordSaved;
 
-                await Task.Delay(2000).ContinueWith(_ =>
+                await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
                 {
                     if (!ShowActionSuccessfulMessage)
                         return;
 
                     ShowActionSuccessfulMessage = false;
-                });
+                }));
 
                 // The cached lead list is reloaded before returning, so the list page shows the
                 // new rating and notes.

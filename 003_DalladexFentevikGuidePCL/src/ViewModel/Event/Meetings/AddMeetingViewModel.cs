@@ -279,13 +279,13 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
                     // The success message stays up for 2000 ms before the page is popped. The
                     // check avoids clearing the flag if something else has already reset it.
                     await Task.Delay(2000).
-                        ContinueWith(_ =>
+                        ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
                         {
                             if (ShowActionSuccessfulMessage)
                             {
                                 ShowActionSuccessfulMessage = false;
                             }
-                        });
+                        }));
 
                     await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();
                 }

@@ -181,13 +181,13 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
                     IsBusy = false;
                     
                     await Task.Delay(2000).
-                        ContinueWith(_ =>
+                        ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
                         {
                             if (ShowActionSuccessfulMessage)
                             {
                                 ShowActionSuccessfulMessage = false;
                             }
-                        });
+                        }));
 
                     await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();
                 }
@@ -228,13 +228,13 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Meetings
                     IsBusy = false;
 
                     await Task.Delay(2000).
-                        ContinueWith(_ =>
+                        ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
                         {
                             if (ShowActionSuccessfulMessage)
                             {
                                 ShowActionSuccessfulMessage = false;
                             }
-                        });
+                        }));
 
                     await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();
                 }

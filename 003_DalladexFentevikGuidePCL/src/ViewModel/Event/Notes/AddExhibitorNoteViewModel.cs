@@ -187,7 +187,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 IsBusy = false;
                 ShowActionSuccessfulMessage = true;
                 // The banner shows for two seconds before the page is popped.
-                await Task.Delay(2000).ContinueWith(_ => { ShowActionSuccessfulMessage = false; });
+                await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() => { ShowActionSuccessfulMessage = false; }));
                 await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();
             }
             catch (Exception ex)

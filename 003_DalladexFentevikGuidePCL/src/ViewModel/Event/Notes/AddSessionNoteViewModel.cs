@@ -177,7 +177,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 IsBusy = false;
                 ShowActionSuccessfulMessage = true;
                 // The banner stays for two seconds, then the page is popped.
-                await Task.Delay(2000).ContinueWith(_ => { ShowActionSuccessfulMessage = false; });
+                await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() => { ShowActionSuccessfulMessage = false; }));
                 await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();
             }
             catch (Exception ex)

@@ -177,7 +177,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                 IsBusy = false;
                 ShowActionSuccessfulMessage = true;
                 // The banner shows for two seconds before navigating back.
-                await Task.Delay(2000).ContinueWith(_ => { ShowActionSuccessfulMessage = false; });
+                await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() => { ShowActionSuccessfulMessage = false; }));
                 await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();
             }
             catch (Exception ex)

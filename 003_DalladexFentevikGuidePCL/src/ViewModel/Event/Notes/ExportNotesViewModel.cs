@@ -138,7 +138,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
 
                     // Keeps the success message up for 2 seconds before the page is popped. The
                     // check lets something else clear the message first without being overridden.
-                    await Task.Delay(2000).ContinueWith(_ =>
+                    await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
                     {
                         if (!ShowActionSuccessfulMessage)
                         {
@@ -146,7 +146,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                         }
 
                         ShowActionSuccessfulMessage = false;
-                    });
+                    }));
                     // Assumes the main page is a FlyoutPage; any other type throws here, which the
                     // catch logs.
                     await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();

@@ -252,7 +252,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
 
                     // The message stays for 2 seconds; the continuation may set the flag off the
                     // main thread.
-                    await Task.Delay(2000).ContinueWith(_ => ShowActionSuccessfulMessage = false);
+                    await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() => ShowActionSuccessfulMessage = false));
 
                     // Assumes the main page is a FlyoutPage; any other page type throws here and
                     // is only logged.

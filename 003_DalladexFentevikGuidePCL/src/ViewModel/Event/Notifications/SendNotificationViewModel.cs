@@ -215,7 +215,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notifications
                 ShowActionSuccessfulMessage = true;
                 // The banner is cleared after two seconds on a continuation thread, and only then
                 // is the page popped.
-                await Task.Delay(2000).ContinueWith(_ => { ShowActionSuccessfulMessage = false; });
+                await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() => { ShowActionSuccessfulMessage = false; }));
                 // Assumes the main page is a FlyoutPage; any other root makes the cast throw,
                 // which is caught and logged.
                 await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();

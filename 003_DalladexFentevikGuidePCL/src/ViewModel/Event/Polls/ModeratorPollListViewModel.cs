@@ -359,7 +359,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                 ShowActionSuccessfulMessage = true;
                 // The success banner stays up for 2000 ms (2 seconds), and the list reloads only
                 // after it is hidden.
-                await Task.Delay(2000).ContinueWith(_ => ShowActionSuccessfulMessage = false);
+                await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() => ShowActionSuccessfulMessage = false));
                 GetData();
             }
             catch (Exception e)

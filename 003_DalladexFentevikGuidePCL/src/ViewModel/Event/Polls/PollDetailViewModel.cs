@@ -227,10 +227,10 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                     ShowActionSuccessfulMessage = true;
 
                     // Keeps the success banner visible for 2 seconds, then leaves the page.
-                    await Task.Delay(2000).ContinueWith(task =>
+                    await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
                     {
                         ShowActionSuccessfulMessage = false;
-                    });
+                    }));
 
                     // Assumes the main page is a FlyoutPage and that this page is on top of its
                     // Detail navigation stack.

@@ -249,7 +249,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Surveys
                     ShowActionSuccessfulMessage = true;
                     // The success notice stays up for about two seconds and is hidden before the
                     // page is popped, so the user sees it before navigating back.
-                    await Task.Delay(2000).ContinueWith(_ => { ShowActionSuccessfulMessage = false; });
+                    await Task.Delay(2000).ContinueWith(_ => Device.BeginInvokeOnMainThread(() => { ShowActionSuccessfulMessage = false; }));
                     // This assumes MainPage is a FlyoutPage; any other root page makes the cast
                     // throw, and the catch below only logs it.
                     await ((FlyoutPage)Application.Current.MainPage).Detail.Navigation.PopAsync();
