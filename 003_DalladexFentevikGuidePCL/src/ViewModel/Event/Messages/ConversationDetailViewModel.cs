@@ -27,6 +27,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
         private string _recipientName;
         private int? _lastMessageId;
         private StoppableTimer _refreshMessagesTimer;
+        private bool _pollingStopped;
 
         public delegate void ConversationChangedEventHandler();
         public delegate void NewMessageAddedToConversationEventHandler();
@@ -124,6 +125,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
         {
             try
             {
+                _pollingStopped = true;
                 _refreshMessagesTimer?.Stop();
             }
             catch (Exception ex)
@@ -213,7 +215,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
             }
             finally
             {
-                RestartTimer();
+                if (!_pollingStopped)
+                    RestartTimer();
             }
         }
 
@@ -224,6 +227,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Messages
         {
             try
             {
+                _pollingStopped = false;
                 _refreshMessagesTimer?.Stop();
                 if (_refreshMessagesTimer == null)
                 {
