@@ -143,10 +143,16 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                     var success = apiCommandResult.Data;
 
                     DataFetchResultCode = apiCommandResult.ResultCode;
-                    // Data marks success; the branch below still follows the result code.
+                    // Success comes from Data, not the result code; a false flag with a successful
+                    // code is reported as a general error below.
                     if (success)
                     {
                         return;
+                    }
+
+                    if (DataFetchResultCode == ResultCodes.Success)
+                    {
+                        DataFetchResultCode = ResultCodes.GeneralError;
                     }
 
                     if (!string.IsNullOrEmpty(apiCommandResult.ErrorMessage))
