@@ -213,8 +213,10 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Surveys
                         var success = result.Data;
                         DataFetchResultCode = result.ResultCode;
                         // On success errorMessage stays empty, and the check after the Task.Run
-                        // relies on DataFetchResultCode alone.
+                        // relies on DataFetchResultCode alone; a false flag with a successful code
+                        // is reported as a general error.
                         if (success) return;
+                        if (DataFetchResultCode == ResultCodes.Success) DataFetchResultCode = ResultCodes.GeneralError;
 
                         if (!string.IsNullOrEmpty(result.ErrorMessage))
                             errorMessage = result.ErrorMessage;
