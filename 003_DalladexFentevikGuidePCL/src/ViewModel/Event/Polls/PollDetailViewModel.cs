@@ -287,6 +287,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                     HasRespondedMessage = HasResponded && pollDetail.ResponseDate != null ? string.Format(LocalizedResources.strings.Responded, pollDetail.ResponseDate?.ToLocalTime().ToString("MMM dd, yyyy hh:mm tt", LocalizedResources.strings.Culture)) : null;
                     var response = pollDetail.Response;
                     var listOfCbSelections = new List<bool>();
+                    PollOptions.Clear();
                     switch (QuestionType)
                     {
                         case QuestionType.SingleCheckbox:
@@ -298,8 +299,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                             // exists, the default value preselects Yes or No.
                             var yesSelected = (pollDetail.HasResponded && response == "Yes") || (!pollDetail.HasResponded && DefaultValue == "Yes");
                             var noSelected = (pollDetail.HasResponded && response == "No") || (!pollDetail.HasResponded && DefaultValue == "No");
-                            // PollOptions is only ever added to, so calling GetData again on the
-                            // same instance adds duplicate options.
+                            // PollOptions is cleared at the start of each load and then added to.
                             PollOptions.Add(new PollOptionModel { IsSelected = yesSelected, SelectionImageName = yesSelected ? CheckedImage : UnCheckedImage, ListItemText = LocalizedResources.strings.Yes, Index = 0, IsMultiSelect = false });
                             PollOptions.Add(new PollOptionModel { IsSelected = noSelected, SelectionImageName = noSelected ? CheckedImage : UnCheckedImage, ListItemText = LocalizedResources.strings.No, Index = 1, IsMultiSelect = false });
                             break;
