@@ -29,9 +29,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls.DataFormElements
                 dropDownList.Items.Add(item);
             }
 
-            // Preselects the item equal to the default value; with no match nothing is selected
-            // and the value is left unchanged.
-            var selectedIndex = FormElement.Items.FindIndex(x => x == FormElement.DefaultValue);
+            // Preselects the item equal to the stored answer, else the default value; with no match
+            // nothing is selected and the value is left unchanged.
+            var selectedIndex = FormElement.Items.FindIndex(x => x == (FormElement.Value ?? FormElement.DefaultValue));
 
             if (selectedIndex > -1)
             {

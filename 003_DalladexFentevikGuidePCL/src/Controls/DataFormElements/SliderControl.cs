@@ -44,7 +44,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls.DataFormElements
                     MinimumWidthRequest = 150,
                     Maximum = this.FormElement.MaxValue,
                     Minimum = this.FormElement.MinValue,
-                    Value = this.FormElement.DefaultValue,
+                    Value = double.TryParse(this.FormElement.Value, out var answer) ? answer : this.FormElement.DefaultValue,
                     MinimumTrackColor = (Color)(Application.Current.Resources["SliderStartColor"]),
                     MaximumTrackColor = (Color)(Application.Current.Resources["SliderEndColor"]),
                 };
