@@ -29,7 +29,7 @@ namespace Dalladex.Fentevik.Guide.Android.Renderers
         /// <summary>
         /// To store filled/Unfilled Stars array.
         /// </summary>
-        private readonly Dictionary<int, bool> _startState;
+        private readonly Dictionary<int, bool> _starState;
 
         /// <summary>
         /// Declare number of stars.
@@ -42,7 +42,7 @@ namespace Dalladex.Fentevik.Guide.Android.Renderers
         /// <param name="context">Context.</param>
         public RatingRenderer(Context context) : base(context)
         {
-            _startState = new Dictionary<int, bool>();
+            _starState = new Dictionary<int, bool>();
         }
 
         #endregion
@@ -126,8 +126,8 @@ namespace Dalladex.Fentevik.Guide.Android.Renderers
                 for (var i = 0; i < _noOfStars; i++)
                 {
                     var isFilled = i < Element.Value;
-                    var startImage = GetStarIcon(i, isFilled);
-                    Control.AddView(startImage, i);
+                    var starImage = GetStarIcon(i, isFilled);
+                    Control.AddView(starImage, i);
                 }
             }
             catch (Exception exc)
@@ -147,7 +147,7 @@ namespace Dalladex.Fentevik.Guide.Android.Renderers
                     return;
                 }
 
-                if (_startState[tag])
+                if (_starState[tag])
                 {
                     UnFillStars(tag);
                 }
@@ -168,7 +168,7 @@ namespace Dalladex.Fentevik.Guide.Android.Renderers
             {
                 for (var i = 0; i <= tag; i++)
                 {
-                    if (_startState[i] == false)
+                    if (_starState[i] == false)
                     {
                         var filledStar = GetStarIcon(i, true);
                         Control.GetChildAt(i).RemoveFromParent();
@@ -188,7 +188,7 @@ namespace Dalladex.Fentevik.Guide.Android.Renderers
             {
                 for (var i = _noOfStars - 1; i > tag; i--)
                 {
-                    if (_startState[i] == true)
+                    if (_starState[i] == true)
                     {
                         var unFilledStar = GetStarIcon(i, false);
                         Control.GetChildAt(i).RemoveFromParent();
@@ -212,12 +212,12 @@ namespace Dalladex.Fentevik.Guide.Android.Renderers
         {
             try
             {
-                var startImage = new ImageView(Context);
-                startImage.SetImageResource(isFilled ? Resource.Drawable.yellowstar : Resource.Drawable.star);
-                _startState[tag] = isFilled;
-                startImage.Tag = tag;
-                startImage.Click += OnStarImageViewOnClick;
-                return startImage;
+                var starImage = new ImageView(Context);
+                starImage.SetImageResource(isFilled ? Resource.Drawable.yellowstar : Resource.Drawable.star);
+                _starState[tag] = isFilled;
+                starImage.Tag = tag;
+                starImage.Click += OnStarImageViewOnClick;
+                return starImage;
             }
             catch (Exception exception)
             {

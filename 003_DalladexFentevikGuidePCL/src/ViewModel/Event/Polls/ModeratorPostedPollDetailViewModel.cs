@@ -332,12 +332,12 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Polls
                                 // equals the text exactly. For multiple choice DefaultValue is
                                 // never set here, so it keeps whatever value an earlier SingleCheckbox or
                                 // Radiobutton load left, or null on a first load.
-                                var isSeclected = !string.IsNullOrEmpty(DefaultValue) && DefaultValue == text;
+                                var isSelected = !string.IsNullOrEmpty(DefaultValue) && DefaultValue == text;
 
                                 PollOptions.Add(new PollOptionModel()
                                 {
-                                    IsSelected = isSeclected,
-                                    SelectionImageName = isSeclected ? CheckedImage : UnCheckedImage,
+                                    IsSelected = isSelected,
+                                    SelectionImageName = isSelected ? CheckedImage : UnCheckedImage,
                                     ListItemText = text,
                                     ListItemDescription = description,
                                     IsMultiSelect = isMultiSelect,

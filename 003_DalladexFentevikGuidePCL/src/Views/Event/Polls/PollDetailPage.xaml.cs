@@ -128,7 +128,7 @@ namespace Dalladex.Fentevik.Guide.PCL.Views.Event.Polls
 
         /// <summary>
         /// Focusing the free-text "other" entry selects only the other option and clears every
-        /// other choice, in single and multiple choice alike.
+        /// other choice. Only a single choice poll's "other" entry raises it.
         /// </summary>
         private void PollResponsesStackLayoutOnOtherOptionFocusedEvent(object sender, FocusEventArgs args)
         {
