@@ -76,8 +76,12 @@ namespace FentevikApi
 
         private static object Register(ApiRequest r)
         {
-            var email = RequiredEmail(r);
-            var password = r.Text("password");
+            // The app sends the new account's credentials in the body, not the URL.
+            var credentials = r.BodyAs<CredentialsModel>();
+            var email = credentials?.Email?.Trim();
+            if (string.IsNullOrEmpty(email))
+                throw new ApiError(ResultCodes.InvalidParameter, "An email address is required.");
+            var password = credentials.Password;
             if (string.IsNullOrEmpty(password))
                 throw new ApiError(ResultCodes.InvalidParameter, "A password is required.");
             if (r.Store.FindAccount(email) != null)

@@ -144,16 +144,12 @@ namespace Dalladex.Fentevik.LeadRetrieval.PCL.Helpers
                 return null;
             }
 
-            var queryStringParams = new List<KeyValuePair<string, string>>
-            {
-                new KeyValuePair<string, string>("email", email),
-                new KeyValuePair<string, string>("password", password)
-            };
+            var jsonPostData = JsonConvert.SerializeObject(new CredentialsModel(email, password));
 
             // Need to do .Result because this function isn't async (setting it to async would mean that all calling
             // functions would also need to be async, the calls would function the same regardless of whether they
             // are deemed "async" function calls
-            return ExecuteApiCall<bool>("Register", false, null, queryStringParams).Result;
+            return ExecuteApiCall<bool>("Register", false, jsonPostData).Result;
         }
         #endregion
 

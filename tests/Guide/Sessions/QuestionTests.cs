@@ -45,6 +45,14 @@ namespace Fentevik.Tests.Guide.Sessions
             Do("tap Q&A", strings.CannotAskQuestionTitle);
             Assert.Contains(strings.QAndANotOpen, Screen.Text);
             Assert.DoesNotContain(strings.AskQuestionInstructions, Screen.Text);
+
+            // Closed while the question is typed: the refused question is not thanked for.
+            Do($"answer {strings.Ok}", Keynote);
+            InStore(s => SessionTitled(Keynote).IsQAndAOpen = true);
+            Do("tap Q&A", strings.AskQuestionInstructions);
+            InStore(s => SessionTitled(Keynote).IsQAndAOpen = false);
+            Screen.Send($"type {strings.Question} Is the roadmap public?");
+            Do($"tap {strings.Submit.ToUpper()}", strings.GeneralErrorMessage);
             Assert.Equal(2, InStore(s => s.Questions.Count));
         }
 
@@ -67,6 +75,11 @@ namespace Fentevik.Tests.Guide.Sessions
 
             Do($"tap {strings.AcceptQuestions}", $"{strings.AcceptQuestions}: {strings.Off}");
             Assert.False(SessionTitled(Keynote).IsQAndAOpen);
+
+            // Signed out on another device meanwhile: the refused switch signs out here too.
+            InStore(s => s.FindAccount(Moderator).Password = "Changed-1");
+            Do($"tap {strings.AcceptQuestions}", Page(strings.LogIn));
+            Assert.False(SessionTitled(Keynote).IsQAndAOpen);
         }
 
         [Fact]
@@ -80,6 +93,19 @@ namespace Fentevik.Tests.Guide.Sessions
             Do($"pick 1 {strings.Answer.ToUpper()}", "-Ana S");
             Do($"tap {strings.MarkAsAnswered.ToUpper()}", strings.NoQuestionsMatchFilter);
             Assert.Equal(QuestionsForSessionsHelper.QuestionStatus.Answered, StatusOf("Which tool surprised you most this year?"));
+        }
+
+        [Fact]
+        public void AnAnswerThatTheServerRefusesKeepsThePageOpen()
+        {
+            OpenAgenda(Speaker, SpeakerPassword);
+            OpenSession(Keynote, KeynoteWhen);
+            Do("tap Q&A", "1. Which tool surprised you most this year? | Ana Silva | Accepted");
+            Do($"pick 1 {strings.Answer.ToUpper()}", "-Ana S");
+
+            // The question is withdrawn meanwhile, so the server no longer knows it.
+            InStore(s => s.Questions.RemoveAll(q => q.Text == "Which tool surprised you most this year?"));
+            Do($"tap {strings.MarkAsAnswered.ToUpper()}", strings.InvalidParameterErrorMessage);
         }
     }
 }

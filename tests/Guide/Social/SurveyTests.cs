@@ -23,7 +23,7 @@ namespace Fentevik.Tests.Guide.Social
                      {
                          "type 1. Your company Fjord Analytics", "type 2. What should we improve? More coffee", $"select {strings.Select} Day 2",
                          "toggle I would come again", "toggle Mobile", "toggle Data", "type Other Security",
-                         "type date 2035-06-09", "type date 2 2035-06-12", "type time 18:30", "type slider 8"
+                         "type date 2035-06-09", "type date 2 2035-06-12", "type time 18:00", "type slider 8"
                      })
                 Screen.Send(command);
         }
@@ -55,7 +55,7 @@ namespace Fentevik.Tests.Guide.Social
             Assert.Equal("Good", Answer(MobileFormElementType.RadioButton).MobileRadioButtonFormElement.Value);
             Assert.Equal("06/09/2035", Answer(MobileFormElementType.Date).MobileDateFormElement.Value);
             var left = Answer(MobileFormElementType.DateTime).MobileDateTimeFormElement;
-            Assert.Equal(("06/12/2035", "6", "30", "PM"), (left.Value, left.Hour, left.Minute, left.Meridiem));
+            Assert.Equal(("06/12/2035", "6", "0", "PM"), (left.Value, left.Hour, left.Minute, left.Meridiem));
             Assert.Equal("8", Answer(MobileFormElementType.Slider).MobileSliderFormElement.Value);
         }
 

@@ -85,9 +85,9 @@ namespace Dalladex.Fentevik.Guide.PCL.Controls.DataFormElements
                         selectedHour = HoursPerMeridiem;
                     }
                     FormElement.Hour = selectedHour.ToString();
-                    // Rounds minutes down to a multiple of 5 and clamps the result to 5..60, so 0
-                    // to 9 minutes store "5" and 47 stores "45".
-                    FormElement.Minute = (Math.Min(Math.Max(timePicker.Time.Minutes / 5, 1), HoursPerMeridiem) * 5).ToString();
+                    // Rounds minutes down to a multiple of 5 and clamps the result to 0..60, so 0
+                    // to 4 minutes store "0" and 47 stores "45".
+                    FormElement.Minute = (Math.Min(Math.Max(timePicker.Time.Minutes / 5, 0), HoursPerMeridiem) * 5).ToString();
                     FormElement.Meridiem = selectedMeridiem;
                 }
             };

@@ -154,17 +154,17 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.MyEvents
 
         public async void GetData()
         {
-            // Runs off the UI thread, so these property changes are raised from a worker thread.
-            // Because the method is async void, callers cannot await it or observe when it
-            // finishes.
-            await Task.Run(() =>
+            // Runs on the UI thread, as the bound lists are replaced here; only a fetch of the
+            // list leaves it. Because the method is async void, callers cannot await it or observe
+            // when it finishes.
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
                 try
                 {
                     // A null cached list means the last fetch failed or the cache was cleared. The
                     // error is reported, and then the lists are emptied through the null branch of
                     // UpdateMyEventLists.
-                    var eventList = EventListHelper.Instance.MyEventList;
+                    var eventList = await Task.Run(() => EventListHelper.Instance.MyEventList);
 
                     if (eventList == null)
                     {
@@ -190,14 +190,15 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.MyEvents
 
         public async Task GoToSelectedItem(EventListItemViewModel item)
         {
+            // IsBusy stops a second tap from starting another load while one is still running.
+            // It is checked before the try, so that tap's return leaves the flag to the first.
+            if (item == null || IsBusy)
+            {
+                return;
+            }
+
             try
             {
-                // IsBusy stops a second tap from starting another load while one is still running.
-                if (item == null || IsBusy)
-                {
-                    return;
-                }
-
                 IsBusy = true;
                 var loadSuccessful = false;
 

@@ -82,7 +82,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
         public void GetData()
         {
             // The whole load is posted to the main thread; only the API call inside Task.Run
-            // leaves it, and the bound properties are set both inside and after that task.
+            // leaves it, and the groups it builds are set after that task.
             Device.BeginInvokeOnMainThread(async () =>
             {
                 try
@@ -104,6 +104,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                         return;
                     }
 
+                    var groupedNotes = GroupedExhibitorNotes;
                     await Task.Run(() =>
                     {
                         ApiCommandResult<List<ExhibitorNote>> exhibitorNoteResult =
@@ -136,8 +137,9 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
 
                         ObservableCollection<ExhibitorNotesSummaryViewModel> notesItems =
                             ConvertModelHelper.ConvertApiExhibitorNoteListToViewModels(notes);
-                        GroupedExhibitorNotes = GroupExhibitorNotes(notesItems);
+                        groupedNotes = GroupExhibitorNotes(notesItems);
                     });
+                    GroupedExhibitorNotes = groupedNotes;
 
                     // A successful call, even with zero notes, raises no error dialog.
                     if (dataFetchResultCode.HasValue && dataFetchResultCode != ResultCodes.Success)

@@ -105,6 +105,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                         return;
                     }
 
+                    // The groups are built on the worker but set after it, on the main thread.
+                    var groupedNotes = GroupedSessionNotes;
                     await Task.Run(() =>
                     {
                         var getResult = GuideApiClient.GetNotesForSession(SelectedSessionId);
@@ -137,11 +139,12 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                                     hasRegisteredThisEvent = true;
 
                                     var sessionNoteSummaryViewModelList = ConvertModelHelper.ConvertApiSessionNoteListToViewModels(sessionNotes);
-                                    GroupedSessionNotes = GroupSessionNotes(sessionNoteSummaryViewModelList);
+                                    groupedNotes = GroupSessionNotes(sessionNoteSummaryViewModelList);
                                 }
                             }
                         }
                     });
+                    GroupedSessionNotes = groupedNotes;
 
                     // This stays null only if no result code was ever assigned. Only a non-success
                     // code reaches the general error handler.

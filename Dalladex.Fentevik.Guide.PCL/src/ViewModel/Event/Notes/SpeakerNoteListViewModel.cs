@@ -105,6 +105,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                         return;
                     }
 
+                    // The groups are built on the worker but set after it, on the main thread.
+                    var groupedNotes = GroupedSpeakerNotes;
                     await Task.Run(() =>
                     {
                         var getResult = GuideApiClient.GetNotesForSpeaker(SelectedSpeakerId);
@@ -137,11 +139,12 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Notes
                                     hasRegisteredThisEvent = true;
 
                                     var speakerNoteSummaryViewModelList = ConvertModelHelper.ConvertApiSpeakerNoteListToViewModels(speakerNotes);
-                                    GroupedSpeakerNotes = GroupSpeakerNotes(speakerNoteSummaryViewModelList);
+                                    groupedNotes = GroupSpeakerNotes(speakerNoteSummaryViewModelList);
                                 }
                             }
                         }
                     });
+                    GroupedSpeakerNotes = groupedNotes;
 
                     // This stays null only if no result code was ever assigned. Only a non-success
                     // code reaches the general error handler.

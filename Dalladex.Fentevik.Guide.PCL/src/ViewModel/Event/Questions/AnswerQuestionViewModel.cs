@@ -97,14 +97,14 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                     {
                         var guideResult = GuideApiClient.UpdateQuestionStatus(SessionId, QuestionId,
                             Api.Models.Guide.QuestionsForSessionsHelper.QuestionStatus.Answered);
-                        // Only a null result or a client exception counts as failure here; any
-                        // other result code leaves dataFetchResultCode null and the page is popped
-                        // as if it succeeded.
+                        // A null result counts as a client exception; any other failure code is
+                        // kept, so the error is shown and the page stays open.
                         if (guideResult == null || guideResult.ResultCode == ResultCodes.GeneralError)
                         {
                             dataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
+                        dataFetchResultCode = guideResult.ResultCode;
                     });
 
                     if (dataFetchResultCode.HasValue && dataFetchResultCode != ResultCodes.Success)

@@ -169,6 +169,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                     AllQuestionsList = new ObservableCollection<QuestionListItemViewModel>();
                     FilteredQuestionsList = new ObservableCollection<QuestionListItemViewModel>();
 
+                    var isQAndAOpen = IsQAndAOpen;
                     await Task.Run(() =>
                     {
                         var guideResult = GuideApiClient.GetQuestionList(SessionId);
@@ -192,9 +193,8 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                             return;
                         }
 
-                        // Set on the worker thread, so its change notifications are raised off the
-                        // main thread.
-                        IsQAndAOpen = guideResult.Data.IsQAndAEnabled;
+                        // Kept until the worker is done, so the link text changes on the main thread.
+                        isQAndAOpen = guideResult.Data.IsQAndAEnabled;
 
                         // With no questions, AllQuestionsList stays the empty collection created
                         // above.
@@ -216,6 +216,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                             }
                         }
                     });
+                    IsQAndAOpen = isQAndAOpen;
 
                     // display getting data error if one occurred  
                     if (dataFetchResultCode.HasValue && dataFetchResultCode != ResultCodes.Success)
@@ -331,6 +332,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                             dataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
+                        dataFetchResultCode = guideResult.ResultCode;
                     });
 
                     if (dataFetchResultCode.HasValue && dataFetchResultCode != ResultCodes.Success)
@@ -391,6 +393,7 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Questions
                             dataFetchResultCode = ResultCodes.GeneralError;
                             return;
                         }
+                        dataFetchResultCode = guideResult.ResultCode;
                     });
 
                     if (dataFetchResultCode.HasValue && dataFetchResultCode != ResultCodes.Success)

@@ -107,10 +107,14 @@ namespace Dalladex.Fentevik.Guide.PCL.ViewModel.Event.Sessions
                         {
                             dataFetchResultCode = ResultCodes.GeneralError;
                         }
+                        else
+                        {
+                            dataFetchResultCode = result.ResultCode;
+                        }
                     });
 
-                    // Only GeneralError is ever recorded above, so any other result code
-                    // from the server counts as success here.
+                    // A null result counts as GeneralError; any other code from the server is
+                    // kept, so only Success shows the thank-you message.
                     if (dataFetchResultCode != null && dataFetchResultCode != ResultCodes.Success)
                     {
                         // Returning here skips the thank-you message; the finally block still
