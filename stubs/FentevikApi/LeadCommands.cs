@@ -39,9 +39,8 @@ namespace FentevikApi
 
         #region Account
 
-        private static string RequiredEmail(ApiRequest r)
+        private static string RequiredEmail(string email)
         {
-            var email = r.Text("email");
             if (string.IsNullOrWhiteSpace(email))
                 throw new ApiError(ResultCodes.InvalidParameter, "An email address is required.");
             return email.Trim();
@@ -49,13 +48,13 @@ namespace FentevikApi
 
         private static Account ExistingAccount(ApiRequest r)
         {
-            return r.Store.FindAccount(RequiredEmail(r))
+            return r.Store.FindAccount(RequiredEmail(r.Text("email")))
                    ?? throw new ApiError(ResultCodes.UserDoesNotExist, "No account exists for this email address.");
         }
 
         internal static object GetUserAccountStatus(ApiRequest r)
         {
-            var email = RequiredEmail(r);
+            var email = RequiredEmail(r.Text("email"));
             var account = r.Store.FindAccount(email);
             return new UserAccountStatusModel
             {
@@ -78,9 +77,7 @@ namespace FentevikApi
         {
             // The app sends the new account's credentials in the body, not the URL.
             var credentials = r.BodyAs<CredentialsModel>();
-            var email = credentials?.Email?.Trim();
-            if (string.IsNullOrEmpty(email))
-                throw new ApiError(ResultCodes.InvalidParameter, "An email address is required.");
+            var email = RequiredEmail(credentials?.Email);
             var password = credentials.Password;
             if (string.IsNullOrEmpty(password))
                 throw new ApiError(ResultCodes.InvalidParameter, "A password is required.");
@@ -308,7 +305,7 @@ namespace FentevikApi
         private static object SendLeadListEmail(ApiRequest r)
         {
             var x = CallerExhibitor(r);
-            var email = RequiredEmail(r);
+            var email = RequiredEmail(r.Text("email"));
             var fileType = r.Enum<EmailFileType>("fileType");
             var rows = LeadTable(r.Store, x);
             var attachment = fileType == EmailFileType.Excel
